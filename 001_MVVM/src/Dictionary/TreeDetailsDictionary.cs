@@ -1,0 +1,179 @@
+using DataTypes.Enums;
+using Helpers;
+
+namespace MVVM.Dictionary
+{
+    /// <summary>
+    /// Słownik do poprawnego i szybkiego mapowania nazw w drzewie pomiarów
+    /// </summary>
+    public static  class TreeDetailsDictionary
+    {
+        /// <summary>
+        /// Funkcja zwracająca nazwę na podstawie ścieżki enuma
+        /// </summary>
+        /// <returns>Nazwę skojarzoną z ścieżką</returns>
+        public static string GetTreeDetailName(int treeType, string datailListKey)
+        {
+            // If no branch matches, the result stays empty, as it does for tree types other than
+            // the three handled.
+            string detailName = "";
+            if (treeType == (int)TREE_VIEW_TYPES.DEVICE)
+            {
+                // An empty or null key falls back to the Default member, which matches no case and
+                // so yields an empty name.
+                if (datailListKey == null || datailListKey == "")
+                {
+                    datailListKey = TREE_DETAILS_DEVICE_TYPES.Default.ToString();
+                }
+                // The key must be an enum member name. What the parser returns for a bad key
+                // decides which case runs.
+                switch (EnumTools.TryParseEnum<TREE_DETAILS_DEVICE_TYPES>(datailListKey))
+                {
+                    case TREE_DETAILS_DEVICE_TYPES.SERIAL_NUMBER:                  detailName = LangDictionary.Properties.Resource.SerialNumber;         break;
+                    case TREE_DETAILS_DEVICE_TYPES.MANUFACTURER:                   detailName = LangDictionary.Properties.Resource.Manufacturer;                 break;
+                    case TREE_DETAILS_DEVICE_TYPES.MODEL:                          detailName = LangDictionary.Properties.Resource.Model;                 break;
+                    case TREE_DETAILS_DEVICE_TYPES.CLASS:                          detailName = LangDictionary.Properties.Resource.Class;                 break;
+                    case TREE_DETAILS_DEVICE_TYPES.YEAR_OF_MANUFACTURE:            detailName = LangDictionary.Properties.Resource.YearOfManufacture;    break;
+                    case TREE_DETAILS_DEVICE_TYPES.CYCLE:                          detailName = LangDictionary.Properties.Resource.Cycle;              break;
+                    case TREE_DETAILS_DEVICE_TYPES.DESCRIPTION:                    detailName = LangDictionary.Properties.Resource.Description;                 break;
+                    case TREE_DETAILS_DEVICE_TYPES.DESCRIPTION1:                   detailName = LangDictionary.Properties.Resource.Description1;                 break;
+                    case TREE_DETAILS_DEVICE_TYPES.DESCRIPTION2:                   detailName = LangDictionary.Properties.Resource.Description2;                 break;
+                    case TREE_DETAILS_DEVICE_TYPES.DESCRIPTION3:                   detailName = LangDictionary.Properties.Resource.Description3;                break;
+                    case TREE_DETAILS_DEVICE_TYPES.AUTOPROCEDURE_NAME:             detailName = LangDictionary.Properties.Resource.Autoprocedure;          break;
+                    case TREE_DETAILS_DEVICE_TYPES.TEST_DATE:                      detailName = LangDictionary.Properties.Resource.Date;              break;
+                    // Labels for nominal current, power and voltage come from the "WithUnit"
+                    // resources; the reverse lookup accepts both forms.
+                    case TREE_DETAILS_DEVICE_TYPES.NOMINAL_I:                      detailName = LangDictionary.Properties.Resource.NominalIWithUnit;             break;
+                    case TREE_DETAILS_DEVICE_TYPES.POWER:                          detailName = LangDictionary.Properties.Resource.PowerWithUnit;             break;
+                    case TREE_DETAILS_DEVICE_TYPES.VOLTAGE:                        detailName = LangDictionary.Properties.Resource.VoltageWithUnit;                 break;
+                default:
+                    break;
+                }
+            }
+            // ROOT nodes use the same localization fields as LOCALIZATION nodes.
+            if (treeType == (int)TREE_VIEW_TYPES.LOCALIZATION || treeType == (int)TREE_VIEW_TYPES.ROOT)
+            {
+                if (datailListKey == null || datailListKey == "")
+                {
+                    datailListKey = TREE_DETAILS_LOCALIZATION_TYPES.Default.ToString();
+                }
+                switch (EnumTools.TryParseEnum<TREE_DETAILS_LOCALIZATION_TYPES>(datailListKey))
+                {
+                    case TREE_DETAILS_LOCALIZATION_TYPES.ADDRESS:                   detailName = LangDictionary.Properties.Resource.Address;         break;
+                    case TREE_DETAILS_LOCALIZATION_TYPES.CITY:                      detailName = LangDictionary.Properties.Resource.City;             break;
+                    case TREE_DETAILS_LOCALIZATION_TYPES.POSTAL_CODE:               detailName = LangDictionary.Properties.Resource.PostalCode;     break;
+                    case TREE_DETAILS_LOCALIZATION_TYPES.PHONE_NUMBER:              detailName = LangDictionary.Properties.Resource.Telephone;         break;
+                    case TREE_DETAILS_LOCALIZATION_TYPES.EMAIL:                     detailName = LangDictionary.Properties.Resource.Email;             break;
+                    case TREE_DETAILS_LOCALIZATION_TYPES.CONTACT_PERSON:            detailName = LangDictionary.Properties.Resource.ContactPerson;            break;
+                    default:
+                        break;
+                }
+            }
+            return detailName;
+        }
+        
+        
+        /// <summary>
+        /// Funkcja zwracająca ścieżkę skojarzoną z nazwą
+        /// </summary>
+        /// <param name="name">Nazwa kolumny</param>
+        /// <returns>Ścieżkę do enuma skojarzone z nazwą</returns>
+        public static string TreeDetailsStrToEnumDictionary(string name)
+        {
+            // Reverses GetTreeDetailName by comparing against the resources of the current UI
+            // language, so a label saved under another language returns an empty string.
+            string TestNextDates = "";
+            if (name == LangDictionary.Properties.Resource.SerialNumber)
+            {
+                TestNextDates = TREE_DETAILS_DEVICE_TYPES.SERIAL_NUMBER.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.Manufacturer)
+            {
+                TestNextDates = TREE_DETAILS_DEVICE_TYPES.MANUFACTURER.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.Model)
+            {
+                TestNextDates = TREE_DETAILS_DEVICE_TYPES.MODEL.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.YearOfManufacture)
+            {
+                TestNextDates = TREE_DETAILS_DEVICE_TYPES.YEAR_OF_MANUFACTURE.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.Cycle)
+            {
+                TestNextDates = TREE_DETAILS_DEVICE_TYPES.CYCLE.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.Class)
+            {
+                TestNextDates = TREE_DETAILS_DEVICE_TYPES.CLASS.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.NominalIWithUnit || name == LangDictionary.Properties.Resource.NominalI)
+            {
+                TestNextDates = TREE_DETAILS_DEVICE_TYPES.NOMINAL_I.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.PowerWithUnit || name == LangDictionary.Properties.Resource.Power)
+            {
+                TestNextDates = TREE_DETAILS_DEVICE_TYPES.POWER.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.VoltageWithUnit || name == LangDictionary.Properties.Resource.Voltage)
+            {
+                TestNextDates = TREE_DETAILS_DEVICE_TYPES.VOLTAGE.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.Date)
+            {
+                TestNextDates = TREE_DETAILS_DEVICE_TYPES.TEST_DATE.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.Autoprocedure)
+            {
+                TestNextDates = TREE_DETAILS_DEVICE_TYPES.AUTOPROCEDURE_NAME.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.Description)
+            {
+                TestNextDates = TREE_DETAILS_DEVICE_TYPES.DESCRIPTION.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.Description1)
+            {
+                TestNextDates = TREE_DETAILS_DEVICE_TYPES.DESCRIPTION1.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.Description2)
+            {
+                TestNextDates = TREE_DETAILS_DEVICE_TYPES.DESCRIPTION2.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.Description3)
+            {
+                TestNextDates = TREE_DETAILS_DEVICE_TYPES.DESCRIPTION3.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.Address)
+            {
+                TestNextDates = TREE_DETAILS_LOCALIZATION_TYPES.ADDRESS.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.PostalCode)
+            {
+                TestNextDates = TREE_DETAILS_LOCALIZATION_TYPES.POSTAL_CODE.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.City)
+            {
+                TestNextDates = TREE_DETAILS_LOCALIZATION_TYPES.CITY.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.PhoneNumber || name == LangDictionary.Properties.Resource.Telephone)
+            {
+                TestNextDates = TREE_DETAILS_LOCALIZATION_TYPES.PHONE_NUMBER.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.ContactPerson)
+            {
+                TestNextDates = TREE_DETAILS_LOCALIZATION_TYPES.CONTACT_PERSON.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.Email)
+            {
+                TestNextDates = TREE_DETAILS_LOCALIZATION_TYPES.EMAIL.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.TestNextDate)
+            {
+                TestNextDates = TREE_DETAILS_DEVICE_TYPES.NEXT_VERIFICATION_DATE.ToString();
+            }
+            // An empty string means no label matched. Order matters only if two resources share
+            // the same text, because the first match wins.
+            return TestNextDates;
+        }
+    }
+}

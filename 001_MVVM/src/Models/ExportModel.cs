@@ -1,0 +1,810 @@
+using DataTypes;
+using DataTypes.Enums;
+using Database;
+using Database.Controllers;
+using Domain.Client;
+using Domain.Settings;
+using Helpers;
+using LangDictionary.Properties;
+using MVVM.CustomControls;
+using MVVM.Dictionary;
+using MVVM.WindowService;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Data;
+using System.Data.OleDb;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Forms;
+
+
+namespace MVVM.Models
+{
+    public class ExportModel : ObservableObject
+    {
+        #region Property
+        private System.Windows.Application application = System.Windows.Application.Current;
+        private ObservableCollection<CheckBoxExtended> _elementItemSource;
+        private ObservableCollection<CheckBoxExtended> _elementDescriptionItemSource;
+        private ObservableCollection<CheckBoxExtended> _testItemSource;
+        private ObservableCollection<CheckBoxExtended> _testTypItemSource;
+        private int iterations;
+        private ExportExcelFile exportExcelFile;
+        private StringBuilder commandBuilder;
+
+        private bool _elementDescriptionChecked = false;
+        public bool ElementDescriptionChecked
+        {
+            get { return _elementDescriptionChecked; }
+            set { SetProperty(ref _elementDescriptionChecked, value); }
+        }
+
+        private bool _elementChecked = false;
+        public bool ElementChecked
+        {
+            get { return _elementChecked; }
+            set { SetProperty(ref _elementChecked, value); }
+        }
+
+        private bool _testChecked = false;
+        public bool TestChecked
+        {
+            get { return _testChecked; }
+            set { SetProperty(ref _testChecked, value); }
+        }
+
+        private bool _testTypChecked = false;
+        public bool TestTypChecked
+        {
+            get { return _testTypChecked; }
+            set { SetProperty(ref _testTypChecked, value); }
+        }
+
+        public ObservableCollection<CheckBoxExtended> ElementItemSource
+        {
+            get { return _elementItemSource; }
+            set { SetProperty(ref _elementItemSource, value); }
+        }
+
+        public ObservableCollection<CheckBoxExtended> ElementDescriptionItemSource
+        {
+            get { return _elementDescriptionItemSource; }
+            set { SetProperty(ref _elementDescriptionItemSource, value); }
+        }
+
+        public ObservableCollection<CheckBoxExtended> TestItemSource
+        {
+            get { return _testItemSource; }
+            set { SetProperty(ref _testItemSource, value); }
+        }
+
+        public ObservableCollection<CheckBoxExtended> TestTypItemSource
+        {
+            get { return _testTypItemSource; }
+            set { SetProperty(ref _testTypItemSource, value); }
+        }
+
+        private double _progressBarValue;
+        public double ProgressBarValue
+        {
+            get { return _progressBarValue; }
+            set { _progressBarValue = value; this.OnPropertyChanged(); }
+        }
+
+        private Setting _currentLanguge;
+        private bool _isEnabledValue;
+
+        public bool IsEnabledValue
+        {
+            get { return _isEnabledValue; }
+            set { _isEnabledValue = value; this.OnPropertyChanged(); }
+        }
+        #endregion
+
+        #region Constructor
+        public ExportModel()
+        {
+            // The fixed No column counts as one. ExportToXls later adds the two client columns,
+            // and each checked box adds one more.
+            this.iterations = 1; //length of atributes for the first part of data
+            InitItemSource();
+            ElementDescriptionChecked = true;
+            ElementChecked = true;
+            TestChecked = true;
+            TestTypChecked = true;
+            ProgressBarValue = 0;
+            IsEnabledValue = true;
+        }
+        #endregion
+
+        #region Method
+        /// <summary>
+        /// Init isChecked box of from Element atribute
+        /// </summary>
+        private void InitItemSource()
+        {
+            InitElement();
+            InitElementDescription();
+            InitTest();
+            InitTestTyp();
+        }
+
+        /// <summary>
+        /// Item source of Element
+        /// </summary>
+        private void InitElement()
+        {
+            ElementItemSource = new ObservableCollection<CheckBoxExtended>();
+            ElementItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.Localization, Value = ("Loc") });
+            ElementItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.DateExport, Value = TREE_DETAILS_DEVICE_TYPES.Created.ToString() });
+            ElementItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.TestNextDate, Value = ("Next") });
+        }
+
+        /// <summary>
+        /// Item source of ElementDescription
+        /// </summary>
+        private void InitElementDescription()
+        {
+            ElementDescriptionItemSource = new ObservableCollection<CheckBoxExtended>();
+            ElementDescriptionItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.ID, Value = ("ShortName") });
+            ElementDescriptionItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.Name, Value = ("Name") });
+            ElementDescriptionItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.SerialNumber, Value = TREE_DETAILS_DEVICE_TYPES.DeviceSerialNumber.ToString() });
+            ElementDescriptionItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.Manufacturer, Value = TREE_DETAILS_DEVICE_TYPES.DeviceManufacturer.ToString() });
+            ElementDescriptionItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.Model, Value = TREE_DETAILS_DEVICE_TYPES.DeviceModel.ToString() });
+            ElementDescriptionItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.YearOfManufacture, Value = TREE_DETAILS_DEVICE_TYPES.DeviceYear.ToString() });
+            ElementDescriptionItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.Class, Value = TREE_DETAILS_DEVICE_TYPES.DeviceProtectionClass.ToString() });
+            ElementDescriptionItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.Cycle, Value = TREE_DETAILS_DEVICE_TYPES.DeviceCycle.ToString() });
+            ElementDescriptionItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.Voltage, Value = TREE_DETAILS_DEVICE_TYPES.DeviceVoltage.ToString() });
+            ElementDescriptionItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.NominalI, Value = TREE_DETAILS_DEVICE_TYPES.DeviceNominalCurrent.ToString() });
+            ElementDescriptionItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.Power, Value = TREE_DETAILS_DEVICE_TYPES.DevicePower.ToString() });
+            ElementDescriptionItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.Description, Value = TREE_DETAILS_DEVICE_TYPES.Description.ToString() });
+            ElementDescriptionItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.Description1, Value = TREE_DETAILS_DEVICE_TYPES.Description1.ToString() });
+            ElementDescriptionItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.Description2, Value = TREE_DETAILS_DEVICE_TYPES.Description2.ToString() });
+            ElementDescriptionItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.Description3, Value = TREE_DETAILS_DEVICE_TYPES.Description3.ToString() });
+            ElementDescriptionItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.Autoprocedure, Value = TREE_DETAILS_DEVICE_TYPES.AutoSequence.ToString() });
+        }
+
+        /// <summary>
+        /// Item source of test
+        /// </summary>
+        private void InitTest()
+        {
+            TestItemSource = new ObservableCollection<CheckBoxExtended>();
+            TestItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.Verdict });
+            TestItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.TestingDevice });
+            TestItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.Inspector });
+            TestItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.TestDate });
+        }
+
+        /// <summary>
+        /// Item source of test typ
+        /// </summary>
+        private void InitTestTyp()
+        {
+            TestTypItemSource = new ObservableCollection<CheckBoxExtended>();
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.VisualTest, Value = ((short)VALUE_TYPES.Visual).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "RISO", Value = ((short)VALUE_TYPES.RISO).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "ISUB", Value = ((short)VALUE_TYPES.ISUB).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "IT", Value = ((short)VALUE_TYPES.IT).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "P", Value = ((short)VALUE_TYPES.P).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "RPE", Value = ((short)VALUE_TYPES.RPE).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "IPE", Value = ((short)VALUE_TYPES.IPE).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "IDELTA", Value = ((short)VALUE_TYPES.IDELTA).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "HV", Value = ((short)VALUE_TYPES.HV).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "IClamp", Value = ((short)VALUE_TYPES.IClamp).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "IEC", Value = ((short)VALUE_TYPES.IEC).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "IEC_Complete", Value = ((short)VALUE_TYPES.IECComplete).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "RCD", Value = ((short)VALUE_TYPES.RCD).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "RCDIEC", Value = ((short)VALUE_TYPES.RCDIEC).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "UP", Value = ((short)VALUE_TYPES.UP).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "UR", Value = ((short)VALUE_TYPES.UR).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "RISO_LNPE", Value = ((short)VALUE_TYPES.RISO_LNPE).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "RISO_LNS", Value = ((short)VALUE_TYPES.RISO_LNS).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "RISO_PES", Value = ((short)VALUE_TYPES.RISO_PES).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "IL", Value = ((short)VALUE_TYPES.IL).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "IP", Value = ((short)VALUE_TYPES.IP).ToString() });
+        }
+
+        /// <summary>
+        /// Export informations to XLS file
+        /// </summary>
+        public async Task<bool> ExportToXls()
+        {
+            SaveFileDialog sfd = new SaveFileDialog();
+            exportExcelFile = new ExportExcelFile();
+            MessagePopupWindow popUpWindow = new MessagePopupWindow(Resource.Export, Resource.ExportFail);
+            sfd.Filter = "XLS |*.xls";
+            if (sfd.ShowDialog() == DialogResult.OK)
+            {
+                System.Windows.Forms.Cursor.Current = Cursors.WaitCursor;
+                OleDbConnectionStringBuilder connectionStringBuilder = new OleDbConnectionStringBuilder();
+                // The Jet 4.0 provider with "Excel 8.0" targets the .xls format and needs a 32-bit
+                // process. HDR=YES makes the first row the column names.
+                connectionStringBuilder.Provider = "Microsoft.Jet.OLEDB.4.0";
+                connectionStringBuilder.DataSource = sfd.FileName;
+                connectionStringBuilder["Extended Properties"] = "Excel 8.0;HDR=YES";
+                string strPath = connectionStringBuilder.ConnectionString;
+
+                // The template is read into the chosen file before the OleDb connection is opened
+                // on that same path.
+                exportExcelFile.ReadTemplateFile(sfd.FileName);
+
+                DataTable dataTable = new DataTable();
+                using (OleDbConnection connection = new OleDbConnection(strPath))
+                {
+                    try
+                    {
+                        connection.Open();
+                        StringBuilder commandText = new StringBuilder();
+                        commandBuilder = new StringBuilder();
+                        commandText.Append("'" + Resource.No + "','");
+                        commandBuilder.Append("@no,");
+                        commandText.Append(Resource.ClientID + "','");
+                        commandBuilder.Append("@clientId,");
+                        commandText.Append(Resource.ClientName + "','");
+                        commandBuilder.Append("@clientName,");
+
+                        BuildHeader(ElementItemSource, commandText);
+                        BuildHeader(ElementDescriptionItemSource, commandText);
+                        BuildHeader(TestItemSource, commandText);
+                        BuildHeader(TestTypItemSource, commandText);
+                        // Every header item ends with "','", so dropping the last character leaves
+                        // a closing quote. For example, 'No','A','B',' becomes 'No','A','B'.
+                        string finalCommandText = commandText.ToString().Substring(0, commandText.ToString().Length - 1);
+
+                        //Start from after element
+                        int count = 2;
+                        // The count of 1 set in the constructor plus these 2 covers the three
+                        // fixed columns No, ClientID and ClientName. BuildHeader then adds one for
+                        // each checked box.
+                        iterations = iterations + count;
+
+
+                        if (exportExcelFile.PrepareFile(connection, finalCommandText, iterations))
+                        {
+                            bool result = await TryExport(connection);
+                            if (!result)
+                            {
+                                popUpWindow = new MessagePopupWindow(Resource.Export, Resource.ExportFail);
+                                Close();
+                            }
+                            else
+                            {
+                                popUpWindow = new MessagePopupWindow(Resource.Export, Resource.ExportSuccess);
+                                Close();
+                            }
+                        }
+                        else
+                        {
+                            popUpWindow = new MessagePopupWindow(Resource.Export, Resource.ExportFail);
+                            Close();
+                        }
+
+                        // The popup is shown after Close() has already been requested, so the
+                        // message appears once the export window has been closed.
+                        popUpWindow.ShowDialog();
+                        connection.Close();
+                        connection.Dispose();
+                    }
+                    catch (Exception e)
+                    {
+                        Logger.LogError(e, "");
+                        Logger.LogError(e, e.StackTrace.ToString());
+                    }
+                }
+            }
+            System.Windows.Forms.Cursor.Current = Cursors.Default;
+            // Always returns false, even when the export succeeds; the result is reported to the
+            // user only through the popup.
+            return false;
+        }
+
+        private string GetNameOfExcelSheet(OleDbConnection connection)
+        {
+            // Returns the first table the Excel provider lists; it is not called in this class.
+            DataTable dtbl = connection.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[4] { null, null, null, "TABLE" });
+            return dtbl.Rows[0].Field<string>("TABLE_NAME");
+        }
+
+        /// <summary>
+        /// creates command text of the each atribute
+        /// </summary>
+        private bool BuildHeader(ObservableCollection<CheckBoxExtended> list, StringBuilder commandText)
+        {
+                for (int i = 0; i < list.Count; i++)
+                {
+                    if (list[i].IsChecked == true)
+                    {
+                    commandText.Append(list[i].Content + "','");
+                    // Spaces are removed from the placeholder name. This runs only for checked
+                    // items, and in the same order as the parameter loop, so the two stay in step.
+                    commandBuilder.Append("@" + list[i].Content.Trim().Replace(" ", "") + ",");
+                    iterations++;
+                }
+                }
+
+
+            return true;
+        }
+
+        /// <summary>
+        /// starts import if column avalibale start the process
+        /// </summary>
+        private async Task<bool> TryExport(OleDbConnection Connection)
+        {
+            try
+            {
+                List<OleDbCommand> toExecute = new List<OleDbCommand>();
+
+                using (OleDbCommand cmd = Connection.CreateCommand())
+                {
+                    using (DatabaseConnection dbCon = new DatabaseConnection())
+                    {
+                        ClientControllerManager dbController = dbCon.DbClient.ClientControllerManager;
+                        Test[] tests = dbController.TestControllers.GetTests().ToArray();
+
+                        for (int i = 0; i < tests.Length; i++)
+                        {
+                            // Each test is built on a pool thread and awaited one at a time, so
+                            // the loops never overlap and toExecute needs no lock. The index i is
+                            // captured by the lambda; this only stays correct because each await
+                            // finishes before i changes.
+                            await Task.Run(() =>
+                            {
+                                double length = tests.Length;
+                                // percentage runs from 1/n up to 1; with 4 tests the bar shows 25,
+                                // 50, 75 and then 100.
+                                double percentage = (i + 1) / length;
+
+
+                                OleDbCommand copyCMD = Connection.CreateCommand();
+
+                                //Always included in export                    
+                                AddParameters(copyCMD, dbController, i);
+
+                                Domain.Client.Test element = tests[i];
+
+                                AddParameters(copyCMD, ElementItemSource, element, dbController);
+
+                                AddParameters(copyCMD, ElementDescriptionItemSource, element, dbController);
+
+                                AddParameters(copyCMD, TestItemSource, element, dbController);
+
+                                AddParameters(copyCMD, TestTypItemSource, element, dbController);
+
+                                // Placeholder names come from commandBuilder, built by BuildHeader
+                                // in the same list order as the parameters added above. OleDb
+                                // binds parameters by position, not by name, so any change to the
+                                // order of the AddParameters calls must also change the order of
+                                // the BuildHeader calls.
+                                copyCMD.CommandText += commandBuilder.ToString();
+                                // iterations counts the header columns (1 + 2 fixed + each checked
+                                // box); the helper fills the rest of the text up to that count, so
+                                // this must run after every parameter has been added.
+                                copyCMD.CommandText = exportExcelFile.ApplyRestOfEmptyData(iterations, copyCMD.CommandText);
+
+                                toExecute.Add(copyCMD);
+
+
+                                System.GC.Collect();
+                                System.GC.WaitForPendingFinalizers();
+
+
+                                // Bound properties are set on the UI thread. IsEnabledValue is set
+                                // to false while the export runs and is never set back to true in
+                                // this class.
+                                application.Dispatcher.Invoke(new Action(() =>
+                                {
+
+                                    ProgressBarValue = (int)Math.Round((percentage * 100));
+                                    IsEnabledValue = false;
+                                }));
+                            });
+                        }
+
+                        // Nothing is written to the sheet until every row has been built. If one
+                        // insert throws, the rows already inserted stay in the file, the method
+                        // returns false, and iterations is not reset to 1.
+                        foreach (OleDbCommand oleDbCommand in toExecute)
+                        {
+                            oleDbCommand.ExecuteNonQuery();
+                        }
+                        exportExcelFile.CleanGarbageCollection();
+                        // Puts iterations back to its starting value of 1, so the next export
+                        // counts its columns from scratch. ExportToXls adds to it without
+                        // resetting it first.
+                        iterations = 1;
+                        return true;
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                Logger.LogError(e, "");
+                Logger.LogError(e, e.StackTrace.ToString());
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// add always included parameters
+        /// </summary>
+        private void AddParameters(OleDbCommand cmd, ClientControllerManager dbController, int i)
+        {
+            // Rows are inserted into the sheet named "PAT Export"; the prepared file must contain
+            // it, or every insert fails and the whole export returns false.
+            cmd.CommandText = "Insert into `PAT Export$` Values(";
+            Tree root = dbController.TreeControllers.GetTrees().Where(x => x.Type == (short)TREE_ELEMENT_TYPES.Root).FirstOrDefault();
+
+            // These three must be added before any other parameter, because they fill the first
+            // three placeholders. The root node is looked up again for every row.
+            cmd.Parameters.Add("@no", OleDbType.VarChar, -1).Value = i + 1;
+            cmd.Parameters.Add("@clientId", OleDbType.VarChar, -1).Value = root.ShortName;
+            cmd.Parameters.Add("@clientName", OleDbType.VarChar, -1).Value = root.Name;
+        }
+
+        /// <summary>
+        /// add parameters for purticular class
+        /// </summary>
+        private void AddParameters(OleDbCommand cmd, ObservableCollection<CheckBoxExtended> list, Test testElement, ClientControllerManager dbController)
+        {
+            try
+            {
+                TreeDetails[] deviceDetail = null;
+                Tree treeElement = null;
+                Test testResult = null;
+
+                // The group is detected from the caption of its first item, which means the first
+                // entry of each list is fixed: Localization for the element list, ID for the
+                // description list and Verdict for the test list. The measurement list matches
+                // none of these and falls through to GetValue.
+                if (list[0].Content.Contains(Resource.Localization) || list[0].Content.Contains(Resource.ID))
+                {
+                    deviceDetail = dbController.TreeDetailsControllers.GetTreeDetails().Where(x => x.TreeId == testElement.TreeId).ToArray();
+                    treeElement = dbController.TreeControllers.GetTreeById(testElement.TreeId);
+                    if (string.IsNullOrEmpty(treeElement.Name))
+                        treeElement.Name = string.Empty;
+                }
+                else if (list[0].Content.Contains(Resource.Verdict))
+                {
+                    testResult = testElement;
+                }
+
+                for (int i = 0; i < list.Count; i++)
+                {
+                    if (list[i].IsChecked == true)
+                    {
+                        string value = string.Empty;
+
+                        if (deviceDetail != null)
+                        {
+                            value = GetDeviceData(list[i], dbController, treeElement, deviceDetail);
+                        }
+                        else if (testResult != null)
+                        {
+                            value = GetTest(list[i], testResult);
+                        }
+                        else
+                        {
+                            value = GetValue(list[i], testElement, dbController);
+                        }
+                        // The unit suffixes "[V]", "[A]" and "[W]" are stripped here but not in
+                        // BuildHeader, so the names can differ between the two. Binding still
+                        // works only because OleDb uses position.
+                        cmd.Parameters.Add("@" + list[i].Content.Trim().Replace(" ", "").Replace("[V]", "").Replace("[A]", "").Replace("[W]", ""), OleDbType.VarChar, -1).Value = value;
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                Logger.LogError(e, "");
+            }
+        }
+
+        /// <summary>
+        /// Gets the data for atribute from class Element
+        /// </summary>
+        private string GetDeviceData(CheckBoxExtended element, ClientControllerManager dbController, Tree treeElement, TreeDetails[] deviceDetail)
+        {
+
+            // The language setting is read again for every field of every row.
+            _currentLanguge = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.Language);
+
+            string culture = LanguageDictionary.GetCultureInfo(EnumTools.ParseEnum<LANGUAGE_TYPES>(_currentLanguge.Value.ToString()));
+
+            try
+            {
+                if (element.Content == Resource.Localization)
+                {
+                    return GetLocationOfDevice(treeElement.Id, dbController);
+                }
+                else if (element.Content == Resource.DateExport)
+                {
+                    return DateTime.Now.ToString(Constants.DateFormat);
+                }
+                else if (element.Content == Resource.ID)
+                {
+                    return treeElement.ShortName;
+                }
+                else if (element.Content == Resource.Name)
+                {
+                    return treeElement.Name;
+                }
+                else
+                {
+                    // Maps a localized caption to a detail key; an empty string means the caption
+                    // has no matching stored detail, and the column is exported empty.
+                    string treeDetailTypName = TreeDetailsDictionary.TreeDetailsStrToEnumDictionary(element.Content);
+                    if (treeDetailTypName != "")
+                    {
+                        var value = deviceDetail.Where(x => x.Key == treeDetailTypName).FirstOrDefault();
+                        if (treeDetailTypName == TREE_DETAILS_DEVICE_TYPES.DateOfNextTest.ToString())
+                        {
+                            DateTime date = DateTime.Now;
+                            try
+                            {
+                                // The stored date is read using the culture of the language
+                                // setting, so a value saved under a different language may fail to
+                                // parse and fall through to today.
+                                date = DateTime.Parse(value.Value, new System.Globalization.CultureInfo(culture));
+                            }
+                            catch (FormatException)
+                            {
+                                date = DateTime.Now;
+                            }
+                            // A blank next-test date stays blank. A value that cannot be parsed is
+                            // replaced by today's date. Only the first 10 characters of the
+                            // current culture's date text are kept.
+                            return value != null ? string.IsNullOrEmpty(value.Value) ? string.Empty : date.ToString().Substring(0, 10) : string.Empty;
+                        }
+                        return value != null ? value.Value : string.Empty;
+                    }
+                    else
+                    {
+                        return string.Empty;
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                Logger.LogError(e, "");
+                return string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// Gets the data for atribute from class Test
+        /// </summary>
+        private string GetTest(CheckBoxExtended element, Test test)
+        {
+            try
+            {
+                Person inspector = DatabaseConnection.DbSettings.SettingsControllerManager.PersonControllers.GetPersonById(test.InspectorId);
+                Meter meter = DatabaseConnection.DbSettings.SettingsControllerManager.MeterControllers.GetMeterById(test.MeterId);
+
+                if (element.Content.Equals(Resource.Verdict))
+                {
+                    return VerdictDictionary.GetValueName((EVALUATION)test.Evaluation);
+                }
+                else if (element.Content.Equals(Resource.TestDate))
+                {
+                    return test.TestDate.ToString(Constants.DateFormat);
+                }
+                else if (element.Content.Equals(Resource.Inspector))
+                {
+                    return inspector != null ? inspector.Name : string.Empty;
+                }
+                else if (element.Content.Equals(Resource.TestingDevice))
+                {
+                    return meter != null ? meter.Name : string.Empty;
+                }
+                else
+                {
+                    return string.Empty;
+                }
+            }
+            catch (Exception e)
+            {
+                Logger.LogError(e, "");
+                return string.Empty;
+            }
+
+        }
+
+        /// <summary>
+        /// Gets the data for atribute from class Value
+        /// </summary>
+        private string GetValue(CheckBoxExtended element, Test testElement, ClientControllerManager dbController)
+        {
+            try
+            {
+                short valueTyp = Convert.ToInt16(element.Value);
+                Value values = dbController.ValueControllers.GetValues().Where(x => x.TestId == testElement.Id && x.Type == valueTyp).FirstOrDefault();
+                string finalResult = string.Empty;
+                //workaround uses wrong types of test
+                if (values == null)
+                {
+                    if (valueTyp == (short)VALUE_TYPES.RISO_LNS)
+                        values = dbController.ValueControllers.GetValues().Where(x => x.TestId == testElement.Id && x.Type == (short)VALUE_TYPES.RISO_LNS_Alt).FirstOrDefault();
+
+                    if (valueTyp == (short)VALUE_TYPES.RISO_PES)
+                        values = dbController.ValueControllers.GetValues().Where(x => x.TestId == testElement.Id && x.Type == (short)VALUE_TYPES.RISO_PES_Alt).FirstOrDefault();
+
+                    if (valueTyp == (short)VALUE_TYPES.UP)
+                        values = dbController.ValueControllers.GetValues().Where(x => x.TestId == testElement.Id && x.Type == (short)VALUE_TYPES.UP_Alt).FirstOrDefault();
+                }
+
+                if (values != null)
+                {
+                    var valueDetail = dbController.ValueDetailsControllers.GetValueDetails().Where(x => x.ValueId == values.Id).ToList();
+                    VALUE_TYPES testTyp = (VALUE_TYPES)values.Type;
+                    ValueDetails valueDetailElement = null;
+                    switch (testTyp)
+                    {
+                        case VALUE_TYPES.Visual:
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.Result.ToString()).FirstOrDefault();
+                            break;
+                        case VALUE_TYPES.RISO:
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.NominalVoltage.ToString()).FirstOrDefault();
+                            break;
+                        case VALUE_TYPES.IL:
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.IL.ToString()).FirstOrDefault();
+                            break;
+                        case VALUE_TYPES.IT:
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.IT.ToString()).FirstOrDefault();
+                            break;
+                        case VALUE_TYPES.P:
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.P.ToString()).FirstOrDefault();
+                            break;
+                        case VALUE_TYPES.IP:
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.IP.ToString()).FirstOrDefault();
+                            break;
+                        case VALUE_TYPES.ISUB:
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.ISUB.ToString()).FirstOrDefault();
+                            break;
+                        case VALUE_TYPES.RPE:
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.RPE.ToString()).FirstOrDefault();
+                            break;
+                        case VALUE_TYPES.IPE:
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.IPE.ToString()).FirstOrDefault();
+                            break;
+                        case VALUE_TYPES.IDELTA:
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.IDELTA.ToString()).FirstOrDefault();
+                            break;
+                        case VALUE_TYPES.HV:
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.TestVoltage.ToString()).FirstOrDefault();
+                            break;
+                        case VALUE_TYPES.IClamp:
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.IClamp.ToString()).FirstOrDefault();
+                            break;
+                        case VALUE_TYPES.IEC:
+                        case VALUE_TYPES.IECComplete:
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.Result.ToString()).FirstOrDefault();
+                            if (valueDetailElement != null)
+                            {
+                                int number = 0;
+                                // The IEC result may be stored as a number or as an
+                                // IEC_STATUS_TYPES name; both forms are turned into the same
+                                // status text. The text is written back into the fetched detail
+                                // object before it is exported.
+                                string resultIec = int.TryParse(valueDetailElement.Value, out number) ? ValueDetailsDictionary.GetStatus(Convert.ToInt16(valueDetailElement.Value)) : ValueDetailsDictionary.GetStatus((int)EnumTools.TryParseEnum<IEC_STATUS_TYPES>(valueDetailElement.Value));
+                                valueDetailElement.Value = resultIec;
+                            }
+                            break;
+                        case VALUE_TYPES.RCD:
+                        case VALUE_TYPES.RCDIEC:
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.TripTime.ToString()).FirstOrDefault();
+                            break;
+                        case VALUE_TYPES.UP:
+                        case VALUE_TYPES.UP_Alt:
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.UP.ToString()).FirstOrDefault();
+                            // Falls back to the result key when the measured key is missing, so
+                            // one column can come from either of the two keys.
+                            if (valueDetailElement == null)
+                            {
+                                valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.UPResult.ToString()).FirstOrDefault();
+                            }
+                            break;
+                        case VALUE_TYPES.UR:
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.UR.ToString()).FirstOrDefault();
+                            if (valueDetailElement == null)
+                            {
+                                valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.URResult.ToString()).FirstOrDefault();
+                            }
+                            break;
+                        case VALUE_TYPES.RISO_LNPE:
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.RISO_LNPE.ToString()).FirstOrDefault();
+                            break;
+                        case VALUE_TYPES.RISO_LNS:
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.RISO_LNS.ToString()).FirstOrDefault();
+                            break;
+                        case VALUE_TYPES.RISO_PES:
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.RISO_PES.ToString()).FirstOrDefault();
+                            break;
+                        case VALUE_TYPES.RISO_LNS_Alt:
+                        case VALUE_TYPES.RISO_PES_Alt:
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.NominalVoltage.ToString()).FirstOrDefault();
+                            break;
+                    }
+                    if (testTyp == VALUE_TYPES.Visual)
+                    {
+                        // A visual result is stored as an EVALUATION number and exported as its
+                        // verdict name; a value that is not numeric throws and is caught below,
+                        // which exports an empty string.
+                        finalResult = valueDetailElement != null ? VerdictDictionary.GetValueName((EVALUATION)Convert.ToInt16(valueDetailElement.Value)) : string.Empty;
+                    }
+                    else
+                    {
+                        finalResult = valueDetailElement != null ? valueDetailElement.Value : string.Empty;
+                    }
+
+
+                }
+                return finalResult;
+            }
+            catch (Exception e)
+            {
+                Logger.LogError(e, "");
+                return string.Empty;
+            }
+
+
+        }
+
+        /// <summary>
+        /// Gets location of device recursive
+        /// </summary>
+        private string GetLocationOfDevice(int? id, ClientControllerManager dbController)
+        {
+            string locationString = null;
+
+            Tree currentTreeElement = dbController.TreeControllers.GetTreeById(id);
+
+            // Recursion ends at the node with no parent. Every level appends "/", except that a
+            // Test node adds its own name last, so a path looks like "Root/Room/Device" when it
+            // ends at a test and "Root/Room/" when it does not.
+            if (currentTreeElement.ParentId == null)
+            {
+                locationString = currentTreeElement.ShortName + "/";
+                return locationString;
+            }
+
+            locationString = GetLocationOfDevice(currentTreeElement.ParentId, dbController);
+
+            if (currentTreeElement.Type == (short)TREE_ELEMENT_TYPES.Test)
+            {
+                locationString += currentTreeElement.ShortName;
+            }
+            else
+            {
+                locationString += currentTreeElement.ShortName + "/";
+            }
+
+            return locationString;
+        }
+
+        /// <summary>
+        /// valid all check boxex in list
+        /// </summary>
+        public ObservableCollection<CheckBoxExtended> ValidElement(ObservableCollection<CheckBoxExtended> list, bool value)
+        {
+            // Changes IsChecked on the existing items in place and wraps them in a new collection,
+            // so the caller must assign the result back to the bound property for the view to
+            // refresh.
+            return new ObservableCollection<CheckBoxExtended>(list.Select(x => { x.IsChecked = value; return x; }).ToList());
+        }
+        #endregion
+
+        #region Close
+        public void Close()
+        {
+            this.OnClosedWindow();
+        }
+        #endregion
+
+
+    }
+}

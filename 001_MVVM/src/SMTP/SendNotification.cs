@@ -1,0 +1,153 @@
+using Database;
+using Database.Controllers;
+using Domain.Settings;
+using Helpers;
+using LangDictionary.Properties;
+using MVVM.WindowService;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using static DataTypes.Constants;
+using static DataTypes.Enums.MESSAGE_POPUP_TYPES;
+using static DataTypes.Enums.SETTING_TYPES;
+
+namespace MVVM.SMTP
+{
+    /// <summary>
+    /// Emails each inspector about tests on meters whose test date falls the configured number of
+    /// days ahead.
+    /// </summary>
+    public class SendNotification
+    {
+        private Helpers.SMTP smtp;
+        public SendNotification()
+        {
+            this.Init();
+        }
+
+        /// <summary>
+        /// Initial set client email settings for the 'smtp' object
+        /// </summary>
+        private void Init()
+        {
+            // The client is built only when the address, port, server and password are all
+            // non-empty; otherwise smtp stays null.
+            List<Setting> settings = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetAllSettings();
+            var mailAddress = settings.Where(x => x.Key == SMTPMailAddress.ToString()).FirstOrDefault()?.Value ?? string.Empty;
+            // A missing port defaults to "0", which is non-empty and so passes the check below;
+            // Convert.ToInt16 throws on text that is not a number or is over 32767.
+            var port = settings.Where(x => x.Key == SMTPPort.ToString()).FirstOrDefault()?.Value ?? "0";
+            var Gmailsmtpserver = settings.Where(x => x.Key == SMTPServer.ToString()).FirstOrDefault()?.Value ?? string.Empty;
+            var Password = settings.Where(x => x.Key == SMTPMailPassword.ToString()).FirstOrDefault()?.Value ?? string.Empty;
+
+            if (!(new string[] { mailAddress, port, Gmailsmtpserver, Password }.Contains(string.Empty)))
+            {
+                this.smtp = new Helpers.SMTP(mailAddress, Gmailsmtpserver, Convert.ToInt16(port), Password);
+            }
+        }
+
+        /// <summary>
+        /// Always ends in true or false, never an exception, because failures are logged. GetClient
+        /// catches its own errors, so this returns true even when sending failed.
+        /// </summary>
+        public async Task<bool> sendMail()
+        {
+            try
+            {
+                await GetClient();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex, "", true);
+                return false;
+            }
+        }
+
+        private async Task<bool> GetClient()
+        {
+            try
+            {
+                // Each top-level file in the client folder with the set extension is handled once;
+                // ClientIdName is set before the connection opens, so the connection presumably
+                // targets that client.
+                List<string> clientFiles = Directory.GetFiles(PathToPatAnalyzeClients, PatAnalyzeFileExtension, SearchOption.TopDirectoryOnly).ToList<string>();
+
+                for (int i = 0; i < clientFiles.Count; i++)
+                {
+                    ClientIdName = new FileInfo(clientFiles[i]).Name;
+                    using (DatabaseConnection db = new DatabaseConnection())
+                    {
+                        ClientControllerManager dbController = db.DbClient.ClientControllerManager;
+                        await GetTestByMeter(dbController);
+                    }
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex, "", true);
+                return false;
+            }
+        }
+
+
+        private async Task<bool> GetTestByMeter(ClientControllerManager dbController)
+        {
+            try
+            {
+                // The setting is read once per client, not once per run. An empty or missing value
+                // means no reminders are sent.
+                var daysBefore = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetAllSettings().Where(x => x.Key == SendMailReminder.ToString()).FirstOrDefault();
+                if (daysBefore != null && daysBefore.Value != string.Empty)
+                {
+                    // Compared on the date part, e.g. 7 on March 1 selects meters with TestDate
+                    // March 8; a TestDate that holds a time of day will not match.
+                    var reminderDay = DateTime.Now.AddDays(Convert.ToInt16(daysBefore.Value)).Date;
+
+                    var meters = DatabaseConnection.DbSettings.SettingsControllerManager.MeterControllers.GetAllMeters().Where(x => x.TestDate == reminderDay).ToArray();
+
+                    List<Person> inspectors = DatabaseConnection.DbSettings.SettingsControllerManager.PersonControllers.GetAllPersons();
+                    var tests = dbController.TestControllers.GetTests().ToArray();
+
+                    for (int i = 0; i < meters.Length; i++)
+                    {
+                        for (int j = 0; j < tests.Length; j++)
+                        {
+                            // Looked up before the meter check, so the lookup runs for every pair.
+                            // Tests whose inspector is not found are skipped.
+                            var inspector = inspectors.Where(x => x.Id == tests[j].InspectorId).FirstOrDefault();
+                            if (tests[j].MeterId == meters[i].Id)
+                            {
+                                if (inspector != null)
+                                {
+                                    var mailContent = string.Empty;
+                                    mailContent = dbController.TreeControllers.GetTreeById(tests[j].TreeId).Name + " " + tests[j].TestDate;
+                                    // A null smtp, from incomplete settings, throws here; that is
+                                    // caught below, and the remaining meters for this client are
+                                    // skipped.
+                                    await smtp.SendMail(inspector.Email, mailContent, Resource.SendNotifications, DisplaySMTPExceptionMessage);
+                                }
+                            }
+                        }
+                    }
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex, "", true);
+                return false;
+            }
+        }
+
+        private void DisplaySMTPExceptionMessage(string message)
+        {
+            MessagePopupWindow messagePopup = new MessagePopupWindow(LangDictionary.Properties.Resource.Warning, message, OK);
+            messagePopup.ShowDialog();
+        }
+    }
+}
