@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace MVVM
+{
+    public partial class App : Application
+    {
+    }
+}
