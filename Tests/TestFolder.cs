@@ -1,0 +1,45 @@
+using DataTypes;
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+
+namespace Tests
+{
+    /// <summary>
+    /// Points the program's data folders at a temporary folder: every test class calls Reset
+    /// before it touches the program, so Constants is first read with these variables.
+    /// </summary>
+    public static class TestFolder
+    {
+        public static readonly string Root = Path.Combine(Path.GetTempPath(), "ProgramTests_" + Guid.NewGuid().ToString("N"));
+
+        static TestFolder()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
+        }
+
+        /// <summary>
+        /// An empty data folder with its clients' folder, and no current client.
+        /// </summary>
+        public static void Reset()
+        {
+            Clean();
+        }
+
+        /// <summary>
+        /// Kept apart from Reset so that Constants is read only after the static constructor ran.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void Clean()
+        {
+            System.Data.SQLite.SQLiteConnection.ClearAllPools();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            if (Directory.Exists(Constants.PathToPatAnalyze))
+                Directory.Delete(Constants.PathToPatAnalyze, true);
+            Directory.CreateDirectory(Constants.PathToPatAnalyzeClients);
+            Constants.ClientIdName = string.Empty;
+        }
+    }
+}
