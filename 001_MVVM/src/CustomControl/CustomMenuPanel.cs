@@ -1,7 +1,6 @@
 using DataTypes.Enums;
 using Domain.Settings;
 using Helpers;
-using MVVM.ViewModel;
 using System.Collections.ObjectModel;
 
 namespace MVVM.CustomControl

@@ -36,16 +36,16 @@ namespace MVVM.SMTP
             // The client is built only when the address, port, server and password are all
             // non-empty; otherwise smtp stays null.
             List<Setting> settings = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetAllSettings();
-            var mailAddress = settings.Where(x => x.Key == SMTPMailAddress.ToString()).FirstOrDefault()?.Value ?? string.Empty;
+            var mailAddress = settings.Where(x => x.Key == LOGIN_EMAIL.ToString()).FirstOrDefault()?.Value ?? string.Empty;
             // A missing port defaults to "0", which is non-empty and so passes the check below;
             // Convert.ToInt16 throws on text that is not a number or is over 32767.
-            var port = settings.Where(x => x.Key == SMTPPort.ToString()).FirstOrDefault()?.Value ?? "0";
-            var Gmailsmtpserver = settings.Where(x => x.Key == SMTPServer.ToString()).FirstOrDefault()?.Value ?? string.Empty;
-            var Password = settings.Where(x => x.Key == SMTPMailPassword.ToString()).FirstOrDefault()?.Value ?? string.Empty;
+            var port = settings.Where(x => x.Key == PORT_SERVER.ToString()).FirstOrDefault()?.Value ?? "0";
+            var Gmailsmtpserver = settings.Where(x => x.Key == SERVER_EMAIL.ToString()).FirstOrDefault()?.Value ?? string.Empty;
+            var Password = settings.Where(x => x.Key == PASSWORD_EMAIL.ToString()).FirstOrDefault()?.Value ?? string.Empty;
 
             if (!(new string[] { mailAddress, port, Gmailsmtpserver, Password }.Contains(string.Empty)))
             {
-                this.smtp = new Helpers.SMTP(mailAddress, Gmailsmtpserver, Convert.ToInt16(port), Password);
+                this.smtp = new Helpers.SMTP(Gmailsmtpserver, mailAddress, Convert.ToInt16(port), Password);
             }
         }
 
@@ -101,7 +101,7 @@ namespace MVVM.SMTP
             {
                 // The setting is read once per client, not once per run. An empty or missing value
                 // means no reminders are sent.
-                var daysBefore = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetAllSettings().Where(x => x.Key == SendMailReminder.ToString()).FirstOrDefault();
+                var daysBefore = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetAllSettings().Where(x => x.Key == DAYS_BEFORE_REMINDER.ToString()).FirstOrDefault();
                 if (daysBefore != null && daysBefore.Value != string.Empty)
                 {
                     // Compared on the date part, e.g. 7 on March 1 selects meters with TestDate

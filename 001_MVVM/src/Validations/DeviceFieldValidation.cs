@@ -86,7 +86,7 @@ namespace MVVM.Validations
 
             switch (treeDetailsDeviceEnumType)
             {
-                case TREE_DETAILS_DEVICE_TYPES.manufacturer:
+                case TREE_DETAILS_DEVICE_TYPES.MANUFACTURER:
                     if (ExamineManufacturer(detailListValue.Count()))
                     {
                         msg = new MessagePopupWindow(LangDictionary.Properties.Resource.Warning, LangDictionary.Properties.Resource.Manufacturer +" "+ LangDictionary.Properties.Resource.MustHaveLessThan+ 
@@ -99,7 +99,7 @@ namespace MVVM.Validations
                 // An empty value is allowed; otherwise it must be digits and parse to 0 or
                 // 100-999. A value that int.TryParse rejects leaves 0 and passes the range check,
                 // so IsDigitsOnly and IsFloatOrInt carry that case.
-                case TREE_DETAILS_DEVICE_TYPES.autoTestMethod:
+                case TREE_DETAILS_DEVICE_TYPES.AUTOTEST_METHOD:
                     if (detailListValue != string.Empty)
                     {
                         int.TryParse(detailListValue, out dataGridValueToInt);
@@ -114,7 +114,7 @@ namespace MVVM.Validations
 
                 // Empty is allowed; otherwise a whole number from 1 to 99. Unparsable text gives
                 // 0, which fails the range check.
-                case TREE_DETAILS_DEVICE_TYPES.interval:
+                case TREE_DETAILS_DEVICE_TYPES.CYCLE:
                     if (detailListValue != string.Empty)
                     {
                         int.TryParse(detailListValue, out dataGridValueToInt);
@@ -127,7 +127,7 @@ namespace MVVM.Validations
                     }
                    break;
                                  
-                case TREE_DETAILS_DEVICE_TYPES.model:
+                case TREE_DETAILS_DEVICE_TYPES.MODEL:
                     if (ExamineModel(detailListValue.Count()))
                     {
                         msg = new MessagePopupWindow(LangDictionary.Properties.Resource.Warning, LangDictionary.Properties.Resource.Model + " "+LangDictionary.Properties.Resource.MustHaveLessThan+ 
@@ -137,7 +137,7 @@ namespace MVVM.Validations
                     } 
                     break;
 
-                case TREE_DETAILS_DEVICE_TYPES.serialNumber:
+                case TREE_DETAILS_DEVICE_TYPES.SERIAL_NUMBER:
                     if (ExamineSerialNumber(detailListValue.Count()))
                      {   
                         msg = new MessagePopupWindow(LangDictionary.Properties.Resource.Warning, LangDictionary.Properties.Resource.SerialNumber + " "+LangDictionary.Properties.Resource.MustHaveLessThan+ " " +
@@ -149,7 +149,7 @@ namespace MVVM.Validations
 
                 // Empty is allowed; otherwise a year from 1900 up to the current year inclusive,
                 // e.g. 2024 passes in 2024 and 2025 fails.
-                case TREE_DETAILS_DEVICE_TYPES.yearOfManufacture:
+                case TREE_DETAILS_DEVICE_TYPES.YEAR_OF_MANUFACTURE:
                     if (detailListValue != string.Empty)
                     {
                         int.TryParse(detailListValue, out dataGridValueToInt);
@@ -167,7 +167,7 @@ namespace MVVM.Validations
 
                 // Empty text is allowed, since ExamineDeviceClass alone would reject it; only I,
                 // II, III, 1, 2 and 3 are accepted, matched exactly and case-sensitive.
-                case TREE_DETAILS_DEVICE_TYPES.classification:
+                case TREE_DETAILS_DEVICE_TYPES.CLASS:
                     if (ExamineDeviceClass(detailListValue) && detailListValue != "")
                     {
                         msg = new MessagePopupWindow(LangDictionary.Properties.Resource.Warning, LangDictionary.Properties.Resource.Class+ " "+LangDictionary.Properties.Resource.MustHaveLessThan+ " " +
@@ -180,7 +180,7 @@ namespace MVVM.Validations
                 // The limit here applies to text length, not to the amount; the parsed value must
                 // also be zero or more, e.g. "-1" fails. The same applies to nominalV and nominalP
                 // below.
-                case TREE_DETAILS_DEVICE_TYPES.nominalI:
+                case TREE_DETAILS_DEVICE_TYPES.NOMINAL_I:
                     if (detailListValue != string.Empty)
                     {
                         float.TryParse(detailListValue, out dataGridValueToFloat);
@@ -196,7 +196,7 @@ namespace MVVM.Validations
                     }
                    break;
 
-                case TREE_DETAILS_DEVICE_TYPES.nominalV:
+                case TREE_DETAILS_DEVICE_TYPES.VOLTAGE:
                     if (detailListValue != string.Empty)
                     {
                         float.TryParse(detailListValue, out dataGridValueToFloat);
@@ -212,7 +212,7 @@ namespace MVVM.Validations
                     }
                   break;
 
-                case TREE_DETAILS_DEVICE_TYPES.nominalP:
+                case TREE_DETAILS_DEVICE_TYPES.POWER:
                     if (detailListValue != string.Empty)
                     {
                         float.TryParse(detailListValue, out dataGridValueToFloat);

@@ -68,7 +68,7 @@ namespace MVVM.Validations
             switch (treeDetailsLocalizationEnumType)
             {
 
-                case TREE_DETAILS_LOCALIZATION_TYPES.address:
+                case TREE_DETAILS_LOCALIZATION_TYPES.ADDRESS:
                     // Unlike the device numeric cases, empty values are not skipped; an empty
                     // string has length 0 and passes, but null throws.
                     if (ExamineAddress(detailListValue.Count()))
@@ -80,7 +80,7 @@ namespace MVVM.Validations
                     }  
                     break;
 
-                case TREE_DETAILS_LOCALIZATION_TYPES.city:
+                case TREE_DETAILS_LOCALIZATION_TYPES.CITY:
                      if (ExamineCity(detailListValue.Count()))
                      {
                         msg = new MessagePopupWindow(LangDictionary.Properties.Resource.Warning, LangDictionary.Properties.Resource.City+" "+
@@ -91,7 +91,7 @@ namespace MVVM.Validations
 
                     break;
 
-                case TREE_DETAILS_LOCALIZATION_TYPES.zipCode:
+                case TREE_DETAILS_LOCALIZATION_TYPES.POSTAL_CODE:
 
                      if (ExamineZipCode(detailListValue.Count()))
                      {
@@ -102,7 +102,7 @@ namespace MVVM.Validations
                      }
                     break;
 
-                case TREE_DETAILS_LOCALIZATION_TYPES.phone:
+                case TREE_DETAILS_LOCALIZATION_TYPES.PHONE_NUMBER:
 
                      if (ExaminePhoneNumber(detailListValue.Count()))
                      {
@@ -113,7 +113,7 @@ namespace MVVM.Validations
                      }
                     break;
 
-                case TREE_DETAILS_LOCALIZATION_TYPES.email:
+                case TREE_DETAILS_LOCALIZATION_TYPES.EMAIL:
 
                      if (ExamineEmail(detailListValue.Count()))
                      {

@@ -353,12 +353,7 @@ namespace DataTypes.Enums
         Realizer = 22,
         Street = 23,
         Website = 24,
-        address = 25,
-        city = 26,
-        description = 27,
-        email = 28,
-        phone = 29,
-        zipCode = 30
+        description = 27
     }
 
     /// <summary>
@@ -489,17 +484,7 @@ namespace DataTypes.Enums
         Voltage = 197,
         VoltageNominal = 198,
         YEAR_OF_MANUFACTURE = 199,
-        YearOfManufacture = 200,
-        autoTestMethod = 201,
-        classification = 202,
-        interval = 203,
-        manufacturer = 204,
-        model = 205,
-        nominalI = 206,
-        nominalP = 207,
-        nominalV = 208,
-        serialNumber = 209,
-        yearOfManufacture = 210
+        YearOfManufacture = 200
     }
 
     /// <summary>

@@ -1,0 +1,9 @@
+using System.Text.RegularExpressions;
+
+namespace Helpers
+{
+    public static class RegexUtil
+    {
+        public static readonly Regex regexNumbers = new Regex("^[0-9]*$");
+    }
+}

@@ -1,0 +1,36 @@
+// Stand-in for the licence library behind global::Registration, which no package registry serves.
+// It always answers "not registered": the program runs as a demo and nothing here can register it.
+using System.Windows.Forms;
+
+public static class Registration
+{
+    public const int NotRegistered = 0;
+
+    public static bool IsDemo => true;
+
+    public static string UserName => string.Empty;
+
+    public static void Initialise(int productCode, bool silent, string languageLetters)
+    {
+    }
+
+    public static bool CheckRegisterData(string registerData)
+    {
+        return false;
+    }
+
+    public static int CheckRegistration()
+    {
+        return NotRegistered;
+    }
+
+    public static string GetFullInfo()
+    {
+        return "DEMO";
+    }
+
+    public static void ShowRegistrationForm()
+    {
+        MessageBox.Show("This copy cannot be registered.", "Registration");
+    }
+}
