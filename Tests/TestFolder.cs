@@ -6,15 +6,18 @@ using System.Runtime.CompilerServices;
 namespace Tests
 {
     /// <summary>
-    /// Points the program's data folders at a temporary folder: every test class calls Reset
-    /// before it touches the program, so Constants is first read with these variables.
+    /// The program's data folders lie in a temporary folder: tests.runsettings points them there
+    /// for the whole test process (the static constructor does the same for a run without it) and empties it once a run.
+    /// Every test class calls Reset first.
     /// </summary>
     public static class TestFolder
     {
-        public static readonly string Root = Path.Combine(Path.GetTempPath(), "ProgramTests_" + Guid.NewGuid().ToString("N"));
+        public static readonly string Root = Path.Combine(Path.GetTempPath(), "ProgramTests");
 
         static TestFolder()
         {
+            if (Directory.Exists(Root))
+                Directory.Delete(Root, true);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
         }

@@ -10,6 +10,12 @@ public static class Registration
 
     public static string UserName => string.Empty;
 
+    public static string PhoneNumber => string.Empty;
+
+    public static string Mail => string.Empty;
+
+    public static string Address => string.Empty;
+
     public static void Initialise(int productCode, bool silent, string languageLetters)
     {
     }

@@ -21,5 +21,6 @@ namespace MVVM.CustomControls
         public VISIBILITY_TYPES ComboBoxVisibility { get; set; } = VISIBILITY_TYPES.COLLAPSED;
         public ObservableCollection<string> ContactPersons { get; set; }
         public string ContactPersonToDisplay { get; set; }
+        public string ContactPerson { get; set; }
     }
 }

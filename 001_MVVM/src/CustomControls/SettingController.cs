@@ -1,5 +1,6 @@
 using Database;
 using Domain.Settings;
+using System.Linq;
 
 namespace MVVM.CustomControls
 {
@@ -11,10 +12,10 @@ namespace MVVM.CustomControls
         public void SaveUpdateSetting(Setting setting)
         {
             var settings = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers;
-            if (settings.GetSettingByType(Helpers.EnumTools.ParseEnum<DataTypes.Enums.SETTING_TYPES>(setting.Key)) == null)
-                settings.AddSetting(setting);
-            else
+            if (settings.GetAllSettings().Any(x => x.Key == setting.Key))
                 settings.UpdateSettingByName(setting);
+            else
+                settings.AddSetting(setting);
         }
     }
 }

@@ -1,6 +1,6 @@
 using DataTypes;
 using DataTypes.Enums;
-using Database.DatabaseConnection;
+using Database;
 using Database.Measurement;
 using Domain.Settings;
 using Helpers;
@@ -244,7 +244,7 @@ namespace MVVM.DataProviders
                             AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.VAL_RCD_taSinNegative1x.ToString(), ((RCDTestResult)test).getVAL_RCD_taSinNegative1x());
                             AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.VAL_RCD_taSinPositive1x.ToString(), ((RCDTestResult)test).getVAL_RCD_taSinPositive1x());
                             AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.VAL_RCD_taSinNegative2x.ToString(), ((RCDTestResult)test).getVAL_RCD_taSinNegative2x());
-                            AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.VAL_RCD_taSinPositive2x.ToString(), ((RCDTestResult)test).getVAL_RCD_taSinPositive1x());
+                            AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.VAL_RCD_taSinPositive2x.ToString(), ((RCDTestResult)test).getVAL_RCD_taSinPositive2x());
                             AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.VAL_RCD_taSinNegative5x.ToString(), ((RCDTestResult)test).getVAL_RCD_taSinNegative5x());
                             AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.VAL_RCD_taSinPositive5x.ToString(), ((RCDTestResult)test).getVAL_RCD_taSinPositive5x());
                             AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.VAL_RCD_Metod.ToString(), ((RCDTestResult)test).getVAL_RCD_Metod());
@@ -262,7 +262,7 @@ namespace MVVM.DataProviders
                             AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.VAL_RCD_taSinNegative1x.ToString(), ((PRCDTestResult)test).getVAL_RCD_taSinNegative1x());
                             AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.VAL_RCD_taSinPositive1x.ToString(), ((PRCDTestResult)test).getVAL_RCD_taSinPositive1x());
                             AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.VAL_RCD_taSinNegative2x.ToString(), ((PRCDTestResult)test).getVAL_RCD_taSinNegative2x());
-                            AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.VAL_RCD_taSinPositive2x.ToString(), ((PRCDTestResult)test).getVAL_RCD_taSinPositive1x());
+                            AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.VAL_RCD_taSinPositive2x.ToString(), ((PRCDTestResult)test).getVAL_RCD_taSinPositive2x());
                             AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.VAL_RCD_taSinNegative5x.ToString(), ((PRCDTestResult)test).getVAL_RCD_taSinNegative5x());
                             AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.VAL_RCD_taSinPositive5x.ToString(), ((PRCDTestResult)test).getVAL_RCD_taSinPositive5x());
                             AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.VAL_RCD_Metod.ToString(), ((PRCDTestResult)test).getVAL_RCD_Metod());

@@ -16,6 +16,7 @@ namespace MVVM.Dictionary
                 // translated.
                 case PERSON_TYPES.SELLER: return PERSON_TYPES.SELLER.ToString();
                     case PERSON_TYPES.USER: return LangDictionary.Properties.Resource.User;
+                    case PERSON_TYPES.SACHVERSTAENDIGE: return LangDictionary.Properties.Resource.Administrator;
                     case PERSON_TYPES.INSPECTOR: return LangDictionary.Properties.Resource.Inspector;
                     case PERSON_TYPES.CONTACT_PERSON: return LangDictionary.Properties.Resource.ContactPerson;
                 // Unknown roles return null, not an empty string.

@@ -169,7 +169,7 @@ namespace MVVM.Dictionary
             }
             else if (name == LangDictionary.Properties.Resource.TestNextDate)
             {
-                TestNextDates = TREE_DETAILS_DEVICE_TYPES.NEXT_VERIFICATION_DATE.ToString();
+                TestNextDates = TREE_DETAILS_DEVICE_TYPES.NextTestDate.ToString();
             }
             // An empty string means no label matched. Order matters only if two resources share
             // the same text, because the first match wins.

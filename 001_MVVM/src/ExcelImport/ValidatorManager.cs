@@ -2,7 +2,7 @@ using DataTypes.Enums;
 using Helpers;
 using System;
 using System.Collections.Generic;
-using System.Data.OleDb;
+using System.Data.Common;
 using System.Linq;
 
 namespace MVVM.ExcelImport
@@ -82,7 +82,7 @@ namespace MVVM.ExcelImport
         /// Returns false on the first required column whose cell is DB null. Every entry of param
         /// must have a mapped column header, or the dictionary lookup throws.
         /// </summary>
-        public bool AreRequiredFieldInExcel(OleDbDataReader reader, XLSTypes[] param, Dictionary<XLSTypes, string> _traitWithSelectedXLSColumn)
+        public bool AreRequiredFieldInExcel(DbDataReader reader, XLSTypes[] param, Dictionary<XLSTypes, string> _traitWithSelectedXLSColumn)
         {
             foreach (XLSTypes ps in param)
             {

@@ -130,11 +130,11 @@ namespace MVVM.Models
                 .Replace('*', '_') +
                 Constants.ClientFileExtension;
 
-            Domain.Settings.Setting settingClientIdName = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.CLIENT_ID_NAME);
+            Domain.Settings.Setting settingClientIdName = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.LAST_CLIENT_ID);
             settingClientIdName.Value = Constants.ClientIdName;
             DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.UpdateSetting(settingClientIdName);
 
-            Domain.Settings.Setting settingLastTreeType = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.LAST_TREE_TYPE);
+            Domain.Settings.Setting settingLastTreeType = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.LOC_TREE_VIEW);
             settingLastTreeType.Value = TREE_VIEW_TYPES.Tree.ToString();
             DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.UpdateSetting(settingLastTreeType);
         }
@@ -225,7 +225,7 @@ namespace MVVM.Models
                             ShortName = DetailsList[0].Value,
                             Name = DetailsList[1].Value,
                             ParentId = null,
-                            Type = TREE_TYPES.Client_ROOT_TYPE
+                            Type = (int)TREE_TYPES.Client_ROOT_TYPE
                         };
 
                         databaseConnection.DbClient.ClientControllerManager.TreeControllers.AddTree(globalTreeDetails);

@@ -26,7 +26,7 @@ namespace MVVM.Models
         {
             LangConfigurator langConfigurator = new LangConfigurator(language);
             SettingController settingController = new SettingController();
-            Setting setting = new Setting() { Key = SETTING_TYPES.LAST_SELECTED_LANGUAGE.ToString(), Value = language.ToString() };
+            Setting setting = new Setting() { Key = SETTING_TYPES.LANGUAGE.ToString(), Value = language.ToString() };
 
             settingController.SaveUpdateSetting(setting);
 

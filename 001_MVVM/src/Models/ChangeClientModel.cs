@@ -8,7 +8,6 @@ using MVVM.CustomControls;
 using MVVM.Dictionary;
 using MVVM.Observer;
 using MVVM.WindowService;
-using Reader.Helpers;
 using System;
 using System.Collections.ObjectModel;
 using Database;
@@ -66,7 +65,7 @@ namespace MVVM.Models
 
                         using (DatabaseConnection databaseConnection = new DatabaseConnection())
                         {
-                            Tree tree = databaseConnection.DbClient.ClientControllerManager.TreeControllers.GetTrees().Where(x => x.Type == TREE_TYPES.Client_ROOT_TYPE).FirstOrDefault();
+                            Tree tree = databaseConnection.DbClient.ClientControllerManager.TreeControllers.GetTrees().Where(x => x.Type == (int)TREE_TYPES.Client_ROOT_TYPE).FirstOrDefault();
                             databaseConnection.DbClient.Database.Connection.Close();
                             if (tree != null)
                             {
@@ -170,7 +169,7 @@ namespace MVVM.Models
 
         private void SetLastSelectedClientFileInDatabaseToNull()
         {
-            Domain.Settings.Setting setting = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.CLIENT_ID_NAME);
+            Domain.Settings.Setting setting = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.LAST_CLIENT_ID);
             setting.Value = string.Empty;
 
             DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.UpdateSetting(setting);
@@ -189,7 +188,7 @@ namespace MVVM.Models
             }
 
             Constants.ClientIdName = SelectedClientWrapper.ClientFileName;
-            Setting settingClientIdName = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.CLIENT_ID_NAME);
+            Setting settingClientIdName = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.LAST_CLIENT_ID);
             settingClientIdName.Value = Constants.ClientIdName;
 
             DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.UpdateSetting(settingClientIdName);

@@ -22,10 +22,7 @@ using MVVM.Observer;
 using MVVM.Interfaces;
 using System.Timers;
 using MVVM.Dictionary;
-using MVVM.Controls;
-using Helpers.Ribbon;
 using System.Windows.Controls.Ribbon;
-using MVVM.Converters;
 
 namespace MVVM.Models
 {
@@ -33,7 +30,7 @@ namespace MVVM.Models
     /// View model for the detail grid of the node picked in the tree. It observes the tree
     /// selection, reloads the grid when it changes and writes the rows back in Ok.
     /// </summary>
-    public class EditTreeElementModel : ObservableObject, IObserver<OBSERVER>, IAddEditTreeModel
+    public class EditTreeElementModel : ObservableObject, MVVM.Observer.IObserver<OBSERVER>, IAddEditTreeModel
     {
 
         public event EventHandler<EventArgs> TreeNameChanged;
@@ -215,12 +212,12 @@ namespace MVVM.Models
                             DetailsList.Add(new Detail { Key = Resource.ID, Value = _treeSelected.ShortName,  KeyUpCommand = new RelayCommand<RoutedEventArgs>(LostFocusOnCell) });
                             DetailsList.Add(new Detail { Key = Resource.Name, Value = _treeSelected.Name,  KeyUpCommand = new RelayCommand<RoutedEventArgs>(LostFocusOnCell) });
                         }
-                        AddTreeDetails(TREE_DETAILS_LOCALIZATION_TYPES.Phone, detailsList);
-                        AddTreeDetails(TREE_DETAILS_LOCALIZATION_TYPES.Email, detailsList);
-                        AddTreeDetails(TREE_DETAILS_LOCALIZATION_TYPES.Website, detailsList);
-                        AddTreeDetails(TREE_DETAILS_LOCALIZATION_TYPES.Street, detailsList);
-                        AddTreeDetails(TREE_DETAILS_LOCALIZATION_TYPES.City, detailsList);
-                        AddTreeDetails(TREE_DETAILS_LOCALIZATION_TYPES.ContactPerson, detailsList);
+                        AddTreeDetails(TREE_DETAILS_LOCALIZATION_TYPES.PHONE_NUMBER, detailsList);
+                        AddTreeDetails(TREE_DETAILS_LOCALIZATION_TYPES.EMAIL, detailsList);
+                        AddTreeDetails(TREE_DETAILS_LOCALIZATION_TYPES.POSTAL_CODE, detailsList);
+                        AddTreeDetails(TREE_DETAILS_LOCALIZATION_TYPES.ADDRESS, detailsList);
+                        AddTreeDetails(TREE_DETAILS_LOCALIZATION_TYPES.CITY, detailsList);
+                        AddTreeDetails(TREE_DETAILS_LOCALIZATION_TYPES.CONTACT_PERSON, detailsList);
 
                     }
                     else if (_treeSelected.Type == (int)ELEMENT_TYPE.DEVICE)
@@ -230,21 +227,21 @@ namespace MVVM.Models
                         // Inserting or reordering rows above those shifts both indexes.
                         DetailsList.Add(new Detail { Key = Resource.ID, Value = _treeSelected.ShortName, KeyUpCommand = new RelayCommand<RoutedEventArgs>(LostFocusOnCell) });
                         DetailsList.Add(new Detail { Key = Resource.Name, Value = _treeSelected.Name, KeyUpCommand = new RelayCommand<RoutedEventArgs>(LostFocusOnCell) });
-                        AddTreeDetails(TREE_DETAILS_DEVICE_TYPES.Manufacturer, detailsList);
-                        AddTreeDetails(TREE_DETAILS_DEVICE_TYPES.Procedure, detailsList);
-                        AddTreeDetails(TREE_DETAILS_DEVICE_TYPES.TestPeriod, detailsList);
+                        AddTreeDetails(TREE_DETAILS_DEVICE_TYPES.MANUFACTURER, detailsList);
+                        AddTreeDetails(TREE_DETAILS_DEVICE_TYPES.AUTOPROCEDURE_NAME, detailsList);
+                        AddTreeDetails(TREE_DETAILS_DEVICE_TYPES.CYCLE, detailsList);
                         AddTreeDetails(TREE_DETAILS_DEVICE_TYPES.LastTestResult, detailsList);
-                        AddTreeDetails(TREE_DETAILS_DEVICE_TYPES.Power, detailsList);
-                        AddTreeDetails(TREE_DETAILS_DEVICE_TYPES.Voltage, detailsList);
+                        AddTreeDetails(TREE_DETAILS_DEVICE_TYPES.POWER, detailsList);
+                        AddTreeDetails(TREE_DETAILS_DEVICE_TYPES.VOLTAGE, detailsList);
                         AddTreeDetails(TREE_DETAILS_DEVICE_TYPES.AllowableDeviation, detailsList);
-                        AddTreeDetails(TREE_DETAILS_DEVICE_TYPES.LastTestDate, detailsList);
+                        AddTreeDetails(TREE_DETAILS_DEVICE_TYPES.TEST_DATE, detailsList);
                         AddTreeDetails(TREE_DETAILS_DEVICE_TYPES.ActualVoltageMin, detailsList);
                         AddTreeDetails(TREE_DETAILS_DEVICE_TYPES.ActualVoltageMax, detailsList);
-                        AddTreeDetails(TREE_DETAILS_DEVICE_TYPES.Current, detailsList);
+                        AddTreeDetails(TREE_DETAILS_DEVICE_TYPES.NOMINAL_I, detailsList);
                         AddTreeDetails(TREE_DETAILS_DEVICE_TYPES.CurrentCalibrate, detailsList);
                         AddTreeDetails(TREE_DETAILS_DEVICE_TYPES.PowerCalibrate, detailsList);
                         AddTreeDetails(TREE_DETAILS_DEVICE_TYPES.PlugDepth, detailsList);
-                        AddTreeDetails(TREE_DETAILS_DEVICE_TYPES.Description, detailsList);
+                        AddTreeDetails(TREE_DETAILS_DEVICE_TYPES.DESCRIPTION, detailsList);
                     }
                 }
                 else
@@ -295,7 +292,7 @@ namespace MVVM.Models
                     });
                     
                 }
-                else if (Type.ToString() == TREE_DETAILS_DEVICE_TYPES.NextTestDate.ToString() || (Type.ToString() == TREE_DETAILS_DEVICE_TYPES.LastTestDate.ToString() && detailList.FirstOrDefault(x => x.Key == TREE_DETAILS_DEVICE_TYPES.LastTestDate.ToString()).Value != string.Empty))
+                else if (Type.ToString() == TREE_DETAILS_DEVICE_TYPES.NextTestDate.ToString() || (Type.ToString() == TREE_DETAILS_DEVICE_TYPES.TEST_DATE.ToString() && detailList.FirstOrDefault(x => x.Key == TREE_DETAILS_DEVICE_TYPES.TEST_DATE.ToString()).Value != string.Empty))
                 {
                     DetailsList.Add(new Detail
                     {
@@ -309,7 +306,7 @@ namespace MVVM.Models
                     // If the stored LastTestDate is empty, the LastTestDate row shows the stored
                     // NextTestDate instead, formatted as a date. If neither exists, it falls
                     // through to the raw value.
-                    if (Type.ToString() == TREE_DETAILS_DEVICE_TYPES.LastTestDate.ToString() && detailList.FirstOrDefault(x => x.Key == TREE_DETAILS_DEVICE_TYPES.NextTestDate.ToString()) != null)
+                    if (Type.ToString() == TREE_DETAILS_DEVICE_TYPES.TEST_DATE.ToString() && detailList.FirstOrDefault(x => x.Key == TREE_DETAILS_DEVICE_TYPES.NextTestDate.ToString()) != null)
                     {
                         DetailsList.Add(new Detail
                         {
@@ -333,7 +330,7 @@ namespace MVVM.Models
             {
                 // A ContactPerson with no stored row still gets the combo box, so one can be
                 // picked for the first time.
-                if (Type.ToString() == "ContactPerson")
+                if (Type.ToString() == TREE_DETAILS_LOCALIZATION_TYPES.CONTACT_PERSON.ToString())
                 {
                     var contactPersons = GetAllContactPersons();
                     DetailsList.Add(new Detail
@@ -461,7 +458,7 @@ namespace MVVM.Models
                             // TestDate plus that many months: a period of 12 on a test dated in
                             // May gives May of the next year. Nothing changes when the device has
                             // no tests.
-                            if (attributeName == TREE_DETAILS_DEVICE_TYPES.TestPeriod.ToString())
+                            if (attributeName == TREE_DETAILS_DEVICE_TYPES.CYCLE.ToString())
                             {
                                 if (DetailsList[i].Value != "")
                                 {
@@ -491,10 +488,10 @@ namespace MVVM.Models
                                             DetailsList[9].Value = DateConvert(nextTestDate.Value);
                                         }
 
-                                        var lastTestDate = _databaseProvider.DbClient.ClientControllerManager.TreeDetailsControllers.GetTreeDetails().Where(x => x.TreeId == _treeSelected.Id && x.Key == TREE_DETAILS_DEVICE_TYPES.LastTestDate.ToString()).FirstOrDefault();
+                                        var lastTestDate = _databaseProvider.DbClient.ClientControllerManager.TreeDetailsControllers.GetTreeDetails().Where(x => x.TreeId == _treeSelected.Id && x.Key == TREE_DETAILS_DEVICE_TYPES.TEST_DATE.ToString()).FirstOrDefault();
                                         if (lastTestDate == null)
                                         {
-                                            TreeDetails tr2 = new TreeDetails { TreeId = _treeSelected.Id, Key = TREE_DETAILS_DEVICE_TYPES.LastTestDate.ToString(), Value = DetailsList[9].Value, };
+                                            TreeDetails tr2 = new TreeDetails { TreeId = _treeSelected.Id, Key = TREE_DETAILS_DEVICE_TYPES.TEST_DATE.ToString(), Value = DetailsList[9].Value, };
                                             _databaseProvider.DbClient.ClientControllerManager.TreeDetailsControllers.AddTreeDetails(tr2);
                                         }
                                         else
@@ -525,7 +522,7 @@ namespace MVVM.Models
                             // A contact person is stored as the person's id, not the name, and
                             // only once a person has been picked. An empty selection writes no
                             // row.
-                            if(attributeName == TREE_DETAILS_LOCALIZATION_TYPES.ContactPerson.ToString())
+                            if(attributeName == TREE_DETAILS_LOCALIZATION_TYPES.CONTACT_PERSON.ToString())
                             {
                                 if(DetailsList[i].ContactPerson != null)
                                 {
@@ -533,7 +530,7 @@ namespace MVVM.Models
                                     _databaseProvider.DbClient.ClientControllerManager.TreeDetailsControllers.AddTreeDetails(td);
                                 }
                             }
-                            if (attributeName != TREE_DETAILS_LOCALIZATION_TYPES.ContactPerson.ToString())
+                            if (attributeName != TREE_DETAILS_LOCALIZATION_TYPES.CONTACT_PERSON.ToString())
                             {
                                 _databaseProvider.DbClient.ClientControllerManager.TreeDetailsControllers.AddTreeDetails(td);
                             }
@@ -549,7 +546,7 @@ namespace MVVM.Models
                             else
                             {
                                 tree_detail.Value = DetailsList[i].Value;
-                                if(tree_detail.Key == TREE_DETAILS_LOCALIZATION_TYPES.ContactPerson.ToString())
+                                if(tree_detail.Key == TREE_DETAILS_LOCALIZATION_TYPES.CONTACT_PERSON.ToString())
                                 {
                                     if (DetailsList[i].ContactPerson != null)
                                     {
@@ -605,6 +602,7 @@ namespace MVVM.Models
                 var model = new StartAutoprocedureViewModel(_treeSelected, DetailsList);
 
                 model.ClosedWindow += window.OnWindowClosed;
+                model.TestSaved += (s, e) => _currentTreeSelected.Send();
                 window.ShowWindow(model, Resource.Search);
             }                              
         }

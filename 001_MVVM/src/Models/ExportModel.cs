@@ -26,7 +26,6 @@ namespace MVVM.Models
     public class ExportModel : ObservableObject
     {
         #region Property
-        private System.Windows.Application application = System.Windows.Application.Current;
         private ObservableCollection<CheckBoxExtended> _elementItemSource;
         private ObservableCollection<CheckBoxExtended> _elementDescriptionItemSource;
         private ObservableCollection<CheckBoxExtended> _testItemSource;
@@ -238,29 +237,7 @@ namespace MVVM.Models
                     try
                     {
                         connection.Open();
-                        StringBuilder commandText = new StringBuilder();
-                        commandBuilder = new StringBuilder();
-                        commandText.Append("'" + Resource.No + "','");
-                        commandBuilder.Append("@no,");
-                        commandText.Append(Resource.ClientID + "','");
-                        commandBuilder.Append("@clientId,");
-                        commandText.Append(Resource.ClientName + "','");
-                        commandBuilder.Append("@clientName,");
-
-                        BuildHeader(ElementItemSource, commandText);
-                        BuildHeader(ElementDescriptionItemSource, commandText);
-                        BuildHeader(TestItemSource, commandText);
-                        BuildHeader(TestTypItemSource, commandText);
-                        // Every header item ends with "','", so dropping the last character leaves
-                        // a closing quote. For example, 'No','A','B',' becomes 'No','A','B'.
-                        string finalCommandText = commandText.ToString().Substring(0, commandText.ToString().Length - 1);
-
-                        //Start from after element
-                        int count = 2;
-                        // The count of 1 set in the constructor plus these 2 covers the three
-                        // fixed columns No, ClientID and ClientName. BuildHeader then adds one for
-                        // each checked box.
-                        iterations = iterations + count;
+                        string finalCommandText = BuildHeaders();
 
 
                         if (exportExcelFile.PrepareFile(connection, finalCommandText, iterations))
@@ -300,6 +277,38 @@ namespace MVVM.Models
             // Always returns false, even when the export succeeds; the result is reported to the
             // user only through the popup.
             return false;
+        }
+
+        /// <summary>
+        /// The sheet's first row as a quoted list ('No','Client ID',...,): the fixed columns, then
+        /// each checked box. It also builds the placeholders of the rows and counts the columns.
+        /// </summary>
+        public string BuildHeaders()
+        {
+            StringBuilder commandText = new StringBuilder();
+            commandBuilder = new StringBuilder();
+            commandText.Append("'" + Resource.No + "','");
+            commandBuilder.Append("@no,");
+            commandText.Append(Resource.ClientID + "','");
+            commandBuilder.Append("@clientId,");
+            commandText.Append(Resource.ClientName + "','");
+            commandBuilder.Append("@clientName,");
+
+            BuildHeader(ElementItemSource, commandText);
+            BuildHeader(ElementDescriptionItemSource, commandText);
+            BuildHeader(TestItemSource, commandText);
+            BuildHeader(TestTypItemSource, commandText);
+            // Every header item ends with "','", so dropping the last character leaves
+            // a comma, as the rows' placeholders end: 'No','A','B',' becomes 'No','A','B',.
+            string finalCommandText = commandText.ToString().Substring(0, commandText.ToString().Length - 1);
+
+            //Start from after element
+            int count = 2;
+            // The count of 1 set in the constructor plus these 2 covers the three
+            // fixed columns No, ClientID and ClientName. BuildHeader then adds one for
+            // each checked box.
+            iterations = iterations + count;
+            return finalCommandText;
         }
 
         private string GetNameOfExcelSheet(OleDbConnection connection)
@@ -362,21 +371,16 @@ namespace MVVM.Models
 
                                 OleDbCommand copyCMD = Connection.CreateCommand();
 
-                                //Always included in export                    
-                                AddParameters(copyCMD, dbController, i);
-
-                                Domain.Client.Test element = tests[i];
-
-                                AddParameters(copyCMD, ElementItemSource, element, dbController);
-
-                                AddParameters(copyCMD, ElementDescriptionItemSource, element, dbController);
-
-                                AddParameters(copyCMD, TestItemSource, element, dbController);
-
-                                AddParameters(copyCMD, TestTypItemSource, element, dbController);
+                                // Rows are inserted into the sheet named "PAT Export", which
+                                // ExportExcelFile.PrepareFile made.
+                                copyCMD.CommandText = "Insert into `PAT Export$` Values(";
+                                foreach (string value in BuildRow(tests[i], i, dbController))
+                                {
+                                    copyCMD.Parameters.Add("@p", OleDbType.VarChar, -1).Value = value;
+                                }
 
                                 // Placeholder names come from commandBuilder, built by BuildHeader
-                                // in the same list order as the parameters added above. OleDb
+                                // in the same list order as the values of BuildRow. OleDb
                                 // binds parameters by position, not by name, so any change to the
                                 // order of the AddParameters calls must also change the order of
                                 // the BuildHeader calls.
@@ -396,7 +400,7 @@ namespace MVVM.Models
                                 // Bound properties are set on the UI thread. IsEnabledValue is set
                                 // to false while the export runs and is never set back to true in
                                 // this class.
-                                application.Dispatcher.Invoke(new Action(() =>
+                                System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                                 {
 
                                     ProgressBarValue = (int)Math.Round((percentage * 100));
@@ -430,26 +434,43 @@ namespace MVVM.Models
         }
 
         /// <summary>
+        /// The values of the row of the i-th test, in the order of the columns of BuildHeaders.
+        /// </summary>
+        public List<string> BuildRow(Test element, int i, ClientControllerManager dbController)
+        {
+            List<string> row = new List<string>();
+
+            //Always included in export                    
+            AddParameters(row, dbController, i);
+
+            AddParameters(row, ElementItemSource, element, dbController);
+
+            AddParameters(row, ElementDescriptionItemSource, element, dbController);
+
+            AddParameters(row, TestItemSource, element, dbController);
+
+            AddParameters(row, TestTypItemSource, element, dbController);
+            return row;
+        }
+
+        /// <summary>
         /// add always included parameters
         /// </summary>
-        private void AddParameters(OleDbCommand cmd, ClientControllerManager dbController, int i)
+        private void AddParameters(List<string> row, ClientControllerManager dbController, int i)
         {
-            // Rows are inserted into the sheet named "PAT Export"; the prepared file must contain
-            // it, or every insert fails and the whole export returns false.
-            cmd.CommandText = "Insert into `PAT Export$` Values(";
             Tree root = dbController.TreeControllers.GetTrees().Where(x => x.Type == (short)TREE_ELEMENT_TYPES.Root).FirstOrDefault();
 
             // These three must be added before any other parameter, because they fill the first
             // three placeholders. The root node is looked up again for every row.
-            cmd.Parameters.Add("@no", OleDbType.VarChar, -1).Value = i + 1;
-            cmd.Parameters.Add("@clientId", OleDbType.VarChar, -1).Value = root.ShortName;
-            cmd.Parameters.Add("@clientName", OleDbType.VarChar, -1).Value = root.Name;
+            row.Add((i + 1).ToString());
+            row.Add(root.ShortName);
+            row.Add(root.Name);
         }
 
         /// <summary>
         /// add parameters for purticular class
         /// </summary>
-        private void AddParameters(OleDbCommand cmd, ObservableCollection<CheckBoxExtended> list, Test testElement, ClientControllerManager dbController)
+        private void AddParameters(List<string> row, ObservableCollection<CheckBoxExtended> list, Test testElement, ClientControllerManager dbController)
         {
             try
             {
@@ -491,10 +512,7 @@ namespace MVVM.Models
                         {
                             value = GetValue(list[i], testElement, dbController);
                         }
-                        // The unit suffixes "[V]", "[A]" and "[W]" are stripped here but not in
-                        // BuildHeader, so the names can differ between the two. Binding still
-                        // works only because OleDb uses position.
-                        cmd.Parameters.Add("@" + list[i].Content.Trim().Replace(" ", "").Replace("[V]", "").Replace("[A]", "").Replace("[W]", ""), OleDbType.VarChar, -1).Value = value;
+                        row.Add(value);
                     }
                 }
             }
@@ -511,7 +529,7 @@ namespace MVVM.Models
         {
 
             // The language setting is read again for every field of every row.
-            _currentLanguge = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.Language);
+            _currentLanguge = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.LANGUAGE);
 
             string culture = LanguageDictionary.GetCultureInfo(EnumTools.ParseEnum<LANGUAGE_TYPES>(_currentLanguge.Value.ToString()));
 
@@ -541,7 +559,7 @@ namespace MVVM.Models
                     if (treeDetailTypName != "")
                     {
                         var value = deviceDetail.Where(x => x.Key == treeDetailTypName).FirstOrDefault();
-                        if (treeDetailTypName == TREE_DETAILS_DEVICE_TYPES.DateOfNextTest.ToString())
+                        if (treeDetailTypName == TREE_DETAILS_DEVICE_TYPES.NextTestDate.ToString())
                         {
                             DateTime date = DateTime.Now;
                             try

@@ -13,6 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
+using System.Data.Common;
 using System.Data.OleDb;
 using System.Data.SQLite;
 using System.Reflection;
@@ -41,7 +42,7 @@ namespace MVVM.Models
         protected XLS_MERGE_TYPES xlsMergeType;
         private double _progressBarValue;
         private bool _isEnabledValue = true;
-        private Visibility _isVisibilityValue = Visibility.Hidden;
+        private VISIBILITY_TYPES _isVisibilityValue = VISIBILITY_TYPES.HIDDEN;
         private int _maxValueOfProgressBar = 100;
         public bool isDataImportedCorrectly = false;
         private Dictionary<string, int> _XLSHeadersDictionary;
@@ -60,12 +61,9 @@ namespace MVVM.Models
 
         public CustomControl.CustomMenuButton ChangeClientButton;
 
-        private Application application = Application.Current;
-
         /// <summary>
-        /// The path must be set before the panels and headers are built, because
-        /// GetColumnHeadersFromXLS opens the file at that path. Both panels receive the same header
-        /// list, so either panel can offer every column.
+        /// The screen gives the panels their icons and reads the sheet's headers
+        /// (ReadColumnHeaders), so that the model is built without the sheet.
         /// </summary>
         public ImportFromXLSModel(string path)
         {
@@ -74,24 +72,28 @@ namespace MVVM.Models
 
             _xlsClient = new XLSClient();
             ClientXLSPanel = new XLSPanel();
-            InitXLSPanel(ClientXLSPanel, StyleResourceDictionary._styles["Client"] as Geometry, Resource.ClientData);
             GetXLSRows(_xlsClient, ClientXLSPanel.XLSRowBuilder);
 
             _xlsDevice = new XLSDevice();
             DeviceXLSPanel = new XLSPanel();
-            InitXLSPanel(DeviceXLSPanel, StyleResourceDictionary._styles["Equipment"] as Geometry, Resource.DeviceData);
             GetXLSRows(_xlsDevice, DeviceXLSPanel.XLSRowBuilder);
+            
+            isDataImportedCorrectly = false;
 
+            this.ProgressBarValue = 0;
+        }
+
+        /// <summary>
+        /// GetColumnHeadersFromXLS opens the file at the path. Both panels receive the same header
+        /// list, so either panel can offer every column.
+        /// </summary>
+        public void ReadColumnHeaders()
+        {
             ObservableCollection<string> xlsHeaders = GetColumnHeadersFromXLS();
             FillColumnHeadersWithData(_xlsClient, xlsHeaders);
             FillColumnHeadersWithData(_xlsDevice, xlsHeaders);
      
             _XLSHeadersDictionary = CreateXLSHeaderDictionary(xlsHeaders);
-
-            
-            isDataImportedCorrectly = false;
-
-            this.ProgressBarValue = 0;
         }
 
         /// <summary>
@@ -152,7 +154,7 @@ namespace MVVM.Models
             this._path = path;
         }
 
-        private void InitXLSPanel(XLSPanel xlsPanel, Geometry icon, string dataText)
+        public void InitXLSPanel(XLSPanel xlsPanel, object icon, string dataText)
         {
             xlsPanel.DataIcon = icon;
             xlsPanel.DataText = dataText;
@@ -261,10 +263,6 @@ namespace MVVM.Models
             // have a file. New client files found during the import are added to the same
             // dictionary.
             idManager.ExistedClientIdInDirectory();
-            // The trait-to-column map is built once here, before any row is read. Rows are read
-            // through it, so mapping changes made after this point have no effect on the running
-            // import.
-            this._traitWithSelectedXLSColumn = GetDataFromPanelAndCreateTraitWithSelectedXLSColumnDictionary();
             string sheetNameXLS = GetNameOfExcelSheet(excelConnection);
 
            await GetDataFromXLSAndInsertToPatAnalyzeDb(excelConnection, sheetNameXLS, idManager, raportChanges);
@@ -290,14 +288,43 @@ namespace MVVM.Models
         }
 
         /// <summary>
-        /// Reads the sheet row by row on a worker thread. The client part of each row is validated
-        /// first, and the device part only when the client is valid. Writes and prompts run on the
-        /// UI dispatcher, one row at a time.
+        /// Reads the sheet row by row on a worker thread; writes and prompts run on the UI
+        /// dispatcher.
         /// </summary>
         private async Task<bool> GetDataFromXLSAndInsertToPatAnalyzeDb(ExcelConnection excelConnection, string sheetNameXLS, ClientIdManager clientIdManager, Notepad raportChanges)
         {
             conflictDecision.Clear();
 
+            int rowCount = GetNumberOfRowsInXLS(excelConnection, sheetNameXLS);
+            // A new connection object is created for the reading pass. The one used for counting
+            // was opened inside a using block.
+            excelConnection = new ExcelConnection(_path);
+
+            await Task.Run(async () =>
+            {
+                using (var conn = excelConnection.GetConnection())
+                {
+                    OleDbCommand cmd1 = new OleDbCommand(String.Format("SELECT * FROM [{0}]", sheetNameXLS), excelConnection.GetConnection());
+                    
+                    OleDbDataReader reader = cmd1.ExecuteReader();
+                    await InsertRowsToPatAnalyzeDb(reader, rowCount, clientIdManager, raportChanges, action => Application.Current.Dispatcher.InvokeAsync(action).Task);
+                }
+            });
+
+            return true;
+        }
+
+        /// <summary>
+        /// Imports the rows of the sheet as its reader gives them. The client part of each row is
+        /// validated first, and the device part only when the client is valid. onUiThread runs the
+        /// writes and prompts of each row on the UI thread, one row at a time.
+        /// </summary>
+        public async Task InsertRowsToPatAnalyzeDb(DbDataReader reader, int rowCount, ClientIdManager clientIdManager, Notepad raportChanges, Func<Action, Task> onUiThread)
+        {
+            // The trait-to-column map is built once here, before any row is read. Rows are read
+            // through it, so mapping changes made after this point have no effect on the running
+            // import.
+            this._traitWithSelectedXLSColumn = GetDataFromPanelAndCreateTraitWithSelectedXLSColumnDictionary();
             CreatorImportXLSClientAndDevice importXLSValidation = new CreatorImportXLSClientAndDevice();
             ImportXLSDevice importXLSDeviceAfterValidation = null;
             ImportXLSManager importXLSManager = new ImportXLSManager();
@@ -306,8 +333,8 @@ namespace MVVM.Models
 
             // Client ID and company name are always checked as required. Any other mapped client
             // trait is checked as optional.
-            List<XLSTypes> requiedTraitInClientPanel = new List<XLSTypes>() { XLSTypes.CLIENT_ID, XLSTypes.CLIENT_COMPANY_NAME };
-            List<XLSTypes> requiedTraitInDevicePanel = new List<XLSTypes>() { XLSTypes.DEVICE_ID };
+            List<XLSTypes> requiedTraitInClientPanel = new List<XLSTypes>() { XLSTypes.ClientId, XLSTypes.ClientName };
+            List<XLSTypes> requiedTraitInDevicePanel = new List<XLSTypes>() { XLSTypes.DeviceId };
 
             List<XLSTypes> nonrequiedAndSelectedTraitInClientPanelArray = GetDataFromPanelAndCreateImportTraitList(GetOnlyImportRow(_clientXLSPanel))
                                                                             .Except(requiedTraitInClientPanel)
@@ -317,25 +344,14 @@ namespace MVVM.Models
                                                                             .Except(requiedTraitInDevicePanel)
                                                                             .ToList();
 
-            int rowCount = GetNumberOfRowsInXLS(excelConnection, sheetNameXLS);
             this.MaxValueOfProgressBar = rowCount;
-            // A new connection object is created for the reading pass. The one used for counting
-            // was opened inside a using block.
-            excelConnection = new ExcelConnection(_path);
             SQLiteConnection sqliteConnection = new SQLiteConnection();
             SQLiteCommand cmd = sqliteConnection.CreateCommand();
             
             List<string> clientIdPathList = new List<string>();
+            List<string> listOfDevices = new List<string>();
+            int i = 0;
 
-            await Task.Run(async () =>
-            {
-                using (var conn = excelConnection.GetConnection())
-                {
-                    OleDbCommand cmd1 = new OleDbCommand(String.Format("SELECT * FROM [{0}]", sheetNameXLS), excelConnection.GetConnection());
-                    
-                    OleDbDataReader reader = cmd1.ExecuteReader();
-                    List<string> listOfDevices = new List<string>();
-                    int i = 0;
 
                     if (reader.HasRows)
                     {
@@ -370,11 +386,11 @@ namespace MVVM.Models
                             // Awaiting the dispatcher holds the reader until the user has answered
                             // any conflict prompt for this row, so rows are applied in sheet
                             // order.
-                            await application.Dispatcher.InvokeAsync(new Action(() =>
+                            await onUiThread(() =>
                               {
                                   this.ProgressBarValue = i;
                                   IsEnabledValue = false;
-                                  IsVisibilityValue = Visibility.Visible;
+                                  IsVisibilityValue = VISIBILITY_TYPES.VISIBLE;
 
 
                                   try { 
@@ -434,7 +450,7 @@ namespace MVVM.Models
                                               Logger.LogError(exRoll, string.Format("Rollback Exception Type '{0}'", exRoll.GetType()), true);
                                           }
                                   }
-                              }));                            
+                              });
                             i++;
                         }
                         // The report is saved and shown only when validation or a conflict added a
@@ -447,36 +463,21 @@ namespace MVVM.Models
                         // failures are logged, not reflected in this flag.
                         isDataImportedCorrectly = true;
                     }
-                    reader.Close();
-                    sqliteConnection.Dispose();
-                }
-            });
-
-            return true;
+            // The rows of the last client file are committed once every row is written.
+            if (transaction != null && transaction.Connection != null)
+                transaction.Commit();
+            reader.Close();
+            sqliteConnection.Dispose();
         }
 
         /// <summary>
-        /// Commit rules, where count is the number of rows written so far. With a single written
-        /// row, commit only when it is the last row. When the newest path differs from the previous
-        /// one, commit. Otherwise commit only on the last row. For example, paths A, A, B commit
-        /// when B arrives, and commit again at the last row.
+        /// Count is the number of rows written so far. When the newest path differs from the
+        /// previous one, the previous file's rows are committed: paths A, A, B commit when B
+        /// arrives. The last file's rows are committed after the last row.
         /// </summary>
         private void DecideAboutTransactionCommit(int count, int rowNumber, int rowCount, List<string> clientIdPathList)
         {
-            if (clientIdPathList.Count < 2)
-            {
-                if (rowNumber == rowCount && transaction != null)
-                    transaction.Commit();
-                return;
-            }
-
             if (count >= 2 && clientIdPathList[count - 1] != clientIdPathList[count - 2] && transaction != null)
-            {
-                transaction.Commit();
-                return;
-            }
-
-            if (rowNumber == rowCount)
             {
                 transaction.Commit();
             }
@@ -486,41 +487,41 @@ namespace MVVM.Models
         /// Unmapped traits become empty strings. A mapped trait is read by its column name, and
         /// DBNull becomes an empty string through ToString.
         /// </summary>
-        private ImportClient CreateImportXLSClient(ref OleDbDataReader reader)
+        private ImportClient CreateImportXLSClient(ref DbDataReader reader)
         {
             return new ImportClient()
             {
-                ClientId = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.CLIENT_ID) ? reader[_traitWithSelectedXLSColumn[XLSTypes.CLIENT_ID]].ToString() : string.Empty,
-                ClientName = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.CLIENT_COMPANY_NAME) ? reader[_traitWithSelectedXLSColumn[XLSTypes.CLIENT_COMPANY_NAME]].ToString() : string.Empty,
-                ClientAddress = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.CLIENT_ADDRESS) ? reader[_traitWithSelectedXLSColumn[XLSTypes.CLIENT_ADDRESS]].ToString() : string.Empty,
-                ClientZipCode = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.CLIENT_ZIP_CODE) ? reader[_traitWithSelectedXLSColumn[XLSTypes.CLIENT_ZIP_CODE]].ToString() : string.Empty,
-                ClientCity = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.CLIENT_CITY) ? reader[_traitWithSelectedXLSColumn[XLSTypes.CLIENT_CITY]].ToString() : string.Empty,
-                ClientEmail = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.CLIENT_EMAIL) ? reader[_traitWithSelectedXLSColumn[XLSTypes.CLIENT_EMAIL]].ToString() : string.Empty,
-                ClientPhoneNumber = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.CLIENT_PHONE_NUMBER) ? reader[_traitWithSelectedXLSColumn[XLSTypes.CLIENT_PHONE_NUMBER]].ToString() : string.Empty,
+                ClientId = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.ClientId) ? reader[_traitWithSelectedXLSColumn[XLSTypes.ClientId]].ToString() : string.Empty,
+                ClientName = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.ClientName) ? reader[_traitWithSelectedXLSColumn[XLSTypes.ClientName]].ToString() : string.Empty,
+                ClientAddress = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.ClientAddress) ? reader[_traitWithSelectedXLSColumn[XLSTypes.ClientAddress]].ToString() : string.Empty,
+                ClientZipCode = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.ClientZipCode) ? reader[_traitWithSelectedXLSColumn[XLSTypes.ClientZipCode]].ToString() : string.Empty,
+                ClientCity = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.ClientCity) ? reader[_traitWithSelectedXLSColumn[XLSTypes.ClientCity]].ToString() : string.Empty,
+                ClientEmail = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.ClientEmail) ? reader[_traitWithSelectedXLSColumn[XLSTypes.ClientEmail]].ToString() : string.Empty,
+                ClientPhoneNumber = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.ClientPhoneNumber) ? reader[_traitWithSelectedXLSColumn[XLSTypes.ClientPhoneNumber]].ToString() : string.Empty,
             };
 
         }
 
-        private ImportXLSDevice CreateImportXLSDevice(ref OleDbDataReader reader)
+        private ImportXLSDevice CreateImportXLSDevice(ref DbDataReader reader)
         {
             return new ImportXLSDevice()
             {
-                DeviceId = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DEVICE_ID) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DEVICE_ID]].ToString() : string.Empty,
-                DeviceName = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DEVICE_NAME) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DEVICE_NAME]].ToString() : string.Empty,
-                DeviceManufacturer = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DEVICE_MANUFACTURER) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DEVICE_MANUFACTURER]].ToString() : string.Empty,
-                DeviceAutoprocedure = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DEVICE_AUTOPROCEDURE) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DEVICE_AUTOPROCEDURE]].ToString() : string.Empty,
-                DeviceCycle = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DEVICE_CYCLE) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DEVICE_CYCLE]].ToString() : string.Empty,
-                DeviceModel = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DEVICE_MODEL) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DEVICE_MODEL]].ToString() : string.Empty,
-                DeviceSerialNumer = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DEVICE_SERIAL_NUMBER) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DEVICE_SERIAL_NUMBER]].ToString() : string.Empty,
-                DeviceYearOfProduction = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DEVICE_YEAR_OF_PRODUCTION) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DEVICE_YEAR_OF_PRODUCTION]].ToString() : string.Empty,
-                DeviceClass = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DEVICE_CLASS) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DEVICE_CLASS]].ToString() : string.Empty,
-                DeviceVoltage = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DEVICE_VOLTAGE) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DEVICE_VOLTAGE]].ToString() : string.Empty,
-                DeviceTension = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DEVICE_TENSION_CLASS) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DEVICE_TENSION_CLASS]].ToString() : string.Empty,
-                DevicePower = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DEVICE_POWER) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DEVICE_POWER]].ToString() : string.Empty,
-                DeviceDescription = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DEVICE_DECRIPTION) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DEVICE_DECRIPTION]].ToString() : string.Empty,
-                DeviceDescription1 = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DEVICE_DESCRIPTION_1) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DEVICE_DESCRIPTION_1]].ToString() : string.Empty,
-                DeviceDescription2 = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DEVICE_DESCRIPTION_2) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DEVICE_DESCRIPTION_2]].ToString() : string.Empty,
-                DeviceDescription3 = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DEVICE_DESCRIPTION_3) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DEVICE_DESCRIPTION_3]].ToString() : string.Empty
+                DeviceId = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DeviceId) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DeviceId]].ToString() : string.Empty,
+                DeviceName = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DeviceName) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DeviceName]].ToString() : string.Empty,
+                DeviceManufacturer = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DeviceManufacturer) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DeviceManufacturer]].ToString() : string.Empty,
+                DeviceAutoprocedure = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DeviceAutoprocedure) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DeviceAutoprocedure]].ToString() : string.Empty,
+                DeviceCycle = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DeviceCycle) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DeviceCycle]].ToString() : string.Empty,
+                DeviceModel = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DeviceModel) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DeviceModel]].ToString() : string.Empty,
+                DeviceSerialNumer = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DeviceSerialNumer) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DeviceSerialNumer]].ToString() : string.Empty,
+                DeviceYearOfProduction = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DeviceYearOfProduction) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DeviceYearOfProduction]].ToString() : string.Empty,
+                DeviceClass = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DeviceClass) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DeviceClass]].ToString() : string.Empty,
+                DeviceVoltage = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DeviceVoltage) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DeviceVoltage]].ToString() : string.Empty,
+                DeviceTension = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DeviceTension) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DeviceTension]].ToString() : string.Empty,
+                DevicePower = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DevicePower) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DevicePower]].ToString() : string.Empty,
+                DeviceDescription = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DeviceDescription) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DeviceDescription]].ToString() : string.Empty,
+                DeviceDescription1 = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DeviceDescription1) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DeviceDescription1]].ToString() : string.Empty,
+                DeviceDescription2 = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DeviceDescription2) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DeviceDescription2]].ToString() : string.Empty,
+                DeviceDescription3 = _traitWithSelectedXLSColumn.ContainsKey(XLSTypes.DeviceDescription3) ? reader[_traitWithSelectedXLSColumn[XLSTypes.DeviceDescription3]].ToString() : string.Empty
             };
         }
 
@@ -597,11 +598,9 @@ namespace MVVM.Models
                         }
                         else
                         {
-                            // The message flag is not reset inside this loop, so once one trait is
-                            // covered by an earlier answer, no later trait of this record prompts
-                            // either.
-                            if (conflictDecision.Where(x => x.NameOfTrait == item.NameOfTrait && x.IsUsedInAllNextConflict == true).FirstOrDefault() != null)
-                                message = false;
+                            // A trait covered by an earlier answer for all next conflicts is not
+                            // asked again.
+                            message = conflictDecision.Where(x => x.NameOfTrait == item.NameOfTrait && x.IsUsedInAllNextConflict == true).FirstOrDefault() == null;
 
                             GetDecisionOfConflict(message, typeParameterType, variance, nameOfColumn, variance.NameOfTrait, item, clientSaveInDatabase, deviceSaveInDatabase, updateDbValueFromXLS);
                         }
@@ -630,7 +629,7 @@ namespace MVVM.Models
 
         /// <summary>
         /// With a prompt, the answer is recorded in conflictDecision and the sheet value is kept
-        /// only for the NO result. Without a prompt, the sheet value is always kept.
+        /// only when the sheet's side was chosen. Without a prompt, the earlier answer decides.
         /// </summary>
         private void GetDecisionOfConflict(bool message, Type typeParameterType, Variance variance, string nameOfColumn, 
                                         XLSTypes nameOfTrait, Variance item, ImportClient clientSaveInDatabase, ImportXLSDevice deviceSaveInDatabase, Dictionary<XLSTypes, string> updateDbValueFromXLS)
@@ -650,12 +649,12 @@ namespace MVVM.Models
                 // conflicts already counts for the next trait.
                 this.conflictDecision.Add(new ResolveConflictDecision() { NameOfTrait = item.NameOfTrait, Decision = mergeChange._model._dialogResult, IsUsedInAllNextConflict = mergeChange._model.IsUsedInAllNextConflicts, Value = item.ValueFromXLS });
 
-                if (mergeChange._model._dialogResult == XLS_MERGE_TYPES.NO)
+                if (mergeChange._model._dialogResult == XLS_MERGE_TYPES.XLS)
                 {
                     updateDbValueFromXLS.Add(nameOfTrait, variance.ValueFromXLS.ToString());
                 }
             }
-            else
+            else if (conflictDecision.Last(x => x.NameOfTrait == nameOfTrait && x.IsUsedInAllNextConflict).Decision == XLS_MERGE_TYPES.XLS)
             {
                 updateDbValueFromXLS.Add(nameOfTrait, variance.ValueFromXLS.ToString());
             }
@@ -671,12 +670,12 @@ namespace MVVM.Models
             return new ImportClient()
             {
                 ClientId = clientSaveInDatabase.ClientId,
-                ClientName = updateDbValueFromXLS.TryGetValue(XLSTypes.CLIENT_COMPANY_NAME, out var clientName) ? clientName : string.Empty,
-                ClientCity = updateDbValueFromXLS.TryGetValue(XLSTypes.CLIENT_CITY, out var city) ? city : string.Empty,
-                ClientEmail = updateDbValueFromXLS.TryGetValue(XLSTypes.CLIENT_EMAIL, out var email) ? email : string.Empty,
-                ClientAddress = updateDbValueFromXLS.TryGetValue(XLSTypes.CLIENT_ADDRESS, out var address) ? address : string.Empty,
-                ClientPhoneNumber = updateDbValueFromXLS.TryGetValue(XLSTypes.CLIENT_PHONE_NUMBER, out var phone) ? phone : string.Empty,
-                ClientZipCode = updateDbValueFromXLS.TryGetValue(XLSTypes.CLIENT_ZIP_CODE, out var zip) ? zip : string.Empty
+                ClientName = updateDbValueFromXLS.TryGetValue(XLSTypes.ClientName, out var clientName) ? clientName : string.Empty,
+                ClientCity = updateDbValueFromXLS.TryGetValue(XLSTypes.ClientCity, out var city) ? city : string.Empty,
+                ClientEmail = updateDbValueFromXLS.TryGetValue(XLSTypes.ClientEmail, out var email) ? email : string.Empty,
+                ClientAddress = updateDbValueFromXLS.TryGetValue(XLSTypes.ClientAddress, out var address) ? address : string.Empty,
+                ClientPhoneNumber = updateDbValueFromXLS.TryGetValue(XLSTypes.ClientPhoneNumber, out var phone) ? phone : string.Empty,
+                ClientZipCode = updateDbValueFromXLS.TryGetValue(XLSTypes.ClientZipCode, out var zip) ? zip : string.Empty
 
 
             };
@@ -687,21 +686,21 @@ namespace MVVM.Models
             return new ImportXLSDevice()
             {               
                 DeviceId = deviceSaveInDatabase.DeviceId,
-                DeviceName = updateDbValueFromXLS.TryGetValue(XLSTypes.DEVICE_NAME, out var deviceName) ? deviceName : string.Empty,
-                DeviceManufacturer = updateDbValueFromXLS.TryGetValue(XLSTypes.DEVICE_MANUFACTURER, out var manufacturer) ? manufacturer : string.Empty,
-                DeviceAutoprocedure = updateDbValueFromXLS.TryGetValue(XLSTypes.DEVICE_AUTOPROCEDURE, out var autoprocedure) ? autoprocedure : string.Empty,
-                DeviceCycle = updateDbValueFromXLS.TryGetValue(XLSTypes.DEVICE_CYCLE, out var cycle) ? cycle : string.Empty,
-                DeviceModel = updateDbValueFromXLS.TryGetValue(XLSTypes.DEVICE_MODEL, out var model) ? model : string.Empty,
-                DeviceSerialNumer = updateDbValueFromXLS.TryGetValue(XLSTypes.DEVICE_SERIAL_NUMBER, out var serial) ? serial : string.Empty,
-                DeviceYearOfProduction = updateDbValueFromXLS.TryGetValue(XLSTypes.DEVICE_YEAR_OF_PRODUCTION, out var productionYear) ? productionYear : string.Empty,
-                DeviceClass = updateDbValueFromXLS.TryGetValue(XLSTypes.DEVICE_CLASS, out var deviceClass) ? deviceClass : string.Empty,
-                DeviceVoltage = updateDbValueFromXLS.TryGetValue(XLSTypes.DEVICE_VOLTAGE, out var voltage) ? voltage : string.Empty,
-                DeviceTension = updateDbValueFromXLS.TryGetValue(XLSTypes.DEVICE_TENSION_CLASS, out var tension) ? tension : string.Empty,
-                DevicePower = updateDbValueFromXLS.TryGetValue(XLSTypes.DEVICE_POWER, out var power) ? power : string.Empty,
-                DeviceDescription = updateDbValueFromXLS.TryGetValue(XLSTypes.DEVICE_DECRIPTION, out var description) ? description : string.Empty,
-                DeviceDescription1 = updateDbValueFromXLS.TryGetValue(XLSTypes.DEVICE_DESCRIPTION_1, out var description1) ? description1 : string.Empty,
-                DeviceDescription2 = updateDbValueFromXLS.TryGetValue(XLSTypes.DEVICE_DESCRIPTION_2, out var description2) ? description2 : string.Empty,
-                DeviceDescription3 = updateDbValueFromXLS.TryGetValue(XLSTypes.DEVICE_DESCRIPTION_3, out var description3) ? description3 : string.Empty
+                DeviceName = updateDbValueFromXLS.TryGetValue(XLSTypes.DeviceName, out var deviceName) ? deviceName : string.Empty,
+                DeviceManufacturer = updateDbValueFromXLS.TryGetValue(XLSTypes.DeviceManufacturer, out var manufacturer) ? manufacturer : string.Empty,
+                DeviceAutoprocedure = updateDbValueFromXLS.TryGetValue(XLSTypes.DeviceAutoprocedure, out var autoprocedure) ? autoprocedure : string.Empty,
+                DeviceCycle = updateDbValueFromXLS.TryGetValue(XLSTypes.DeviceCycle, out var cycle) ? cycle : string.Empty,
+                DeviceModel = updateDbValueFromXLS.TryGetValue(XLSTypes.DeviceModel, out var model) ? model : string.Empty,
+                DeviceSerialNumer = updateDbValueFromXLS.TryGetValue(XLSTypes.DeviceSerialNumer, out var serial) ? serial : string.Empty,
+                DeviceYearOfProduction = updateDbValueFromXLS.TryGetValue(XLSTypes.DeviceYearOfProduction, out var productionYear) ? productionYear : string.Empty,
+                DeviceClass = updateDbValueFromXLS.TryGetValue(XLSTypes.DeviceClass, out var deviceClass) ? deviceClass : string.Empty,
+                DeviceVoltage = updateDbValueFromXLS.TryGetValue(XLSTypes.DeviceVoltage, out var voltage) ? voltage : string.Empty,
+                DeviceTension = updateDbValueFromXLS.TryGetValue(XLSTypes.DeviceTension, out var tension) ? tension : string.Empty,
+                DevicePower = updateDbValueFromXLS.TryGetValue(XLSTypes.DevicePower, out var power) ? power : string.Empty,
+                DeviceDescription = updateDbValueFromXLS.TryGetValue(XLSTypes.DeviceDescription, out var description) ? description : string.Empty,
+                DeviceDescription1 = updateDbValueFromXLS.TryGetValue(XLSTypes.DeviceDescription1, out var description1) ? description1 : string.Empty,
+                DeviceDescription2 = updateDbValueFromXLS.TryGetValue(XLSTypes.DeviceDescription2, out var description2) ? description2 : string.Empty,
+                DeviceDescription3 = updateDbValueFromXLS.TryGetValue(XLSTypes.DeviceDescription3, out var description3) ? description3 : string.Empty
 
             };
         }
@@ -951,7 +950,7 @@ namespace MVVM.Models
             }
         }
 
-        public Visibility IsVisibilityValue
+        public VISIBILITY_TYPES IsVisibilityValue
         {
             get
             {

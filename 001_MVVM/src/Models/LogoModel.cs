@@ -1,5 +1,5 @@
+using Database;
 using DataTypes.Enums;
-using Database.DatabaseConnection;
 using Domain.Settings;
 using Helpers;
 using MVVM.CustomControls;
@@ -110,7 +110,7 @@ namespace MVVM.Models
         }
 
         /// <summary>
-        /// The stored LOGO setting takes priority over DEFAULT_LOGO; the default must exist when no
+        /// The stored LOGO setting takes priority over IMAGE, the default that the start stores; it must exist when no
         /// logo is stored.
         /// </summary>
         private void LoadImageFromDB(List<Setting> settings)
@@ -125,7 +125,7 @@ namespace MVVM.Models
             else
             {
                 setting = settings
-               .Where(x => x.Key == SETTING_TYPES.DEFAULT_LOGO.ToString())
+               .Where(x => x.Key == SETTING_TYPES.IMAGE.ToString())
                .FirstOrDefault();
                 Image = imageProcessing.ConvertImageToBitMapImage(Convert.FromBase64String(setting.Value));
             }

@@ -56,7 +56,7 @@ namespace MVVM.Models
             DatabaseConnection.EstablishConnection();
             Setting settingWelcomWindow = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.SHOULD_USE_WELCOME_WINDOW);
 
-            if (settingWelcomWindow != null && settingWelcomWindow.Value == "False")
+            if (settingWelcomWindow == null || settingWelcomWindow.Value == true.ToString())
             {
                 ModalWindow window = new ModalWindow();
                 WelcomeWindowViewModel windowViewModel = new WelcomeWindowViewModel();
@@ -893,7 +893,7 @@ namespace MVVM.Models
                 if (fbd.ShowDialog() == DialogResult.OK)
                 {
                     Dictionary<string, string> dataBases = new Dictionary<string, string>();
-                    dataBases.Add(Constants.PathToPatAnalyzeClients + "\\" + Constants.ClientIdName, Constants.ClientIdName);
+                    dataBases.Add(Constants.PathToPatAnalyzeClients + "\\" + Constants.ClientIdName, "PatAnalyzeClients/" + Constants.ClientIdName);
                     dataBases.Add(Constants.PathToPatAnalyze + "\\Configuration.db", "Configuration.db");
 
                     string pathFile = fbd.SelectedPath + "\\" + _treeSelected.ShortName + "_" + DateTime.Now.ToString("s").Replace(':', '_').Replace('.', '_') + ".zip";
@@ -901,11 +901,11 @@ namespace MVVM.Models
                     if (ZipFileController.CreateFileFromFiles(dataBases, pathFile))
                     {
                         File.Move(pathFile, pathFile.Substring(0, pathFile.Length - 3) + "cpadb");
-                        new MessagePopupWindow(Resource.Export, Resource.ExportSuccess, MESSAGE_POPUP_TYPES.INFO);
+                        new MessagePopupWindow(Resource.Export, Resource.ExportSuccess, MESSAGE_POPUP_TYPES.INFO).ShowDialog();
                     }
                     else
                     {
-                        new MessagePopupWindow(Resource.Export, Resource.ExportFail, MESSAGE_POPUP_TYPES.INFO);
+                        new MessagePopupWindow(Resource.Export, Resource.ExportFail, MESSAGE_POPUP_TYPES.INFO).ShowDialog();
                     }
                 }
             }

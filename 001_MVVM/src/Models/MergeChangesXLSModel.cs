@@ -1,5 +1,4 @@
 using Helpers;
-using MVVM.Helper;
 using MVVM.Interfaces;
 using System.Net.Mail;
 using System.Windows;
@@ -9,10 +8,7 @@ using System.Data.Entity;
 using System.Data.SqlClient;
 using System.Data.SQLite;
 using Domain.Client;
-using MVVM.Pages;
-using MVVM.SaveChanges;
 using MVVM.ViewModels;
-using MVVM.Analyze;
 
 namespace MVVM.Models
 {

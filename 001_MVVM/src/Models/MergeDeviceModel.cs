@@ -1,6 +1,5 @@
 using Helpers;
 using MVVM.CustomControls;
-using MVVM.Helper;
 using MVVM.Interfaces;
 using System;
 using System.Collections.ObjectModel;

@@ -1,6 +1,5 @@
 using DataTypes;
 using DataTypes.Enums;
-using Domain.FHAModul;
 using Helpers;
 using LangDictionary.Properties;
 using MVVM.Managers;
@@ -13,7 +12,6 @@ using Database.Controllers;
 using Domain.Settings;
 using System.Data.Entity;
 using MVVM.ViewModels;
-using Device = Domain.Client.Device;
 using Test = Domain.Client.Test;
 using System.Collections.ObjectModel;
 

@@ -17,7 +17,6 @@ using System.Security.Principal;
 using System.Windows;
 using Database;
 using Database.Controllers;
-using MVVM.Tools;
 using DataTypes.EventsArgs;
 
 namespace MVVM.Models

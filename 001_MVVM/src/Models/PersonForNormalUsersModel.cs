@@ -1,4 +1,4 @@
-using Database.DatabaseConnection;
+using Database;
 using Database.Controllers;
 using Domain.Settings;
 using Helpers;

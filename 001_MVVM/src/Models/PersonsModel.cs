@@ -1,4 +1,3 @@
-using Database.DatabaseConnection;
 using Domain.Settings;
 using Helpers;
 using LangDictionary.Properties;

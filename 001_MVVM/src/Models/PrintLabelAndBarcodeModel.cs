@@ -1,6 +1,4 @@
 using DataTypes.Enums;
-using Database.DatabaseConnection;
-using Domain;
 using Domain.Client;
 using Helpers;
 using MVVM.CustomControls;

@@ -8,16 +8,10 @@ using LangDictionary.Properties;
 using MVVM.CustomControls;
 using MVVM.Dictionary;
 using MVVM.Interfaces;
-using MVVM.Report.Manager;
-using MVVM.ViewModels.Settings;
-using MVVM.Views.Device;
-using MVVM.Views.Printing;
-using MVVM.Views.Settings;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Printing;
 using System.Windows;
 using System.Windows.Documents;
 
@@ -793,38 +787,38 @@ namespace MVVM.Models
             });
             DeviceCheckBoxs.Add(new CheckBoxExtended
             {
-                IsChecked = CheckValueChecked(TREE_DETAILS_DEVICE_TYPES.PRODUCTION_DATE.ToString(), ref settings),
+                IsChecked = CheckValueChecked(TREE_DETAILS_DEVICE_TYPES.YEAR_OF_MANUFACTURE.ToString(), ref settings),
                 Content = Resource.YearOfManufacture,
-                Typ = TREE_DETAILS_DEVICE_TYPES.PRODUCTION_DATE,
-                Key = TREE_DETAILS_DEVICE_TYPES.PRODUCTION_DATE.ToString()
+                Typ = TREE_DETAILS_DEVICE_TYPES.YEAR_OF_MANUFACTURE,
+                Key = TREE_DETAILS_DEVICE_TYPES.YEAR_OF_MANUFACTURE.ToString()
             });
             DeviceCheckBoxs.Add(new CheckBoxExtended
             {
-                IsChecked = CheckValueChecked(TREE_DETAILS_DEVICE_TYPES.DEVICE_TYPE.ToString(), ref settings),
+                IsChecked = CheckValueChecked(TREE_DETAILS_DEVICE_TYPES.CLASS.ToString(), ref settings),
                 Content = Resource.Class,
-                Typ = TREE_DETAILS_DEVICE_TYPES.DEVICE_TYPE,
-                Key = TREE_DETAILS_DEVICE_TYPES.DEVICE_TYPE.ToString()
+                Typ = TREE_DETAILS_DEVICE_TYPES.CLASS,
+                Key = TREE_DETAILS_DEVICE_TYPES.CLASS.ToString()
             });
             DeviceCheckBoxs.Add(new CheckBoxExtended
             {
-                IsChecked = CheckValueChecked(TREE_DETAILS_DEVICE_TYPES.MAINS_CYCLE.ToString(), ref settings),
+                IsChecked = CheckValueChecked(TREE_DETAILS_DEVICE_TYPES.CYCLE.ToString(), ref settings),
                 Content = Resource.Cycle,
-                Typ = TREE_DETAILS_DEVICE_TYPES.MAINS_CYCLE,
-                Key = TREE_DETAILS_DEVICE_TYPES.MAINS_CYCLE.ToString()
+                Typ = TREE_DETAILS_DEVICE_TYPES.CYCLE,
+                Key = TREE_DETAILS_DEVICE_TYPES.CYCLE.ToString()
             });
             DeviceCheckBoxs.Add(new CheckBoxExtended
             {
-                IsChecked = CheckValueChecked(TREE_DETAILS_DEVICE_TYPES.MAINS_CURRENT.ToString(), ref settings),
+                IsChecked = CheckValueChecked(TREE_DETAILS_DEVICE_TYPES.NOMINAL_I.ToString(), ref settings),
                 Content = Resource.NominalIWithUnit,
-                Typ = TREE_DETAILS_DEVICE_TYPES.MAINS_CURRENT,
-                Key = TREE_DETAILS_DEVICE_TYPES.MAINS_CURRENT.ToString()
+                Typ = TREE_DETAILS_DEVICE_TYPES.NOMINAL_I,
+                Key = TREE_DETAILS_DEVICE_TYPES.NOMINAL_I.ToString()
             });
             DeviceCheckBoxs.Add(new CheckBoxExtended
             {
-                IsChecked = CheckValueChecked(TREE_DETAILS_DEVICE_TYPES.MAINS_VOLTAGE.ToString(), ref settings),
+                IsChecked = CheckValueChecked(TREE_DETAILS_DEVICE_TYPES.VOLTAGE.ToString(), ref settings),
                 Content = Resource.VoltageWithUnit,
-                Typ = TREE_DETAILS_DEVICE_TYPES.MAINS_VOLTAGE,
-                Key = TREE_DETAILS_DEVICE_TYPES.MAINS_VOLTAGE.ToString()
+                Typ = TREE_DETAILS_DEVICE_TYPES.VOLTAGE,
+                Key = TREE_DETAILS_DEVICE_TYPES.VOLTAGE.ToString()
             });
             DeviceCheckBoxs.Add(new CheckBoxExtended
             {
@@ -843,32 +837,32 @@ namespace MVVM.Models
             
             DeviceCheckBoxs.Add(new CheckBoxExtended
             {
-                IsChecked = CheckValueChecked(TREE_DETAILS_DEVICE_TYPES.INTERNAL_NUMBER.ToString(), ref settings),
+                IsChecked = CheckValueChecked(TREE_DETAILS_DEVICE_TYPES.DESCRIPTION1.ToString(), ref settings),
                 Content = Resource.Description1,
-                Typ = TREE_DETAILS_DEVICE_TYPES.INTERNAL_NUMBER,
-                Key = TREE_DETAILS_DEVICE_TYPES.INTERNAL_NUMBER.ToString()
+                Typ = TREE_DETAILS_DEVICE_TYPES.DESCRIPTION1,
+                Key = TREE_DETAILS_DEVICE_TYPES.DESCRIPTION1.ToString()
             });
             
             DeviceCheckBoxs.Add(new CheckBoxExtended
             {
-                IsChecked = CheckValueChecked(TREE_DETAILS_DEVICE_TYPES.LOCATION.ToString(), ref settings),
+                IsChecked = CheckValueChecked(TREE_DETAILS_DEVICE_TYPES.DESCRIPTION2.ToString(), ref settings),
                 Content = Resource.Description2,
-                Typ = TREE_DETAILS_DEVICE_TYPES.LOCATION,
-                Key = TREE_DETAILS_DEVICE_TYPES.LOCATION.ToString()
+                Typ = TREE_DETAILS_DEVICE_TYPES.DESCRIPTION2,
+                Key = TREE_DETAILS_DEVICE_TYPES.DESCRIPTION2.ToString()
             });
             DeviceCheckBoxs.Add(new CheckBoxExtended
             {
-                IsChecked = CheckValueChecked(TREE_DETAILS_DEVICE_TYPES.INVENTORY_NUMBER.ToString(), ref settings),
+                IsChecked = CheckValueChecked(TREE_DETAILS_DEVICE_TYPES.DESCRIPTION3.ToString(), ref settings),
                 Content = Resource.Description3,
-                Typ = TREE_DETAILS_DEVICE_TYPES.INVENTORY_NUMBER,
-                Key = TREE_DETAILS_DEVICE_TYPES.INVENTORY_NUMBER.ToString()
+                Typ = TREE_DETAILS_DEVICE_TYPES.DESCRIPTION3,
+                Key = TREE_DETAILS_DEVICE_TYPES.DESCRIPTION3.ToString()
             });
             DeviceCheckBoxs.Add(new CheckBoxExtended
             {
-                IsChecked = CheckValueChecked(TREE_DETAILS_DEVICE_TYPES.AUTOMATIC_PROCEDURE.ToString(), ref settings),
+                IsChecked = CheckValueChecked(TREE_DETAILS_DEVICE_TYPES.AUTOPROCEDURE_NAME.ToString(), ref settings),
                 Content = Resource.Autoprocedure,
-                Typ = TREE_DETAILS_DEVICE_TYPES.AUTOMATIC_PROCEDURE,
-                Key = TREE_DETAILS_DEVICE_TYPES.AUTOMATIC_PROCEDURE.ToString()
+                Typ = TREE_DETAILS_DEVICE_TYPES.AUTOPROCEDURE_NAME,
+                Key = TREE_DETAILS_DEVICE_TYPES.AUTOPROCEDURE_NAME.ToString()
             });
 
             DeviceCheckBoxs.Add(new CheckBoxExtended
@@ -889,54 +883,63 @@ namespace MVVM.Models
             SummaryCheckBoxs.Add(new CheckBoxExtended
             {
                 IsChecked = CheckValueUnchecked(SETTING_TYPES.PRINTING_SUMMARY_SECTION_METER.ToString(), ref settings),
+                Ignore = true,
                 Content = string.IsNullOrEmpty(Resource.Meter) ? "Meter" : Resource.Meter,
                 Key = SETTING_TYPES.PRINTING_SUMMARY_SECTION_METER.ToString()
             });
             SummaryCheckBoxs.Add(new CheckBoxExtended
             {
                 IsChecked = CheckValueUnchecked(SETTING_TYPES.PRINTING_SUMMARY_INSPECTION_DATE_DUEDATE.ToString(), ref settings),
+                Ignore = true,
                 Content = string.IsNullOrEmpty(Resource.DateOfNextCalibration) ? "Date of next calibration" : Resource.DateOfNextCalibration,
                 Key = SETTING_TYPES.PRINTING_SUMMARY_INSPECTION_DATE_DUEDATE.ToString()
             });
             SummaryCheckBoxs.Add(new CheckBoxExtended
             {
                 IsChecked = CheckValueChecked(SETTING_TYPES.PRINTING_SUMMARY_INSPECTION_BASIS.ToString(), ref settings),
+                Ignore = true,
                 Content = string.IsNullOrEmpty(Resource.Inspector) ? "Inspector" : Resource.Inspector,
                 Key = SETTING_TYPES.PRINTING_SUMMARY_INSPECTION_BASIS.ToString()
             });
             SummaryCheckBoxs.Add(new CheckBoxExtended
             {
                 IsChecked = CheckValueUnchecked(SETTING_TYPES.PRINTING_SUMMARY_PERMIT_ID.ToString(), ref settings),
+                Ignore = true,
                 Content = string.IsNullOrEmpty(Resource.PermitID) ? "Permit ID" : Resource.PermitID,
                 Key = SETTING_TYPES.PRINTING_SUMMARY_PERMIT_ID.ToString()
             });
             SummaryCheckBoxs.Add(new CheckBoxExtended
             {
                 IsChecked = CheckValueUnchecked(SETTING_TYPES.PRINTING_SUMMARY_PERMIT_DUEDATE.ToString(), ref settings),
+                Ignore = true,
                 Content = string.IsNullOrEmpty(Resource.ExpirationDateOfPermit) ? "Expiration date Of permit" : Resource.ExpirationDateOfPermit,
                 Key = SETTING_TYPES.PRINTING_SUMMARY_PERMIT_DUEDATE.ToString()
             });
             SummaryCheckBoxs.Add(new CheckBoxExtended
             {
                 IsChecked = CheckValueUnchecked(SETTING_TYPES.PRINTING_SUMMARY_CLIENT_EMAIL.ToString(), ref settings),
+                Ignore = true,
                 Content = string.IsNullOrEmpty(Resource.Email) ? "Email" : Resource.Email,
                 Key = SETTING_TYPES.PRINTING_SUMMARY_CLIENT_EMAIL.ToString()
             });
             SummaryCheckBoxs.Add(new CheckBoxExtended
             {
                 IsChecked = CheckValueUnchecked(SETTING_TYPES.PRINTING_SUMMARY_CLIENT_PHONE.ToString(), ref settings),
+                Ignore = true,
                 Content = string.IsNullOrEmpty(Resource.PhoneNumber) ? "Phone number" : Resource.PhoneNumber,
                 Key = SETTING_TYPES.PRINTING_SUMMARY_CLIENT_PHONE.ToString()
             });
             SummaryCheckBoxs.Add(new CheckBoxExtended
             {
                 IsChecked = CheckValueUnchecked(SETTING_TYPES.PRINTING_SUMMARY_STATEMENT_STAMP.ToString(), ref settings),
+                Ignore = true,
                 Content = string.IsNullOrEmpty(Resource.Stamp) ? "Stamp" : Resource.Stamp,
                 Key = SETTING_TYPES.PRINTING_SUMMARY_STATEMENT_STAMP.ToString()
             });
             SummaryCheckBoxs.Add(new CheckBoxExtended
             {
                 IsChecked = CheckValueUnchecked(SETTING_TYPES.PRINTING_REPORT_APPROVED_SIGNATURE.ToString(), ref settings),
+                Ignore = true,
                 Content = string.IsNullOrEmpty(Resource.Approved) ? "Approved" : Resource.Approved,
                 Key = SETTING_TYPES.PRINTING_REPORT_APPROVED_SIGNATURE.ToString()
             });

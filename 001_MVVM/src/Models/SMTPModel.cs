@@ -120,7 +120,7 @@ namespace MVVM.Models
                 // An empty or non-numeric port leaves port at 0 rather than throwing, and the SMTP
                 // helper receives 0.
                 int.TryParse(smtpPort, out port);
-                var sender = new SMTP(smptHost, smtpLogin, port, smtpPassword);
+                var sender = new Helpers.SMTP(smptHost, smtpLogin, port, smtpPassword);
                 // Send failures arrive as a message through the callback and are shown in a popup,
                 // not raised as exceptions.
                 await sender.SendMail(smtpTestMail, "Test", "Test", (x) => { DisplaySMTPExceptionMessage(x); });

@@ -250,7 +250,7 @@ namespace MVVM.Models
                     {
                         List<TreeDetails> treeDetails = new List<TreeDetails>();
                         List<TreeDetails> listOfNextTestDates = db.DbClient.ClientControllerManager.TreeDetailsControllers.GetTreeDetails()
-                                .Where(x => x.Key == TREE_DETAILS_DEVICE_TYPES.TESTPAT_TREE_DETAIL_DEVICE_NEXT_TEST_DATE.ToString()).ToList();
+                                .Where(x => x.Key == TREE_DETAILS_DEVICE_TYPES.NextTestDate.ToString()).ToList();
 
                         if (listOfNextTestDates != null && listOfNextTestDates.Any())
                         {

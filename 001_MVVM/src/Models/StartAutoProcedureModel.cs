@@ -64,14 +64,16 @@ namespace MVVM.Models
         }
 
         /// <summary>
-        /// Handlers are added on every call and never removed, so calling this twice on the same
-        /// meter delivers each response twice.
+        /// The handlers are taken off before they are added, so starting again on the same meter
+        /// (after an error) still delivers each response once.
         /// </summary>
         public void startProcedure(Meter meter, string settings)
         {
             m_selectedMeter = meter;
             // You need to listen for this event to know if your procedure was finished 
+            m_selectedMeter.RemoteControllReceived -= RemoteControllReceived;
             m_selectedMeter.RemoteControllReceived += RemoteControllReceived;
+            m_selectedMeter.OperationError -= ExecuteError;
             m_selectedMeter.OperationError += ExecuteError;
             //Sending the procedure
             m_selectedMeter.RemoteControll(settings);

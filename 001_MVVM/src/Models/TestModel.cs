@@ -136,7 +136,7 @@ namespace MVVM.Models
                         var treeDetails = db.DbClient.ClientControllerManager.TreeDetailsControllers.GetTreeDetails().Where(x => x.TreeId == _treeSelected.Id).ToList();
                         // One detail per device, so every row of this device shows the same
                         // auto-procedure value.
-                        var tempDetail = treeDetails.FirstOrDefault(x => x.Key == TREE_DETAILS_DEVICE_TYPES.AUTOPROCEDURE.ToString());
+                        var tempDetail = treeDetails.FirstOrDefault(x => x.Key == TREE_DETAILS_DEVICE_TYPES.AUTOPROCEDURE_NAME.ToString());
 
                         for (int i = 0; i < tests.Count(); i++)
                         {

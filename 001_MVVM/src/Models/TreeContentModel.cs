@@ -1,12 +1,10 @@
 using Database;
 using DataTypes;
 using DataTypes.Enums;
-using DaslFetcher.DaslEvents;
-using DaslFetcher.DataObjects;
+using Helpers;
 using MVVM.CustomControls;
 using MVVM.Dictionary;
 using MVVM.Observer;
-using MVVM.ServicesAndProvider;
 using MVVM.ViewModels;
 using MVVM.WindowService;
 using System;

@@ -1,8 +1,6 @@
 using DataTypes;
-using DataTypes.ArgumentsCheckers;
 using DataTypes.Enums;
 using DataTypes.EventsArgs;
-using DataTypes.View;
 using Database;
 using Domain.Client;
 using Domain.Settings;
@@ -784,7 +782,7 @@ namespace MVVM.Models
         /// </summary>
         private void SortTreeElementsOptions(List<Tree> treeChilds)
         {
-            Setting setting = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.SORT_TREE_ELEMENTS);
+            Setting setting = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.SORT_TREE_ELEMENTS_TYPE);
             var settingValue = EnumTools.ParseEnum<SORT_TREE_ELEMENTS_TYPE>(setting.Value);
             switch (settingValue)
             {
@@ -864,7 +862,7 @@ namespace MVVM.Models
         public void UpdateSortTreeElementByTypeSetting(SORT_TREE_ELEMENTS_TYPE value)
         {
             System.Windows.Forms.Cursor.Current = Cursors.WaitCursor;
-            Setting sortTreeView = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.SORT_TREE_ELEMENTS);
+            Setting sortTreeView = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.SORT_TREE_ELEMENTS_TYPE);
             sortTreeView.Value = value.ToString();
             DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.UpdateSetting(sortTreeView);
             ChangeTreeSortView(value, TreeElementsExtended[0], true);

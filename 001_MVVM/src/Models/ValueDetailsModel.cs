@@ -86,7 +86,7 @@ namespace MVVM.Models
                         {
                             backcolorKey = backcolorKey == Brushes.White ? Brushes.LightGray : Brushes.White;
                             backcolorValue = backcolorKey == Brushes.White ? Brushes.LightGray : Brushes.White;
-                            if (valueDetails[j].Key == VALUE_DETAILS_TYPES.VerdictFAIL.ToString()) //VerdictFAIL
+                            if (valueDetails[j].Key == VALUE_DETAILS_TYPES.Verdict.ToString()) //Verdict
                             {
                                 Details.Add(new KeyValuePair()
                                 {
@@ -100,23 +100,23 @@ namespace MVVM.Models
                             }
                             else
                             {
-                                // The i-th VerdictFAIL entry is handed to the formatter together
+                                // The i-th Verdict entry is handed to the formatter together
                                 // with this detail. Reading it throws if fewer than i+1
-                                // VerdictFAIL entries exist, and the catch then ends the whole
+                                // Verdict entries exist, and the catch then ends the whole
                                 // listing.
                                 Details.Add(new KeyValuePair()
                                 {
                                     Value = ValueDetailsDictionary.ValueDetalisDictionary(valueDetails[j], //Value
-                                    valueDetails.Where(x => x.Key == VALUE_DETAILS_TYPES.VerdictFAIL.ToString()).ToList()[i])
+                                    valueDetails.Where(x => x.Key == VALUE_DETAILS_TYPES.Verdict.ToString()).ToList()[i])
                                     ,
                                     BackColorKey = backcolorKey,
                                     BackColorValue = backcolorValue,
                                     Basis = ValueDictionary.GetBasis(ValueDetailsDictionary.GetValueDetailsNameWithIndex(EnumTools.ParseEnum<VALUE_DETAILS_TYPES>(valueDetails[j].Key))),
                                     Subscript = ValueDictionary.GetSubscript(ValueDetailsDictionary.GetValueDetailsNameWithIndex(EnumTools.ParseEnum<VALUE_DETAILS_TYPES>(valueDetails[j].Key)))
                                 }); ;
-                                // Never true here, because VerdictFAIL keys take the branch above,
-                                // so i stays at 0 and the first VerdictFAIL entry is always used.
-                                if (valueDetails[j].Key == VALUE_DETAILS_TYPES.VerdictFAIL.ToString())
+                                // Never true here, because Verdict keys take the branch above,
+                                // so i stays at 0 and the first Verdict entry is always used.
+                                if (valueDetails[j].Key == VALUE_DETAILS_TYPES.Verdict.ToString())
                                 {
                                     i++;
                                 }

@@ -62,7 +62,7 @@ namespace MVVM.Models
                 ValueExtendeds.Clear();
                 using (DatabaseConnection db = new DatabaseConnection())
                 {
-                    _currentLanguge = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.Language);
+                    _currentLanguge = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.LANGUAGE);
                     // Culture of the language saved in settings. It is used for date parsing only
                     // when it matches the current culture's name.
                     CultureInfo culture = new CultureInfo(LanguageDictionary.GetCultureInfo(EnumTools.ParseEnum<LANGUAGE_TYPES>(_currentLanguge.Value.ToString())), false);
@@ -74,10 +74,10 @@ namespace MVVM.Models
                         string verdictFail = "";
                         int valueId = values[i].Id;
                         var valueDetails = db.DbClient.ClientControllerManager.ValueDetailsControllers.GetValueDetails().Where(x => x.ValueId == valueId).ToList();
-                        // With no Start_Date detail, or an unparsable one, the row shows the time
+                        // With no DateTime detail, or an unparsable one, the row shows the time
                         // of loading.
                         DateTime date = DateTime.Now;
-                        var dateDetail = valueDetails.Where(x => x.Key == VALUE_DETAILS_TYPES.Start_Date.ToString()).FirstOrDefault();
+                        var dateDetail = valueDetails.Where(x => x.Key == VALUE_DETAILS_TYPES.DateTime.ToString()).FirstOrDefault();
                         if (dateDetail != null)
                         {
                             try
@@ -91,16 +91,17 @@ namespace MVVM.Models
                         }
                         if (valueDetails.Any())
                         {
-                            // Assumes a VerdictFAIL detail exists whenever any detail does.
+                            // Assumes a Verdict detail exists whenever any detail does.
                             // Otherwise FirstOrDefault returns null, the exception aborts the
                             // load, and the remaining values are not listed.
-                            verdictFail = VerdictDictionary.GetVerdictName((VERDICT)Convert.ToInt16(valueDetails.Where(x => x.Key == VALUE_DETAILS_TYPES.VerdictFAIL.ToString()).FirstOrDefault().Value));
+                            verdictFail = VerdictDictionary.GetVerdictName((VERDICT)Convert.ToInt16(valueDetails.Where(x => x.Key == VALUE_DETAILS_TYPES.Verdict.ToString()).FirstOrDefault().Value));
                             for (int j = 0; j < valueDetails.Count; j++)
                             {
-                                // The first key ending in "_Value" or "_Limit" seeds the shown
-                                // value and limit. The explicit key checks below can then override
-                                // them, and the last matching entry in list order wins.
-                                var valueIpDetailObj = valueDetails.Where(x => x.Key.Split('_').Last().Equals("Value")).FirstOrDefault();
+                                // The first reading with a limit of its own (VAL_RPE_RPE beside
+                                // VAL_RPE_RPE_Limit) seeds the shown value, the first key ending in
+                                // "_Limit" the limit. The explicit key checks below can then
+                                // override them, and the last matching entry in list order wins.
+                                var valueIpDetailObj = valueDetails.Where(x => valueDetails.Any(l => l.Key.StartsWith(x.Key + "_Limit"))).FirstOrDefault();
                                 if (valueIpDetailObj != null)
                                 {
                                     valueIp = valueIpDetailObj.Value;
@@ -184,11 +185,10 @@ namespace MVVM.Models
                 {
                     using (DatabaseConnection db = new DatabaseConnection())
                     {
-                        // Matches by test and type, with the type parsed from SelectedValue.Type.
-                        // Single throws if no row or several rows match, and the exception is
-                        // caught and logged.
+                        // Matches by test and by the row's value id. Single throws if no row
+                        // matches, and the exception is caught and logged.
                         var value = db.DbClient.ClientControllerManager.ValueControllers.GetValues().Where(x => x.TestId == _testSelected.Id &&
-                                                                                                           x.Type == int.Parse(SelectedValue.Type)).Single();
+                                                                                                           x.Id == SelectedValue.Id).Single();
                         db.DbClient.ClientControllerManager.ValueControllers.RemoveValue(value);
                     }
                     ValueExtendeds.Remove(SelectedValue);

@@ -3,16 +3,11 @@ using Database.Controllers;
 using Domain.Client;
 using Helpers;
 using MVVM.Interfaces;
-using MVVM.Messages;
 using MVVM.Models;
 using MVVM.Print;
-using MVVM.ViewModels.Main.Part;
-using MVVM.ViewModels.TreeElements.AddTreeElements;
 using MVVM.Views;
 using Newtonsoft.Json;
 using QRCoder;
-using reg.MVVM.Part;
-using reg.MVVM.Settings;
 using Spire.Barcode;
 using System;
 using System.Collections.Generic;
@@ -25,7 +20,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using static DataTypes.Enums;
+using DataTypes.Enums;
 
 namespace MVVM.Print
 {

@@ -2,11 +2,9 @@ using DataTypes;
 using DataTypes.Enums;
 using Database;
 using Database.Controllers;
-using Database.Settings;
 using Domain.Client;
 using Domain.Settings;
 using MVVM.Dictionary;
-using PrintHelpers;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -66,7 +64,7 @@ namespace MVVM.Print
                 pdoc.Print();
                 // The report number is saved only after the document is sent to the printer, and
                 // only when the dialog was confirmed.
-                SaveRaportNumber(DataTypes.Enums.SETTING_TYPES.DetailReportNumber);
+                SaveRaportNumber(DataTypes.Enums.SETTING_TYPES.NumberDetailReport);
 
             }
 
@@ -81,7 +79,14 @@ namespace MVVM.Print
         /// </summary>
         public void PrintToPDF()
         {
-            return;
+            printSettingExtensionReference = printSettingExtension;
+            printAction = true;
+            pdoc = new PrintDocument();
+            pdoc.PrintPage += Pdoc_PrintPage;
+            if (PrintDocumentToPDF(pdoc))
+                SaveRaportNumber(SETTING_TYPES.NumberDetailReport);
+            PrintMain.correctNumber = 0;
+            PrintMain.currentRaportNumber = 1;
         }
         public PrintPreviewDialog dlg = null;
         public MVVM.CustomControls.PrintSettingExtension printSettingExtension { get; set; }
@@ -682,12 +687,12 @@ namespace MVVM.Print
                         {
                             // Unrecognised verdict text goes through TryParseEnum before
                             // VerdictDictionary gives its display name.
-                            DrawColumnInRow(ref graphics, VerdictDictionary.GetValueName(TryParseEnum<EVALUATION>(visualTaskElements[commentNumber])), height, enter, columnWidth, ref heightHelper, widthHelper, inCenter);
+                            DrawColumnInRow(ref graphics, VerdictDictionary.GetValueName(Helpers.EnumTools.TryParseEnum<EVALUATION>(visualTaskElements[commentNumber])), height, enter, columnWidth, ref heightHelper, widthHelper, inCenter);
                         }
 
                     }
                     else
-                        DrawColumnInRow(ref graphics, VerdictDictionary.GetValueName(TryParseEnum<EVALUATION>(visualTaskElements[commentNumber])), height, enter, columnWidth, ref heightHelper, widthHelper, inCenter);
+                        DrawColumnInRow(ref graphics, VerdictDictionary.GetValueName(Helpers.EnumTools.TryParseEnum<EVALUATION>(visualTaskElements[commentNumber])), height, enter, columnWidth, ref heightHelper, widthHelper, inCenter);
                 }
                 // Once the last element is reached, the row's final height is taken so the closing
                 // lines sit below it.
@@ -869,7 +874,7 @@ namespace MVVM.Print
                     graphics.DrawImage(image, DrawAtMiddlePage(leftMargin, rightMargin, width, image.Width, height2));
                     height2 = height2 + image.Size.Height + enter * 2;
                 }
-                PrintRaportName(ref graphics, DataTypes.Enums.SETTING_TYPES.DetailReport, ref height2, leftMargin, DataTypes.Enums.SETTING_TYPES.DetailReport, pageWidthMain);
+                PrintRaportName(ref graphics, DataTypes.Enums.SETTING_TYPES.DetailReportName, ref height2, leftMargin, DataTypes.Enums.SETTING_TYPES.NumberDetailReport, pageWidthMain);
                 height2 = height2 + 7;
                 //Print init header
                 PrintMainArray(ref graphics, ref height2, margineRight, leftMargin, rightMargin, enter);

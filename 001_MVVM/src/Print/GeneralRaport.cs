@@ -94,7 +94,7 @@ namespace MVVM.Print
                     y += imageLogo.Size.Height + heightOfRow * 2;
                 }
 
-                PrintRaportName(ref graphics, SETTING_TYPES.GENERAL_FIELD_DESCRIPTION_ON_GENERAL_RAPORT, ref y, marginLeft, SETTING_TYPES.GENERAL_FIELD_DESCRIPTION_ON_GENERAL_RAPORT, maxWidth);
+                PrintRaportName(ref graphics, SETTING_TYPES.GeneralReportName, ref y, marginLeft, SETTING_TYPES.NumberGeneralReport, maxWidth);
 
 
                 //Description
@@ -124,6 +124,14 @@ namespace MVVM.Print
         }
         public void PrintToPDF()
         {
+            printSettingExtensionReference = printSettingExtension;
+            printAction = true;
+            pdoc = new PrintDocument();
+            pdoc.PrintPage += Pdoc_PrintPage;
+            if (PrintDocumentToPDF(pdoc))
+                SaveRaportNumber(SETTING_TYPES.NumberGeneralReport);
+            PrintMain.correctNumber = 0;
+            PrintMain.currentRaportNumber = 1;
         }
 
         /// <summary>
@@ -159,7 +167,7 @@ namespace MVVM.Print
                 pdoc.DefaultPageSettings.PaperSource = ps.DefaultPageSettings.PaperSource;
                 pdoc.Print();
 
-                SaveRaportNumber(SETTING_TYPES.GENERAL_NUMBER_OF_SEQUENCE_GENERAL_RAPORT);
+                SaveRaportNumber(SETTING_TYPES.NumberGeneralReport);
             }
             // The shared base counters are reset after every attempt, printed or cancelled, so the
             // next report starts numbering at 1.
@@ -227,6 +235,47 @@ namespace MVVM.Print
 
         public void test(object sender, EventArgs e)
         {
+        }
+
+        /// <summary>
+        /// The table of the tests: a header row, then one row per test from numberOfSkipTest on
+        /// (ID, localization, test date, next test date, verdict), then the approval line. Returns
+        /// true when the page is full and the rows go on on the next page.
+        /// </summary>
+        protected override bool PrintInspection(ref Graphics graphics, ref float height, int pageWidth, int margineLeft, float enter, float pageHeight)
+        {
+            int sizeOfColumn = (pageWidth - margineLeft) / 5;
+            using (Database.DatabaseConnection dbCon = new Database.DatabaseConnection())
+            {
+                Database.Controllers.ClientControllerManager manager = dbCon.DbClient.ClientControllerManager;
+                Test[] tests = GetTreeElementTest(GetTreeDevice(), dbCon);
+                graphics.DrawLine(pen, new PointF(margineLeft, height), new PointF(pageWidth, height));
+                DrawRow(ref graphics, ref height, margineLeft, enter, new GeneralRaportExtension { Id = Resource.ID, Localization = Resource.Localization, TestDate = Resource.TestDate, NextTestDate = Resource.TestNextDate, Evaluation = Resource.Verdict }, sizeOfColumn);
+                graphics.DrawLine(pen, new PointF(margineLeft, height), new PointF(pageWidth, height));
+                for (; numberOfSkipTest < tests.Length; numberOfSkipTest++)
+                {
+                    Tree device = manager.TreeControllers.GetTreeById(tests[numberOfSkipTest].TreeId);
+                    TreeDetails nextTestDate = manager.TreeDetailsControllers.GetTreeDetails().FirstOrDefault(x => x.TreeId == device.Id && x.Key == TREE_DETAILS_DEVICE_TYPES.NextTestDate.ToString());
+                    DrawRow(ref graphics, ref height, margineLeft, enter, new GeneralRaportExtension
+                    {
+                        Id = device.ShortName,
+                        Localization = GetLocationOfDevice(device.Id, ref manager),
+                        TestDate = tests[numberOfSkipTest].TestDate.ToString(DataTypes.Constants.DateFormat),
+                        NextTestDate = nextTestDate != null && DateTime.TryParse(nextTestDate.Value, out DateTime next) ? next.ToString(DataTypes.Constants.DateFormat) : "",
+                        Evaluation = VerdictDictionary.GetValueName((EVALUATION)tests[numberOfSkipTest].Evaluation)
+                    }, sizeOfColumn);
+                    graphics.DrawLine(pen, new PointF(margineLeft, height), new PointF(pageWidth, height));
+                    if (CheckIfEndOfPage(height, pageHeight))
+                    {
+                        numberOfSkipTest++;
+                        return true;
+                    }
+                }
+            }
+            numberOfSkipTest = 0;
+            height += enter;
+            PrintApproved(ref graphics, ref height, pageWidth, margineLeft, enter, pageHeight);
+            return false;
         }
 
         /// <summary>

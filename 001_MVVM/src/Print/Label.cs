@@ -32,7 +32,7 @@ namespace MVVM.Print
     {
         public List<PrintQueue> PrintersList { get; private set; }
 
-        private PageMediaSizeName paperType = PageMediaSizeName.Default;
+        private PageMediaSizeName paperType = PageMediaSizeName.Unknown;
         public PageMediaSizeName PaperType { get => paperType; set => paperType = value; }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace MVVM.Print
 
         /// <summary>
         /// Collects the label fields for a device. These are the newest test's date and verdict,
-        /// the serial number, the manufacture date, owner contact details and a logo.
+        /// the serial number, the next test date, owner contact details and a logo.
         /// </summary>
         private object PrepareData(Tree itemNode)
         {
@@ -124,12 +124,12 @@ namespace MVVM.Print
             Image256x256 imageSaver = new Image256x256(256, 256);
 
             Setting setingLogo = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.
-                              GetSettingByType(SETTING_TYPES.GENERAL_SATO_LABEL_LOGO);
+                              GetSettingByType(SETTING_TYPES.LOGO);
 
             BitmapImage bitmapFooter = new BitmapImage();
 
-            // The label logo setting is preferred. When it is missing, the full footer image is
-            // used instead; that setting must exist and hold Base64 image data.
+            // The logo of the logo screen is preferred. When it is missing, the program's default
+            // image is used instead; that setting must exist and hold Base64 image data.
             if (setingLogo != null)
             {
                 bitmapFooter = imageSaver.ConvertImageToBitMapImage(Convert.FromBase64String(setingLogo.Value));
@@ -137,7 +137,7 @@ namespace MVVM.Print
             else
             {
                 setingLogo = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.
-                                       GetSettingByType(SETTING_TYPES.GENERAL_FOOTER_FULL);
+                                       GetSettingByType(SETTING_TYPES.IMAGE);
 
                 bitmapFooter = imageSaver.ConvertImageToBitMapImage(Convert.FromBase64String(setingLogo.Value));
             }
@@ -153,13 +153,14 @@ namespace MVVM.Print
             }
             var serialNumber = items.FirstOrDefault(x => x.Key == TREE_DETAILS_DEVICE_TYPES.SERIAL_NUMBER.ToString());
 
-            var manufactureDate = items.FirstOrDefault(x => x.Key == TREE_DETAILS_DEVICE_TYPES.MANUFACTURE_DATE.ToString());
+            var manufactureDate = items.FirstOrDefault(x => x.Key == TREE_DETAILS_DEVICE_TYPES.NextTestDate.ToString());
             var inventoryNumber = string.Empty;
 
             if (manufactureDate != null && manufactureDate.Value != string.Empty)
             {
-                // Next2 shows the manufacture date, parsed with the current culture and
-                // reformatted with Constants.DateFormat. An unparsable value throws.
+                // Next2 shows the next test date (set from the cycle when a test is saved), parsed
+                // with the current culture and reformatted with Constants.DateFormat. An
+                // unparsable value throws.
                 inventoryNumber = Convert.ToDateTime(manufactureDate.Value).ToString(Constants.DateFormat);
             }
 

@@ -6,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using static DataTypes.Enums;
+using DataTypes.Enums;
 
 namespace MVVM.Print
 {

@@ -1,11 +1,8 @@
 using DataTypes.Enums;
-using DataTypes.Filters;
-using DataTypes.Other;
 using Database;
 using Domain.Client;
 using Domain.Settings;
 using MVVM.Interfaces;
-using PrintTextSample;
 using Spire.Barcode;
 using System;
 using System.Collections.Generic;
@@ -14,8 +11,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Linq;
 using System.Printing;
-using helpers;
-using Helpers.Other.SummaryStringLimit;
 using Helpers;
 using System.Drawing.Printing;
 using System.Windows.Forms;
@@ -214,11 +209,11 @@ namespace MVVM.Print
             // every column has been drawn.
             float startHeightTemp = startHeight;
             DrawColumnInRow(ref graphics, testName, startHeight, enter, (int)(0.30f * pageWidth), ref startTempHeight, tempStartWidth);
-            DrawColumnInRow(ref graphics, shortName, startHeight, enter, (int)(0.10f * pageWidth), ref startTempHeight, 0.30f * pageWidth + margineLeft, center: true);
-            DrawColumnInRow(ref graphics, unit, startHeight, enter, (int)(0.10f * pageWidth), ref startTempHeight, 0.40f * pageWidth + margineLeft, center: true);
-            DrawColumnInRow(ref graphics, measuredValue, startHeight, enter, (int)(0.20f * pageWidth), ref startTempHeight, 0.50f * pageWidth + margineLeft, center: true);
-            DrawColumnInRow(ref graphics, limit, startHeight, enter, (int)(0.15f * pageWidth), ref startTempHeight, 0.70f * pageWidth + margineLeft, center: true);
-            DrawColumnInRow(ref graphics, evaluate, startHeight, enter, (int)(0.15f * pageWidth), ref startTempHeight, 0.85f * pageWidth + margineLeft, center: true);
+            DrawColumnInRow(ref graphics, shortName, startHeight, enter, (int)(0.10f * pageWidth), ref startTempHeight, 0.30f * pageWidth + margineLeft, inCenter: true);
+            DrawColumnInRow(ref graphics, unit, startHeight, enter, (int)(0.10f * pageWidth), ref startTempHeight, 0.40f * pageWidth + margineLeft, inCenter: true);
+            DrawColumnInRow(ref graphics, measuredValue, startHeight, enter, (int)(0.20f * pageWidth), ref startTempHeight, 0.50f * pageWidth + margineLeft, inCenter: true);
+            DrawColumnInRow(ref graphics, limit, startHeight, enter, (int)(0.15f * pageWidth), ref startTempHeight, 0.70f * pageWidth + margineLeft, inCenter: true);
+            DrawColumnInRow(ref graphics, evaluate, startHeight, enter, (int)(0.15f * pageWidth), ref startTempHeight, 0.85f * pageWidth + margineLeft, inCenter: true);
 
             // The caller continues below this row, and the bottom border is drawn at this same
             // height.
@@ -276,7 +271,7 @@ namespace MVVM.Print
                           ref top,
                           pageWidthMinusMargines,
                           enter, 
-                          center: false, underline:false);
+                          inCenter: false, isBoldFont: false);
 
             // Each of the three checkbox columns begins at the same tmpTop. maxTopValue keeps the
             // lowest text bottom so the section ends below the longest wrapped label.
@@ -295,7 +290,7 @@ namespace MVVM.Print
                           ref top,
                           (int)(availableColumnWidth),
                           enter,
-                          underline:false);
+                          isBoldFont: false);
 
             startWidth += availableColumnWidth;
             if (maxTopValue < top)
@@ -311,7 +306,7 @@ namespace MVVM.Print
                   ref top,
                   (int)(availableColumnWidth),
                   enter,
-                  underline:false);
+                  isBoldFont: false);
 
             startWidth += availableColumnWidth;
             if (maxTopValue < top)
@@ -326,7 +321,7 @@ namespace MVVM.Print
           ref top,
           pageWidthMinusMargines - (int)startWidth,
           enter,
-          underline:false);
+          isBoldFont: false);
 
             if (maxTopValue < top)
                 maxTopValue = top;
@@ -362,7 +357,7 @@ namespace MVVM.Print
 
         /// <summary>
         /// Returns the value of the first detail whose Key matches. For "Date" and
-        /// "DateOfNextTest", only the first space-separated word is kept (e.g. "2024-05-01
+        /// NextTestDate, only the first space-separated word is kept (e.g. "2024-05-01
         /// 00:00:00" gives "2024-05-01"); a value with three or more words gives an empty string.
         /// </summary>
         private string GetDeviceDetailValue(string key, TreeDetails[] treeDetails)
@@ -371,7 +366,7 @@ namespace MVVM.Print
             {
                 if (item.Key == key)
                 {
-                    if (key == "DateOfNextTest" || key == "Date")
+                    if (key == TREE_DETAILS_DEVICE_TYPES.NextTestDate.ToString() || key == "Date")
                     {
                         if (string.IsNullOrEmpty(item.Value))
                             return string.Empty;
@@ -448,7 +443,7 @@ namespace MVVM.Print
             // right of the measured widths of the pieces before it.
             startTempHeight = heightStart;
 
-            string term = GetDeviceDetailValue("TestInterval", deviceDetails);
+            string term = GetDeviceDetailValue(TREE_DETAILS_DEVICE_TYPES.CYCLE.ToString(), deviceDetails);
 
             if (string.IsNullOrEmpty(term))
                 term = "-";
@@ -458,7 +453,7 @@ namespace MVVM.Print
                         ref startTempHeight,
                         pageWidthMinusMargines,
                         enter,
-                        underline: true);
+                        isBoldFont: true);
 
             float ySize = graphics.MeasureString(term, FontSize).Width;
             float EditWidth2 = graphics.MeasureString(LangDictionary.Properties.Resource.PATRaport2Months, FontSize).Width;
@@ -480,16 +475,16 @@ namespace MVVM.Print
                        ref startTempHeight,
                        pageWidthMinusMargines,
                        enter,
-                       underline: true);
+                       isBoldFont: true);
             float zSize = graphics.MeasureString(LangDictionary.Properties.Resource.PATRaport2NextTestTerm, FontSize).Width;
             startTempHeight = heightStart;
 
-            DrawStringInRectangle(ref graphics, GetDeviceDetailValue("DateOfNextTest", deviceDetails),
+            DrawStringInRectangle(ref graphics, GetDeviceDetailValue(TREE_DETAILS_DEVICE_TYPES.NextTestDate.ToString(), deviceDetails),
          margineLeft + xSize + ySize + EditWidth2 + zSize + 50,
                        ref startTempHeight,
                        pageWidthMinusMargines,
                        enter,
-                       underline: true);
+                       isBoldFont: true);
             #endregion
             graphics.DrawLine(thickPen, new PointF(margineLeft, startTempHeight), new PointF(pageWidth - margineRight, startTempHeight));
 
@@ -500,7 +495,7 @@ namespace MVVM.Print
                                    ref startTempHeight,
                                    pageWidthMinusMargines - margineRight,
                                    enter,
-                                   center: true, underline: true);
+                                   inCenter: true, isBoldFont: true);
             // 12.1
             heightStart = startTempHeight;
 
@@ -532,7 +527,7 @@ namespace MVVM.Print
                                    ref startTempHeight,
                                    pageWidthMinusMargines,
                                    enter,
-                                   underline: true);
+                                   isBoldFont: true);
 
             #endregion
 
@@ -645,7 +640,7 @@ namespace MVVM.Print
                                                        margineLeft,
                                                        ref startHeight,
                                                        (int)width,
-                                                       enter,underline:true);
+                                                       enter,isBoldFont: true);
                 DrawStringInRectangle(ref graphics, Registration.GetFullInfo(),
                                                        margineLeft,
                                                        ref startHeight,
@@ -659,7 +654,7 @@ namespace MVVM.Print
                                                        leftHeight,
                                                        ref startHeight,
                                                        (int)width,
-                                                       enter,underline:true);
+                                                       enter,isBoldFont: true);
                 // Each empty client field is skipped, so the lines below move up with no gaps
                 // left.
                 if (tree.Name != "")
@@ -729,8 +724,8 @@ namespace MVVM.Print
             string measurementType = this.printSettingExtension.MeasurementType;
             string demandNumber = LangDictionary.Properties.Resource.PATRaport2DemandNumber + " " + this.printSettingExtension.DemandNumber;
 
-            Setting setting = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.REPORT_TITLE);
-            // If no REPORT_TITLE setting is stored, the built-in default title is used.
+            Setting setting = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.PATReportName2);
+            // If no PATReportName2 setting is stored, the built-in default title is used.
             string raportTitle = setting == null ? "Raport PAT II" : setting.Value;
 
             float xSize = graphics.MeasureString(measurementType, fontBoldHeaders).Width;
@@ -763,7 +758,7 @@ namespace MVVM.Print
                                                        ref height,
                                                        pageWidth,
                                                        enter,
-                                                       underline: true);
+                                                       isBoldFont: true);
             DrawStringInRectangle(ref graphics, GetDeviceDetailValue("ShortName", deviceDetails),
                                                        margineLeft + yEditWidth,
                                                        ref startHeight,
@@ -781,7 +776,7 @@ namespace MVVM.Print
                                                        ref height,
                                                        pageWidth,
                                                        enter,
-                                                       underline: true);
+                                                       isBoldFont: true);
             DrawStringInRectangle(ref graphics, GetDeviceDetailValue("Name", deviceDetails),
                                                        margineLeft + yEditWidth,
                                                        ref startHeight,
@@ -796,18 +791,18 @@ namespace MVVM.Print
                                                        ref height,
                                                        pageWidth,
                                                        enter,
-                                                       underline: true);
-            DrawStringInRectangle(ref graphics, GetDeviceDetailValue("DeviceClass", deviceDetails),
+                                                       isBoldFont: true);
+            DrawStringInRectangle(ref graphics, GetDeviceDetailValue(TREE_DETAILS_DEVICE_TYPES.CLASS.ToString(), deviceDetails),
                                                        margineLeft + yEditWidth,
                                                        ref startHeight,
                                                        pageWidth,
                                                        enter);
-            DrawStringInRectangle(ref graphics, LangDictionary.Properties.Resource.PATRaport2ProcedureNumber + " " + GetDeviceDetailValue("AutoTestMethod", deviceDetails),
+            DrawStringInRectangle(ref graphics, LangDictionary.Properties.Resource.PATRaport2ProcedureNumber + " " + GetDeviceDetailValue(TREE_DETAILS_DEVICE_TYPES.AUTOTEST_METHOD.ToString(), deviceDetails),
                                                        margineLeft,
                                                        ref startHeight,
                                                        pageWidth,
                                                        enter,
-                                                       underline: true);
+                                                       isBoldFont: true);
 
 
             yEditWidth = graphics.MeasureString(LangDictionary.Properties.Resource.PATRaport2MeasurementDate + " ", FontSizeBold).Width;
@@ -817,7 +812,7 @@ namespace MVVM.Print
                                                        ref height,
                                                        pageWidth,
                                                        enter,
-                                                       underline: true);
+                                                       isBoldFont: true);
             DrawStringInRectangle(ref graphics, test.TestDate.ToString(DataTypes.Constants.DateFormat),
                                                        margineLeft + yEditWidth,
                                                        ref startHeight,
@@ -839,8 +834,8 @@ namespace MVVM.Print
                                                       ref height,
                                                       pageWidth - margineRight,
                                                       enter,
-                                                      brush: Brushes.LightGray,
-                                                      center: true);
+                                                      rectangleColorFill: Brushes.LightGray,
+                                                      inCenter: true);
             // end first + start second
             graphics.DrawLine(pen, new PointF(margineLeft, height), new PointF(pageWidth, height));
             // left vertical

@@ -34,41 +34,41 @@ namespace MVVM.Print
             // The order of these checks fixes the order of the cells, left to right then top to
             // bottom. The lookup key is the enum name as text, so it must match the settings key
             // exactly.
-            if (IsChecked(TREE_DETAILS_DEVICE_TYPES.Manufacturer.ToString()))
-                checkBoxes.Add(GetSettings(TREE_DETAILS_DEVICE_TYPES.Manufacturer.ToString()));
+            if (IsChecked(TREE_DETAILS_DEVICE_TYPES.MANUFACTURER.ToString()))
+                checkBoxes.Add(GetSettings(TREE_DETAILS_DEVICE_TYPES.MANUFACTURER.ToString()));
 
-            if (IsChecked(TREE_DETAILS_DEVICE_TYPES.Model.ToString()))
-                checkBoxes.Add(GetSettings(TREE_DETAILS_DEVICE_TYPES.Model.ToString()));
+            if (IsChecked(TREE_DETAILS_DEVICE_TYPES.MODEL.ToString()))
+                checkBoxes.Add(GetSettings(TREE_DETAILS_DEVICE_TYPES.MODEL.ToString()));
 
-            if (IsChecked(TREE_DETAILS_DEVICE_TYPES.SerialNumber.ToString()))
-                checkBoxes.Add(GetSettings(TREE_DETAILS_DEVICE_TYPES.SerialNumber.ToString()));
+            if (IsChecked(TREE_DETAILS_DEVICE_TYPES.SERIAL_NUMBER.ToString()))
+                checkBoxes.Add(GetSettings(TREE_DETAILS_DEVICE_TYPES.SERIAL_NUMBER.ToString()));
 
-            if (IsChecked(TREE_DETAILS_DEVICE_TYPES.YearOfManufacture.ToString()))
-                checkBoxes.Add(GetSettings(TREE_DETAILS_DEVICE_TYPES.YearOfManufacture.ToString()));
+            if (IsChecked(TREE_DETAILS_DEVICE_TYPES.YEAR_OF_MANUFACTURE.ToString()))
+                checkBoxes.Add(GetSettings(TREE_DETAILS_DEVICE_TYPES.YEAR_OF_MANUFACTURE.ToString()));
 
-            if (IsChecked(TREE_DETAILS_DEVICE_TYPES.CurrentNominal.ToString()))
-                checkBoxes.Add(GetSettings(TREE_DETAILS_DEVICE_TYPES.CurrentNominal.ToString()));
+            if (IsChecked(TREE_DETAILS_DEVICE_TYPES.NOMINAL_I.ToString()))
+                checkBoxes.Add(GetSettings(TREE_DETAILS_DEVICE_TYPES.NOMINAL_I.ToString()));
 
-            if (IsChecked(TREE_DETAILS_DEVICE_TYPES.VoltageNominal.ToString()))
-                checkBoxes.Add(GetSettings(TREE_DETAILS_DEVICE_TYPES.VoltageNominal.ToString()));
+            if (IsChecked(TREE_DETAILS_DEVICE_TYPES.VOLTAGE.ToString()))
+                checkBoxes.Add(GetSettings(TREE_DETAILS_DEVICE_TYPES.VOLTAGE.ToString()));
 
-            if (IsChecked(TREE_DETAILS_DEVICE_TYPES.PowerNominal.ToString()))
-                checkBoxes.Add(GetSettings(TREE_DETAILS_DEVICE_TYPES.PowerNominal.ToString()));
+            if (IsChecked(TREE_DETAILS_DEVICE_TYPES.POWER.ToString()))
+                checkBoxes.Add(GetSettings(TREE_DETAILS_DEVICE_TYPES.POWER.ToString()));
 
-            if (IsChecked(TREE_DETAILS_DEVICE_TYPES.RemasteringDescription.ToString()))
-                checkBoxes.Add(GetSettings(TREE_DETAILS_DEVICE_TYPES.RemasteringDescription.ToString()));
+            if (IsChecked(TREE_DETAILS_DEVICE_TYPES.DESCRIPTION.ToString()))
+                checkBoxes.Add(GetSettings(TREE_DETAILS_DEVICE_TYPES.DESCRIPTION.ToString()));
 
-            if (IsChecked(TREE_DETAILS_DEVICE_TYPES.Description1.ToString()))
-                checkBoxes.Add(GetSettings(TREE_DETAILS_DEVICE_TYPES.Description1.ToString()));
+            if (IsChecked(TREE_DETAILS_DEVICE_TYPES.DESCRIPTION1.ToString()))
+                checkBoxes.Add(GetSettings(TREE_DETAILS_DEVICE_TYPES.DESCRIPTION1.ToString()));
 
-            if (IsChecked(TREE_DETAILS_DEVICE_TYPES.Description2.ToString()))
-                checkBoxes.Add(GetSettings(TREE_DETAILS_DEVICE_TYPES.Description2.ToString()));
+            if (IsChecked(TREE_DETAILS_DEVICE_TYPES.DESCRIPTION2.ToString()))
+                checkBoxes.Add(GetSettings(TREE_DETAILS_DEVICE_TYPES.DESCRIPTION2.ToString()));
 
-            if (IsChecked(TREE_DETAILS_DEVICE_TYPES.Description3.ToString()))
-                checkBoxes.Add(GetSettings(TREE_DETAILS_DEVICE_TYPES.Description3.ToString()));
+            if (IsChecked(TREE_DETAILS_DEVICE_TYPES.DESCRIPTION3.ToString()))
+                checkBoxes.Add(GetSettings(TREE_DETAILS_DEVICE_TYPES.DESCRIPTION3.ToString()));
 
-            if (IsChecked(TREE_DETAILS_DEVICE_TYPES.Cycle.ToString()))
-                checkBoxes.Add(GetSettings(TREE_DETAILS_DEVICE_TYPES.Cycle.ToString()));
+            if (IsChecked(TREE_DETAILS_DEVICE_TYPES.CYCLE.ToString()))
+                checkBoxes.Add(GetSettings(TREE_DETAILS_DEVICE_TYPES.CYCLE.ToString()));
 
             // a holds a pending left pair and b a right pair; both are cleared once a row is drawn
             // so the next item starts a new row.
@@ -145,31 +145,31 @@ namespace MVVM.Print
         {
             switch (type)
             {
-                case TREE_DETAILS_DEVICE_TYPES.Manufacturer:
+                case TREE_DETAILS_DEVICE_TYPES.MANUFACTURER:
                     return LangDictionary.Properties.Resource.Manufacturer;
-                case TREE_DETAILS_DEVICE_TYPES.Model:
+                case TREE_DETAILS_DEVICE_TYPES.MODEL:
                     return LangDictionary.Properties.Resource.Model;
-                case TREE_DETAILS_DEVICE_TYPES.SerialNumber:
+                case TREE_DETAILS_DEVICE_TYPES.SERIAL_NUMBER:
                     return LangDictionary.Properties.Resource.SerialNumber;
-                case TREE_DETAILS_DEVICE_TYPES.YearOfManufacture:
+                case TREE_DETAILS_DEVICE_TYPES.YEAR_OF_MANUFACTURE:
                     return LangDictionary.Properties.Resource.YearOfManufacture;
-                case TREE_DETAILS_DEVICE_TYPES.CurrentNominal:
+                case TREE_DETAILS_DEVICE_TYPES.NOMINAL_I:
                     return LangDictionary.Properties.Resource.NominalIWithUnit;
-                case TREE_DETAILS_DEVICE_TYPES.VoltageNominal:
+                case TREE_DETAILS_DEVICE_TYPES.VOLTAGE:
                     return LangDictionary.Properties.Resource.VoltageWithUnit;
-                case TREE_DETAILS_DEVICE_TYPES.PowerNominal:
+                case TREE_DETAILS_DEVICE_TYPES.POWER:
                     return LangDictionary.Properties.Resource.PowerWithUnit;
-                case TREE_DETAILS_DEVICE_TYPES.Description1:
+                case TREE_DETAILS_DEVICE_TYPES.DESCRIPTION1:
                     return LangDictionary.Properties.Resource.Description1;
-                case TREE_DETAILS_DEVICE_TYPES.Description2:
+                case TREE_DETAILS_DEVICE_TYPES.DESCRIPTION2:
                     return LangDictionary.Properties.Resource.Description2;
-                case TREE_DETAILS_DEVICE_TYPES.Description3:
+                case TREE_DETAILS_DEVICE_TYPES.DESCRIPTION3:
                     return LangDictionary.Properties.Resource.Description3;
-                case TREE_DETAILS_DEVICE_TYPES.Cycle:
+                case TREE_DETAILS_DEVICE_TYPES.CYCLE:
                     return LangDictionary.Properties.Resource.Cycle;
                 case TREE_DETAILS_DEVICE_TYPES.Date:
                     return LangDictionary.Properties.Resource.Date;
-                case TREE_DETAILS_DEVICE_TYPES.RemasteringDescription:
+                case TREE_DETAILS_DEVICE_TYPES.DESCRIPTION:
                     return LangDictionary.Properties.Resource.Description;
                 default:
                     return String.Empty;
@@ -281,17 +281,17 @@ namespace MVVM.Print
 
         /// <summary>
         /// The custom logo takes precedence, with the basic image used when it is absent. Nothing
-        /// is shown unless the ShowPrintLogo setting parses as true.
+        /// is shown unless the PRINT_ON_REPORTS_LOGO setting parses as true.
         /// </summary>
         protected override System.Drawing.Image PrintLogo()
         {
             try
             {
-                var logo = Database.DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.Logo);
+                var logo = Database.DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.LOGO);
                 if (logo == null)
                     logo =
-                        Database.DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.BasicImage);
-                var showPrintLogo = Database.DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.ShowPrintLogo);
+                        Database.DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.IMAGE);
+                var showPrintLogo = Database.DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.PRINT_ON_REPORTS_LOGO);
 
                 if (showPrintLogo != null && Convert.ToBoolean(showPrintLogo.Value) && logo != null)
                 {
@@ -316,7 +316,7 @@ namespace MVVM.Print
         public void PrintToPDF()
         {
 
-            var pdfPath = Database.DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.PDFFIleName);
+            var pdfPath = Database.DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.PDF_FILE_NAME_TYPES);
 
             // Printer names are matched with both capitalisations of the driver name.
             var printQueue = GetAllAvailablePrinters().Where(x => x.Contains("Microsoft Print To PDF") || x.Contains("Microsoft Print to PDF")).FirstOrDefault();
@@ -332,7 +332,7 @@ namespace MVVM.Print
                         // these settings.
                         printSettingExtensionReference = printSettingExtension;
 
-                        if (Convert.ToBoolean(Database.DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.ROpenFolderAfterExportPDF).Value))
+                        if (Convert.ToBoolean(Database.DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.CATALOG_CONTAINING_PDF_OPEN).Value))
                         {
                             System.Diagnostics.Process.Start(folderBrowserDialog1.SelectedPath);
                         }
@@ -358,7 +358,7 @@ namespace MVVM.Print
                             var name = "";
 
 
-                            // The PDFFIleName setting chooses the file name. "Name" adds the loop
+                            // The PDF_FILE_NAME_TYPES setting chooses the file name. "Name" adds the loop
                             // index because device names may repeat, while "ID" uses the short
                             // name alone. Any other value leaves the name empty.
                             switch (pdfPath.Value)

@@ -5,15 +5,12 @@ using System.Drawing;
 using System.Drawing.Printing;
 using System.Drawing.Text;
 using Domain.Client;
-using Domain.Measurements;
 using DataTypes;
-using Domain.Database.Repository;
-using Domain.ApplicationSettings.Session;
 using System.Windows.Forms;
 
 namespace MVVM.Print
 {
-    internal class PATRaport2 : PrintMain, IPrintRaport
+    internal partial class PATRaport2 : PrintMain, IPrintRaport
     {
         private int numberOfSkipDevice = 0;
         private int numberOfSkipTest = 0;

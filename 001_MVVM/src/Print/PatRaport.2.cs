@@ -1,8 +1,6 @@
 using DataTypes;
-using DataTypes.Documentation;
 using LangDictionary.Properties;
 using MVVM.Interfaces;
-using MVVM.TestPattern;
 using System;
 using System.Drawing;
 

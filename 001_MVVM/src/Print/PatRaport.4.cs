@@ -117,7 +117,7 @@ namespace MVVM.Print
             // FirstOrDefault returns null when the setting key is absent, and reading IsChecked
             // then throws. Every print setting checked this way must therefore exist in
             // printSettingExtension.Settings.
-            if (printSettingExtension.Settings.Where(x => x.Key == SETTING_TYPES.PrintInstrumentNameAndSerialNumber.ToString()).FirstOrDefault().IsChecked)
+            if (printSettingExtension.Settings.Where(x => x.Key == SETTING_TYPES.PRINTING_SUMMARY_SECTION_METER.ToString()).FirstOrDefault().IsChecked)
             {
                 DrawColumnInRow(ref graphics, Resource.Meter + ":", height, enter, columnSize, ref testHeight2, testHeight3);
 
@@ -142,7 +142,7 @@ namespace MVVM.Print
                 testHeight3 -= columnSize;
             }
 
-            if (printSettingExtension.Settings.Where(x => x.Key == SETTING_TYPES.PrintInstrumentCalibrationDate.ToString()).FirstOrDefault().IsChecked)
+            if (printSettingExtension.Settings.Where(x => x.Key == SETTING_TYPES.PRINTING_SUMMARY_INSPECTION_DATE_DUEDATE.ToString()).FirstOrDefault().IsChecked)
             {
                 DrawColumnInRow(ref graphics, Resource.DateOfNextCalibration + ":", height, enter, columnSize, ref testHeight2, testHeight3);
 
@@ -271,7 +271,7 @@ namespace MVVM.Print
         {
             float testHeight = height;
 
-            if (printSettingExtension.Settings.Where(x => x.Key == SETTING_TYPES.PrintInspectorPhotoAndSignature.ToString()).FirstOrDefault().IsChecked)
+            if (printSettingExtension.Settings.Where(x => x.Key == SETTING_TYPES.PRINTING_SUMMARY_STATEMENT_STAMP.ToString()).FirstOrDefault().IsChecked)
             {
                 Image stamp = GetInspectorAttachment(inspector);
                 if (stamp != null)
@@ -288,7 +288,7 @@ namespace MVVM.Print
 
             }
 
-            if (printSettingExtension.Settings.Where(x => x.Key == SETTING_TYPES.PrintSigneDesignatedPerson.ToString()).FirstOrDefault().IsChecked)
+            if (printSettingExtension.Settings.Where(x => x.Key == SETTING_TYPES.PRINTING_REPORT_APPROVED_SIGNATURE.ToString()).FirstOrDefault().IsChecked)
             {
                 // The approval line goes below the stamp area. The local testHeight is what moves,
                 // and the caller's height stays where PrintSummary left it.
@@ -325,7 +325,7 @@ namespace MVVM.Print
 
             height = testHeight;
 
-            if (printSettingExtension.Settings.Where(x => x.Key == SETTING_TYPES.PrintInspectorPermitId.ToString()).FirstOrDefault().IsChecked)
+            if (printSettingExtension.Settings.Where(x => x.Key == SETTING_TYPES.PRINTING_SUMMARY_PERMIT_ID.ToString()).FirstOrDefault().IsChecked)
             {
                 DrawColumnInRow(ref graphics, Resource.PermitID + ":", height, enter, columnSize, ref testHeight,
                     margineLeft);
@@ -336,7 +336,7 @@ namespace MVVM.Print
                 height = testHeight;
             }
 
-            if (printSettingExtension.Settings.Where(x => x.Key == SETTING_TYPES.PrintInspectorPermitExpiration.ToString()).FirstOrDefault().IsChecked)
+            if (printSettingExtension.Settings.Where(x => x.Key == SETTING_TYPES.PRINTING_SUMMARY_PERMIT_DUEDATE.ToString()).FirstOrDefault().IsChecked)
             {
                 DrawColumnInRow(ref graphics, Resource.ExpirationDateOfPermit + ":", height, enter, columnSize * 2, ref testHeight,
                     margineLeft);
@@ -351,7 +351,7 @@ namespace MVVM.Print
                 height = testHeight;
             }
 
-            if (printSettingExtension.Settings.Where(x => x.Key == SETTING_TYPES.PrintInspectorPermitEMail.ToString()).FirstOrDefault().IsChecked)
+            if (printSettingExtension.Settings.Where(x => x.Key == SETTING_TYPES.PRINTING_SUMMARY_CLIENT_EMAIL.ToString()).FirstOrDefault().IsChecked)
             {
                 DrawColumnInRow(ref graphics, Resource.Email + ":", height, enter, columnSize, ref testHeight,
                     margineLeft);
@@ -362,7 +362,7 @@ namespace MVVM.Print
                 height = testHeight;
             }
             
-            if (printSettingExtension.Settings.Where(x => x.Key == SETTING_TYPES.PrintInspectorPermitPhoneNumber.ToString()).FirstOrDefault().IsChecked)
+            if (printSettingExtension.Settings.Where(x => x.Key == SETTING_TYPES.PRINTING_SUMMARY_CLIENT_PHONE.ToString()).FirstOrDefault().IsChecked)
             {
                 DrawColumnInRow(ref graphics, Resource.PhoneNumber + ":", height, enter, columnSize, ref testHeight,
                     margineLeft);

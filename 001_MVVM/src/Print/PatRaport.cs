@@ -113,7 +113,7 @@ namespace MVVM.Print
                     print += image.Height + (2 * enter);
                 }
 
-                PrintRaportName(ref graphics, SETTING_TYPES.PatReport, ref print, margineLeft, SETTING_TYPES.PatReport, with);
+                PrintRaportName(ref graphics, SETTING_TYPES.PATReportName, ref print, margineLeft, SETTING_TYPES.NumberPATReport, with);
                 // A fixed 7-unit gap between the report name and the summary table.
                 print += 7;
                 PrintMainArray(ref graphics, ref print, with, margineLeft, margineRight, enter);
@@ -148,7 +148,7 @@ namespace MVVM.Print
         /// </summary>
         public void PrintToPDF()
         {
-            Setting setting = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.pdfNameAs);
+            Setting setting = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.PDF_FILE_NAME_TYPES);
             // The PDF export prints through the Windows "Microsoft Print to PDF" printer. Both
             // spellings of the name are matched. If no such printer is found, only the warning is
             // shown and no files are written.
@@ -166,7 +166,7 @@ namespace MVVM.Print
                     {
 
                         printSettingExtensionReference = printSettingExtension;
-                        if (Convert.ToBoolean(DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.OpenFoldaerAfterPDF).Value))
+                        if (Convert.ToBoolean(DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.CATALOG_CONTAINING_PDF_OPEN).Value))
                         {
                             // When the setting is on, the target folder opens in Explorer before
                             // the files are written.
@@ -197,7 +197,7 @@ namespace MVVM.Print
 
 
                             string path = "";
-                            // The pdfNameAs setting picks the file name. "ID" uses the device
+                            // The PDF_FILE_NAME_TYPES setting picks the file name. "ID" uses the device
                             // ShortName. "Name" uses the device name plus the loop index, so
                             // devices with the same name still get separate files. For any other
                             // value path stays empty.
@@ -253,7 +253,7 @@ namespace MVVM.Print
 
                             // The report number is saved after each device's file, so numbering
                             // carries over between runs.
-                            SaveRaportNumber(SETTING_TYPES.NameReport);
+                            SaveRaportNumber(SETTING_TYPES.NumberPATReport);
                             SaveSettingFilter();
 
 
@@ -305,7 +305,7 @@ namespace MVVM.Print
                 // copied page settings.
                 pdoc.DefaultPageSettings.PaperSource = printerSettings.DefaultPageSettings.PaperSource;
                 pdoc.Print();
-                SaveRaportNumber(SETTING_TYPES.NameReport);
+                SaveRaportNumber(SETTING_TYPES.NumberPATReport);
                 SaveSettingFilter();
             }
 
@@ -389,9 +389,107 @@ namespace MVVM.Print
         }
 
         /// <summary>
+        /// The report of one test of a device per call, from numberOfSkipDevice and numberOfSkipTest
+        /// on: the device's fields, the visual test, the measurements, the pictures (when attachments
+        /// are chosen) and the summary. Returns true when the page is full (the test goes on on the
+        /// next page, without the title) or when another test follows on a new page.
+        /// </summary>
+        private bool PrintHeaderArray(ref Graphics graphics, ref float height, int pageWidth, int margineLeft, float enter, float pageHeight, string cultureInfo)
+        {
+            using (DatabaseConnection dbCon = new DatabaseConnection())
+            {
+                Tree[] devices = GetTreeDevice();
+                SizePrint = devices.Length;
+                if (numberOfSkipTest == 0)
+                    CheckIfNextDeviceHaveTest(devices, numberOfSkipDevice, dbCon);
+                if (numberOfSkipDevice >= devices.Length)
+                {
+                    numberOfSkipDevice = 0;
+                    return false;
+                }
+
+                Tree device = devices[numberOfSkipDevice];
+                Test test = GetTreeElementTest(device, dbCon)[numberOfSkipTest];
+                TreeDetails[] treeDetails = dbCon.DbClient.ClientControllerManager.TreeDetailsControllers.GetTreeDetails().Where(x => x.TreeId == device.Id).ToArray();
+                Value[] values = dbCon.DbClient.ClientControllerManager.ValueControllers.GetValues().Where(x => x.TestId == test.Id).ToArray();
+                int[] valueIds = values.Select(x => x.Id).ToArray();
+                ValueDetails[] details = dbCon.DbClient.ClientControllerManager.ValueDetailsControllers.GetValueDetails().Where(x => valueIds.Contains(x.ValueId)).ToArray();
+                printTitle = false;
+
+                if (!skipHeader)
+                {
+                    // The ID and name fields show the device printed now.
+                    printSettingExtension.Settings.Where(x => x.Key == SETTING_TYPES.DEVICE_ID.ToString()).ToList().ForEach(x => x.Value = device.ShortName);
+                    printSettingExtension.Settings.Where(x => x.Key == SETTING_TYPES.DEVICE_NAME.ToString()).ToList().ForEach(x => x.Value = device.Name);
+                    if (DrawHeaderRow(ref graphics, ref height, pageWidth, margineLeft, enter, pageHeight, treeDetails, cultureInfo))
+                        return true;
+                }
+
+                if (!skipVisualTest)
+                {
+                    ValueDetails visualText = details.FirstOrDefault(x => x.Key == VALUE_DETAILS_TYPES.VAL_VISUAL_TEXT.ToString());
+                    skipVisualTest = true;
+                    // The meter's text holds only name and verdict pairs; the empty comment and the two
+                    // entries after it that DrawVisualTask reads are added.
+                    if (visualText != null && DrawVisualTask(ref graphics, ref height, pageWidth, margineLeft, enter, pageHeight, new { Details = new { Value = visualText.Value + "\u0001\u0002" } }))
+                        return true;
+                }
+
+                if (!skipVisualMeas)
+                {
+                    // Each measured reading gives two entries of its value: the result, then the
+                    // limit with the value's verdict (the layout DrawMeasurement reads).
+                    List<dynamic> measurements = new List<dynamic>();
+                    foreach (Value value in values.Where(x => x.Type != (int)VALUE_TYPES.VISUAL))
+                    {
+                        ValueDetails[] own = details.Where(x => x.ValueId == value.Id).ToArray();
+                        string verdict = own.Where(x => x.Key == VALUE_DETAILS_TYPES.Verdict.ToString()).Select(x => x.Value).FirstOrDefault();
+                        ValueDetails[] readings = own.Where(x => own.Any(l => l.Key == x.Key + "_Limit")).ToArray();
+                        if (!readings.Any())
+                            readings = own.Where(x => x.Key != VALUE_DETAILS_TYPES.Verdict.ToString() && x.Key != VALUE_DETAILS_TYPES.DateTime.ToString()).ToArray();
+                        foreach (ValueDetails reading in readings)
+                        {
+                            string limit = own.Where(x => x.Key == reading.Key + "_Limit").Select(x => x.Value).FirstOrDefault() ?? "---";
+                            measurements.Add(new { value.Id, value.Type, Key = value.Id.ToString(), reading.Value });
+                            measurements.Add(new { value.Id, value.Type, Key = value.Id.ToString(), reading.Value, Details = limit, Verdict = verdict });
+                        }
+                    }
+                    if (DrawMeasurement(ref graphics, ref height, pageWidth, margineLeft, enter, pageHeight, measurements.ToArray(), test))
+                        return true;
+                }
+
+                if (!skipImage)
+                {
+                    TreeDetails[] images = treeDetails.Where(x => x.Key == TREE_DETAILS_DEVICE_TYPES.Picture.ToString()).ToArray();
+                    if (images.Any() && printSettingExtension.Settings.Any(x => x.Key == SETTING_TYPES.ATTACHMENTS.ToString() && x.IsChecked)
+                        && DrawImage(ref graphics, ref height, pageWidth, margineLeft, enter, pageHeight, device.Id, images))
+                        return true;
+                    skipImage = true;
+                }
+
+                DrawSummary(ref graphics, ref height, pageWidth, margineLeft, enter, pageHeight, test,
+                    treeDetails.FirstOrDefault(x => x.Key == TREE_DETAILS_DEVICE_TYPES.NextTestDate.ToString()), cultureInfo);
+
+                // The next test, of this device or of the next device with tests, starts a new page.
+                skipHeader = skipVisualTest = skipVisualMeas = skipImage = false;
+                printTitle = true;
+                numberOfSkipTest++;
+                if (numberOfSkipTest < GetTreeElementTest(device, dbCon).Length)
+                    return true;
+                numberOfSkipTest = 0;
+                numberOfSkipDevice++;
+                CheckIfNextDeviceHaveTest(devices, numberOfSkipDevice, dbCon);
+                if (numberOfSkipDevice < devices.Length)
+                    return true;
+                numberOfSkipDevice = 0;
+                return false;
+            }
+        }
+
+        /// <summary>
         /// Searches from index for the first device that has tests. Each device without tests adds
         /// one to numberOfSkipDevice. Returns false only once numberOfSkipDevice reaches the device
-        /// count. The recursive call's result is not used.
+        /// count.
         /// </summary>
         private bool CheckIfNextDeviceHaveTest(Tree[] device, int index, DatabaseConnection dbCon)
         {
@@ -403,7 +501,7 @@ namespace MVVM.Print
                     if (device.Length <= numberOfSkipDevice)
                         return false;
                     numberOfSkipDevice++;
-                    CheckIfNextDeviceHaveTest(device, index + 1, dbCon);
+                    return CheckIfNextDeviceHaveTest(device, i + 1, dbCon);
                 }
                 else
                     return true;
@@ -572,23 +670,23 @@ namespace MVVM.Print
         {
             Dictionary<string, string> NameType = new Dictionary<string, string>
             {
-                { SETTING_TYPES.DeviceIDPrint.ToString(), LangDictionary.Properties.Resource.ID },
-                { SETTING_TYPES.DeviceNamePrint.ToString(), LangDictionary.Properties.Resource.Name },
-                { TREE_DETAILS_DEVICE_TYPES.SerialNumber.ToString(),LangDictionary.Properties.Resource.SerialNumber},
-                { TREE_DETAILS_DEVICE_TYPES.Manufacturer.ToString(),LangDictionary.Properties.Resource.Manufacturer},
-                { TREE_DETAILS_DEVICE_TYPES.Model.ToString(),LangDictionary.Properties.Resource.Model},
-                { TREE_DETAILS_DEVICE_TYPES.YearOfManufacture.ToString(),LangDictionary.Properties.Resource.YearOfManufacture},
-                { TREE_DETAILS_DEVICE_TYPES.SafetyClass.ToString(),LangDictionary.Properties.Resource.Class},
-                { TREE_DETAILS_DEVICE_TYPES.ControlPeriod.ToString(),LangDictionary.Properties.Resource.Cycle},
-                { TREE_DETAILS_DEVICE_TYPES.NominalCurrent.ToString(),LangDictionary.Properties.Resource.NominalIWithUnit},
-                { TREE_DETAILS_DEVICE_TYPES.NominalVoltage.ToString(),LangDictionary.Properties.Resource.VoltageWithUnit},
-                { TREE_DETAILS_DEVICE_TYPES.NominalPower.ToString(),LangDictionary.Properties.Resource.PowerWithUnit},
-                { TREE_DETAILS_DEVICE_TYPES.InspectionDescription.ToString(),LangDictionary.Properties.Resource.Description},
-                { TREE_DETAILS_DEVICE_TYPES.InspectionDescriptionSecond.ToString(),LangDictionary.Properties.Resource.Description1},
-                { TREE_DETAILS_DEVICE_TYPES.DescriptionNumber.ToString(),LangDictionary.Properties.Resource.Description2},
-                { TREE_DETAILS_DEVICE_TYPES.InspectionDescriptionThird.ToString(),LangDictionary.Properties.Resource.Description3},
-                { TREE_DETAILS_DEVICE_TYPES.Autoprocedure.ToString(),LangDictionary.Properties.Resource.Autoprocedure},
-                { SETTING_TYPES.DeviceUserDevice.ToString(),LangDictionary.Properties.Resource.Attachments},
+                { SETTING_TYPES.DEVICE_ID.ToString(), LangDictionary.Properties.Resource.ID },
+                { SETTING_TYPES.DEVICE_NAME.ToString(), LangDictionary.Properties.Resource.Name },
+                { TREE_DETAILS_DEVICE_TYPES.SERIAL_NUMBER.ToString(),LangDictionary.Properties.Resource.SerialNumber},
+                { TREE_DETAILS_DEVICE_TYPES.MANUFACTURER.ToString(),LangDictionary.Properties.Resource.Manufacturer},
+                { TREE_DETAILS_DEVICE_TYPES.MODEL.ToString(),LangDictionary.Properties.Resource.Model},
+                { TREE_DETAILS_DEVICE_TYPES.YEAR_OF_MANUFACTURE.ToString(),LangDictionary.Properties.Resource.YearOfManufacture},
+                { TREE_DETAILS_DEVICE_TYPES.CLASS.ToString(),LangDictionary.Properties.Resource.Class},
+                { TREE_DETAILS_DEVICE_TYPES.CYCLE.ToString(),LangDictionary.Properties.Resource.Cycle},
+                { TREE_DETAILS_DEVICE_TYPES.NOMINAL_I.ToString(),LangDictionary.Properties.Resource.NominalIWithUnit},
+                { TREE_DETAILS_DEVICE_TYPES.VOLTAGE.ToString(),LangDictionary.Properties.Resource.VoltageWithUnit},
+                { TREE_DETAILS_DEVICE_TYPES.POWER.ToString(),LangDictionary.Properties.Resource.PowerWithUnit},
+                { TREE_DETAILS_DEVICE_TYPES.DESCRIPTION.ToString(),LangDictionary.Properties.Resource.Description},
+                { TREE_DETAILS_DEVICE_TYPES.DESCRIPTION1.ToString(),LangDictionary.Properties.Resource.Description1},
+                { TREE_DETAILS_DEVICE_TYPES.DESCRIPTION2.ToString(),LangDictionary.Properties.Resource.Description2},
+                { TREE_DETAILS_DEVICE_TYPES.DESCRIPTION3.ToString(),LangDictionary.Properties.Resource.Description3},
+                { TREE_DETAILS_DEVICE_TYPES.AUTOPROCEDURE_NAME.ToString(),LangDictionary.Properties.Resource.Autoprocedure},
+                { SETTING_TYPES.ATTACHMENTS.ToString(),LangDictionary.Properties.Resource.Attachments},
 
             };
 

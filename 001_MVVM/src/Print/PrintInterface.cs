@@ -6,14 +6,10 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using DataTypes;
 using MVVM.Interfaces;
-using MVVM.ViewModel;
 using SATOEngine;
 using DataTypes.Enums;
-using Database.Data;
-using System.Windows.Interactivity;
 using Helpers;
 using QRCoder;
-using Domain.Models;
 using Spire.Barcode;
 
 namespace MVVM.Print

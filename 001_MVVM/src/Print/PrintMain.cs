@@ -6,13 +6,13 @@ using System.Drawing.Printing;
 using System.Windows.Forms;
 using Database;
 using Database.Controllers;
+using Database.Controllers.Settings;
 using Domain.Client;
 using Domain.Settings;
 using Helpers;
 using LangDictionary.Properties;
 using MVVM.CustomControls;
 using System.Linq;
-using MVVM.ViewModels.Interfaces;
 using DataTypes.Enums;
 using Size = System.Drawing.Size;
 using SystemColors = System.Drawing.SystemColors;
@@ -188,11 +188,11 @@ namespace MVVM.Print
         {
             try
             {
-                Setting logo = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.CUSTOM_REPORT_LOGO);
+                Setting logo = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.LOGO);
                 if (logo == null)
-                    logo = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.MY_COMPANY_LOGO);
+                    logo = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.IMAGE);
 
-                Setting printLogoRaports = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.SHOW_LOGO_ON_THE_PRINT);
+                Setting printLogoRaports = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.PRINT_ON_REPORTS_LOGO);
                 // The logo is printed only when the show-logo flag exists and reads true. A
                 // missing flag means no logo.
                 if (printLogoRaports != null &&
@@ -281,7 +281,7 @@ namespace MVVM.Print
                 // report number can both be found without further lookups.
                 List<Setting> settings = new SettingsControllerManager().SettingControllers.GetAllSettings();
                 Setting raportNumerManagment =
-                 settings.Where(x => x.Key == SETTING_TYPES.ENABLE_REPORT_AUTO_NUMBERING.ToString()).FirstOrDefault();
+                 settings.Where(x => x.Key == SETTING_TYPES.NumberingReports.ToString()).FirstOrDefault();
 
                 bool isNumerManagmentEnable = raportNumerManagment != null ? Convert.ToBoolean(raportNumerManagment.Value) : false;
 
@@ -353,7 +353,7 @@ namespace MVVM.Print
             {
                 Setting raportNumerManagment =
                     DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(
-                        SETTING_TYPES.ENABLE_REPORT_AUTO_NUMBERING);
+                        SETTING_TYPES.NumberingReports);
                 if (raportNumerManagment != null)
                 {
                     if (Convert.ToBoolean(raportNumerManagment.Value))
@@ -418,6 +418,39 @@ namespace MVVM.Print
             }
         }
         /// <summary>
+        /// Prints the document in one file on the Windows "Microsoft Print to PDF" printer, into a
+        /// folder the user picks, named after the selected element's ID or name (the
+        /// PDF_FILE_NAME_TYPES setting); warns when that printer is missing. Returns true when the
+        /// file was printed.
+        /// </summary>
+        protected bool PrintDocumentToPDF(PrintDocument document)
+        {
+            string printerName = GetAllAvailablePrinters().Where(x => x.Contains("Microsoft Print To PDF") || x.Contains("Microsoft Print to PDF")).FirstOrDefault();
+            if (printerName == null)
+            {
+                new MVVM.WindowService.MessagePopupWindow(Resource.Warning, Resource.MicrosoftPrintToPDFWasNotDetected, MESSAGE_POPUP_TYPES.Info).ShowDialog();
+                return false;
+            }
+            using (FolderBrowserDialog folderDialog = new FolderBrowserDialog())
+            {
+                folderDialog.Description = Resource.SelectTheFolderToExportThePDFFile;
+                if (folderDialog.ShowDialog() != DialogResult.OK)
+                    return false;
+                Tree tree = printSettingExtensionReference.TreeSelected;
+                SettingControllers settingControllers = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers;
+                string name = settingControllers.GetSettingByType(SETTING_TYPES.PDF_FILE_NAME_TYPES).Value == PDF_FILE_NAME_TYPES.Name.ToString() ? tree.Name : tree.ShortName;
+                document.PrinterSettings = new PrinterSettings { PrinterName = printerName, PrintToFile = true, PrintFileName = System.IO.Path.Combine(folderDialog.SelectedPath, IllegalCharactersTool.ReplaceIllegalCharacter(name, "_") + ".pdf") };
+                if (PageSettings != null)
+                    document.DefaultPageSettings = PageSettings;
+                document.PrintController = new StandardPrintController();
+                document.Print();
+                if (Convert.ToBoolean(settingControllers.GetSettingByType(SETTING_TYPES.CATALOG_CONTAINING_PDF_OPEN).Value))
+                    System.Diagnostics.Process.Start(folderDialog.SelectedPath);
+                return true;
+            }
+        }
+
+        /// <summary>
         /// Container for demo version
         /// </summary>
         /// <param name="graphics">Current graphics</param>
@@ -442,7 +475,7 @@ namespace MVVM.Print
 
         /// <summary>
         /// Maps a report name setting to the key that holds its last saved number. Any unlisted
-        /// type shares the pass filter counter.
+        /// type is that key itself.
         /// </summary>
         private SETTING_TYPES SelectNumeringByRaportName(SETTING_TYPES type)
         {
@@ -457,7 +490,7 @@ namespace MVVM.Print
                 case SETTING_TYPES.REPORT_NAME_ALL_FILTER:
                     return SETTING_TYPES.LAST_SAVE_ALL_FILTER_NUMBER;
                 default:
-                    return SETTING_TYPES.LAST_SAVE_PASS_FILTER_NUMBER;
+                    return type;
             }
         }
 

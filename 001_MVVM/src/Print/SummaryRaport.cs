@@ -10,7 +10,6 @@ namespace MVVM.Print
     using Database;
     using Domain.Client;
     using Interfaces;
-    using MVVM.CT_ViewModel;
     using MVVM.CustomControls;
     using MVVM.Dictionary;
     using MVVM.Print;
@@ -28,12 +27,26 @@ namespace MVVM.Print
         private bool skipAutoProecedure, skipManual, skipHead;
         private int margineRight;
         private bool printAction;
+        private System.Windows.Forms.PrintPreviewDialog ppd;
 
         public PrintSettingExtension printSettingExtension { get; set; }
         #endregion
 
         public void PrintToPDF()
         {
+            printSettingExtensionReference = printSettingExtension;
+            printAction = true;
+            pdoc = new PrintDocument();
+            pdoc.PrintPage += Pdoc_PrintPage;
+            if (PrintDocumentToPDF(pdoc))
+                SaveRaportNumber(SETTING_TYPES.NumberSummaryReport);
+            PrintMain.correctNumber = 0;
+            PrintMain.currentRaportNumber = 1;
+        }
+
+        public void PreviewNextPage(object sender, EventArgs e)
+        {
+            ppd.PrintPreviewControl.StartPage += 1;
         }
 
         public bool Print()
@@ -66,7 +79,7 @@ namespace MVVM.Print
                 this.pdoc.DefaultPageSettings.PaperSource = printerSettings.DefaultPageSettings.PaperSource;
                 this.pdoc.Print();
 
-                this.SaveRaportNumber(SETTING_TYPES.SUMARRY_RAPORT_NUMBER);
+                this.SaveRaportNumber(SETTING_TYPES.NumberSummaryReport);
             }
 
             // This runs whether the dialog was accepted or cancelled. It resets the report
@@ -95,7 +108,7 @@ namespace MVVM.Print
                     this.pdoc.DefaultPageSettings = this.PageSettings;
                 }
 
-                System.Windows.Forms.PrintPreviewDialog ppd =
+                ppd =
                 new System.Windows.Forms.PrintPreviewDialog();
 
 
@@ -191,8 +204,8 @@ namespace MVVM.Print
                 }
 
                 //MARK@@: Print name of raport
-                this.PrintRaportName(ref graphics, SETTING_TYPES.SUMARRY_RAPORT, ref height, margineLeft,
-                SETTING_TYPES.SUMARRY_RAPORT, width);
+                this.PrintRaportName(ref graphics, SETTING_TYPES.SummaryReportName, ref height, margineLeft,
+                SETTING_TYPES.NumberSummaryReport, width);
 
 
                 height = height + 7;
@@ -543,7 +556,7 @@ namespace MVVM.Print
                 // Distinct procedure names are ordered by value. The index into this array is what
                 // numberOfSkipAutoProcedure stores between pages, so the order must stay the same
                 // from one page to the next.
-                var nameAutoProcedure = treeDetail.Where(x => x.Key == TREE_DETAILS_DEVICE_TYPES.AUTOPROCEDURE.ToString())
+                var nameAutoProcedure = treeDetail.Where(x => x.Key == TREE_DETAILS_DEVICE_TYPES.AUTOPROCEDURE_NAME.ToString())
                 .OrderBy(x => x.Value).Select(x => x.Value).Distinct().ToArray();
 
 
@@ -622,7 +635,7 @@ namespace MVVM.Print
                             // fewer, so every test falls into exactly one of the two tables.
                             if (listValueType.Count() >= 2)
                             {
-                                var jj = treeDetail.Where(x => x.Key == TREE_DETAILS_DEVICE_TYPES.AUTOPROCEDURE.ToString()
+                                var jj = treeDetail.Where(x => x.Key == TREE_DETAILS_DEVICE_TYPES.AUTOPROCEDURE_NAME.ToString()
                                 && x.TreeId == test.TreeId).OrderBy(x => x.Value).Select(x => x.Value).Distinct().ToArray();
 
                                 // A test is matched to a procedure only through the first,

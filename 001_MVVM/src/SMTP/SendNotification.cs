@@ -13,6 +13,7 @@ using System.Windows;
 using static DataTypes.Constants;
 using static DataTypes.Enums.MESSAGE_POPUP_TYPES;
 using static DataTypes.Enums.SETTING_TYPES;
+using DataTypes.Enums;
 
 namespace MVVM.SMTP
 {
@@ -38,14 +39,14 @@ namespace MVVM.SMTP
             List<Setting> settings = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetAllSettings();
             var mailAddress = settings.Where(x => x.Key == LOGIN_EMAIL.ToString()).FirstOrDefault()?.Value ?? string.Empty;
             // A missing port defaults to "0", which is non-empty and so passes the check below;
-            // Convert.ToInt16 throws on text that is not a number or is over 32767.
+            // Convert.ToInt32 throws on text that is not a number.
             var port = settings.Where(x => x.Key == PORT_SERVER.ToString()).FirstOrDefault()?.Value ?? "0";
             var Gmailsmtpserver = settings.Where(x => x.Key == SERVER_EMAIL.ToString()).FirstOrDefault()?.Value ?? string.Empty;
             var Password = settings.Where(x => x.Key == PASSWORD_EMAIL.ToString()).FirstOrDefault()?.Value ?? string.Empty;
 
             if (!(new string[] { mailAddress, port, Gmailsmtpserver, Password }.Contains(string.Empty)))
             {
-                this.smtp = new Helpers.SMTP(Gmailsmtpserver, mailAddress, Convert.ToInt16(port), Password);
+                this.smtp = new Helpers.SMTP(Gmailsmtpserver, mailAddress, Convert.ToInt32(port), Password);
             }
         }
 
@@ -105,31 +106,42 @@ namespace MVVM.SMTP
                 if (daysBefore != null && daysBefore.Value != string.Empty)
                 {
                     // Compared on the date part, e.g. 7 on March 1 selects meters with TestDate
-                    // March 8; a TestDate that holds a time of day will not match.
+                    // March 8.
                     var reminderDay = DateTime.Now.AddDays(Convert.ToInt16(daysBefore.Value)).Date;
 
-                    var meters = DatabaseConnection.DbSettings.SettingsControllerManager.MeterControllers.GetAllMeters().Where(x => x.TestDate == reminderDay).ToArray();
+                    var meters = DatabaseConnection.DbSettings.SettingsControllerManager.MeterControllers.GetAllMeters().Where(x => x.TestDate.Date == reminderDay).ToArray();
 
                     List<Person> inspectors = DatabaseConnection.DbSettings.SettingsControllerManager.PersonControllers.GetAllPersons();
                     var tests = dbController.TestControllers.GetTests().ToArray();
+                    // The reminder flags of the e-mail settings say who is mailed: the test's
+                    // inspector, and the client at the e-mail of its client element.
+                    var settings = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers;
+                    bool sendToUser = settings.GetSettingByType(SEND_MAIL_ON_USER)?.Value == true.ToString();
+                    var client = dbController.TreeControllers.GetTrees().FirstOrDefault(x => x.Type == (int)TREE_TYPES.CLIENT);
+                    var clientEmail = settings.GetSettingByType(SEND_MAIL_ON_CLIENT)?.Value == true.ToString() && client != null
+                        ? dbController.TreeDetailsControllers.GetTreeDetails().FirstOrDefault(x => x.TreeId == client.Id && x.Key == TREE_DETAILS_CLIENT_TYPES.EMAIL.ToString())?.Value : null;
 
                     for (int i = 0; i < meters.Length; i++)
                     {
                         for (int j = 0; j < tests.Length; j++)
                         {
                             // Looked up before the meter check, so the lookup runs for every pair.
-                            // Tests whose inspector is not found are skipped.
+                            // Tests whose inspector is not found are not sent to an inspector.
                             var inspector = inspectors.Where(x => x.Id == tests[j].InspectorId).FirstOrDefault();
                             if (tests[j].MeterId == meters[i].Id)
                             {
-                                if (inspector != null)
+                                var mailContent = string.Empty;
+                                mailContent = dbController.TreeControllers.GetTreeById(tests[j].TreeId).Name + " " + tests[j].TestDate;
+                                if (inspector != null && sendToUser)
                                 {
-                                    var mailContent = string.Empty;
-                                    mailContent = dbController.TreeControllers.GetTreeById(tests[j].TreeId).Name + " " + tests[j].TestDate;
                                     // A null smtp, from incomplete settings, throws here; that is
                                     // caught below, and the remaining meters for this client are
                                     // skipped.
                                     await smtp.SendMail(inspector.Email, mailContent, Resource.SendNotifications, DisplaySMTPExceptionMessage);
+                                }
+                                if (!string.IsNullOrEmpty(clientEmail))
+                                {
+                                    await smtp.SendMail(clientEmail, mailContent, Resource.SendNotifications, DisplaySMTPExceptionMessage);
                                 }
                             }
                         }

@@ -118,7 +118,7 @@ namespace Database.Contexts
 
                 var generalReport = new Domain.Settings.Setting
                 {
-                    Key = SETTING_TYPES.GENERAL_REPORT_NAME.ToString(),
+                    Key = SETTING_TYPES.GeneralReportName.ToString(),
                     Value = Resource.GeneralReport
                 };
 
@@ -126,7 +126,7 @@ namespace Database.Contexts
 
                 var detReport = new Domain.Settings.Setting
                 {
-                    Key = SETTING_TYPES.DET_REPORT_NAME.ToString(),
+                    Key = SETTING_TYPES.DetailReportName.ToString(),
                     Value = Resource.DetailedReport
                 };
 
@@ -134,7 +134,7 @@ namespace Database.Contexts
 
                 var qtReport = new Domain.Settings.Setting
                 {
-                    Key = SETTING_TYPES.QT_REPORT_NAME.ToString(),
+                    Key = SETTING_TYPES.PATReportName.ToString(),
                     Value = Resource.PATReport
                 };
 
@@ -142,7 +142,7 @@ namespace Database.Contexts
 
                 var qtIIReport = new Domain.Settings.Setting
                 {
-                    Key = SETTING_TYPES.QT_II_REPORT_NAME.ToString(),
+                    Key = SETTING_TYPES.PATReportName2.ToString(),
                     Value = Resource.PATReport + " II"
                 };
 
@@ -150,7 +150,7 @@ namespace Database.Contexts
 
                 var summaryReport = new Domain.Settings.Setting
                 {
-                    Key = SETTING_TYPES.SUMMARY_REPORT_NAME.ToString(),
+                    Key = SETTING_TYPES.SummaryReportName.ToString(),
                     Value = Resource.SummaryReport
                 };
 
@@ -205,6 +205,9 @@ namespace Database.Contexts
                 };
 
                 SettingsControllerManager.SettingControllers.AddSetting(endSertificateIn);
+
+                SettingsControllerManager.SettingControllers.AddSetting(new Domain.Settings.Setting { Key = SETTING_TYPES.LAST_CLIENT_ID.ToString(), Value = "" });
+                SettingsControllerManager.SettingControllers.AddSetting(new Domain.Settings.Setting { Key = SETTING_TYPES.LOC_TREE_VIEW.ToString(), Value = TREE_VIEW_TYPES.ONLY_ID.ToString() });
             }
 
             if (SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.SORT_TREE_ELEMENTS_TYPE) == null)

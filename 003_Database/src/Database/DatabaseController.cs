@@ -26,5 +26,23 @@ namespace Database
         {
             return EstablishConnectionWithClientFile(Path.Combine(Constants.PathToPatAnalyzeClients, Constants.ClientIdName));
         }
+
+        /// <summary>
+        /// Closes and releases the connection; nothing happens for null or a released one.
+        /// </summary>
+        public void DisposeConnection(SQLiteConnection connection)
+        {
+            connection?.Dispose();
+        }
+
+        /// <summary>
+        /// Runs one statement on the command's connection.
+        /// </summary>
+        public int ExecuteNonQuery(SQLiteCommand command, string commandText)
+        {
+            command.CommandText = commandText;
+            command.CommandType = System.Data.CommandType.Text;
+            return command.ExecuteNonQuery();
+        }
     }
 }

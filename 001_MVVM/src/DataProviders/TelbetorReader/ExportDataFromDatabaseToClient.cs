@@ -60,6 +60,7 @@ namespace MVVM.DataProviders.TelbetorReader
 				CreateConfigTable();
 				var stopWatch = Stopwatch.StartNew();
 				InsertDataToTableTree();
+				InsertDataToTableTests();
 				stopWatch.Stop();
 				var time = stopWatch.ElapsedMilliseconds;
 				InsertDataToTableConfig();
@@ -130,8 +131,6 @@ namespace MVVM.DataProviders.TelbetorReader
 		{
 			try
 			{
-				// The Tests table is created with its schema, but this class inserts no rows into
-				// it.
 				using (var command = new SQLiteCommand("CREATE TABLE `Tests` " +
 				                                       "(TESk_1_ID INTEGER PRIMARY KEY," +
 				                                       "TRE_ID INTEGER," +
@@ -248,6 +247,61 @@ namespace MVVM.DataProviders.TelbetorReader
 			}
 		}
 
+		/// <summary>
+		/// Insert the tests into table Tests and their values into one table per value type, named
+		/// like VALUE_TYPES, with a column for each detail key.
+		/// </summary>
+		private void InsertDataToTableTests()
+		{
+			try
+			{
+				using (DatabaseConnection db = new DatabaseConnection())
+				using (var command = new SQLiteCommand(_sqlConnection))
+				{
+					var manager = db.DbClient.ClientControllerManager;
+					var settings = DatabaseConnection.DbSettings.SettingsControllerManager;
+					var values = manager.ValueControllers.GetValues().ToList();
+					var details = manager.ValueDetailsControllers.GetValueDetails().ToList();
+					foreach (var group in values.GroupBy(x => x.Type))
+					{
+						var keys = details.Where(d => group.Any(v => v.Id == d.ValueId)).Select(d => d.Key).Distinct().ToList();
+						ExecuteNonQuery(command, $"CREATE TABLE `{(DataTypes.Enums.VALUE_TYPES)group.Key}` (VALk_1_ID INTEGER PRIMARY KEY, TES_ID INTEGER{string.Concat(keys.Select(k => $", `{k}` TEXT"))})");
+						foreach (var value in group)
+						{
+							command.Parameters.Clear();
+							command.Parameters.AddWithValue("@p0", value.Id);
+							command.Parameters.AddWithValue("@p1", value.TestId);
+							for (int i = 0; i < keys.Count; i++)
+								command.Parameters.AddWithValue("@p" + (i + 2), details.FirstOrDefault(d => d.ValueId == value.Id && d.Key == keys[i])?.Value);
+							ExecuteNonQuery(command, $"INSERT INTO `{(DataTypes.Enums.VALUE_TYPES)group.Key}` (VALk_1_ID, TES_ID{string.Concat(keys.Select(k => $", `{k}`"))}) " +
+								$"VALUES (@p0, @p1{string.Concat(keys.Select((k, i) => $", @p{i + 2}"))})");
+						}
+					}
+
+					foreach (var test in manager.TestControllers.GetTests().ToList())
+					{
+						var meter = settings.MeterControllers.GetMeterById(test.MeterId);
+						command.Parameters.Clear();
+						command.Parameters.AddWithValue("@p0", test.Id);
+						command.Parameters.AddWithValue("@p1", test.TreeId);
+						command.Parameters.AddWithValue("@p2", test.TestDate);
+						command.Parameters.AddWithValue("@p3", test.Evaluation);
+						command.Parameters.AddWithValue("@p4", meter == null ? string.Empty : $"{meter.Name} ({meter.SerialNo})");
+						command.Parameters.AddWithValue("@p5", settings.PersonControllers.GetPersonById(test.InspectorId)?.Name ?? string.Empty);
+						command.Parameters.AddWithValue("@p6", test.Description);
+						command.Parameters.AddWithValue("@p7", string.Concat(values.Where(v => v.TestId == test.Id).Select(v => (DataTypes.Enums.VALUE_TYPES)v.Type + ";")));
+						ExecuteNonQuery(command, "INSERT INTO Tests (TESk_1_ID, TRE_ID, TES_DateTime, TES_Evaluate, TES_Meter, TES_Inspector, TES_Description, TES_TestList) " +
+							"VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7)");
+					}
+				}
+			}
+			catch (Exception exception)
+			{
+				Cursor.Current = Cursors.Default;
+				Logger.LogError(exception);
+			}
+		}
+
 		private DataTable GetTreeDetailsFromDb(int id)
 		{
 			var dt = new DataTable();
@@ -275,8 +329,8 @@ namespace MVVM.DataProviders.TelbetorReader
 
 				while (reader.Read())
 				{
-					// A blank ParentId or TreeIndex becomes null through GetValueOrNull. Id, Type
-					// and State are converted directly, so a DBNull or non-numeric value throws
+					// A blank ParentId, TreeIndex or State becomes null through GetValueOrNull. Id
+					// and Type are converted directly, so a DBNull or non-numeric value throws
 					// and ends the whole export of the tree.
 					var tree = new Tree
 					{
@@ -286,7 +340,7 @@ namespace MVVM.DataProviders.TelbetorReader
 						Name = reader["Name"].ToString(),
 						ShortName = reader["ShortName"].ToString(),
 						TreeIndex = reader["TreeIndex"].ToString().GetValueOrNull<int>(),
-						State = Convert.ToInt32(reader["State"])
+						State = reader["State"].ToString().GetValueOrNull<int>()
 
 					};
 					treeList.Add(tree);
@@ -481,6 +535,9 @@ namespace MVVM.DataProviders.TelbetorReader
 			{
 				var enumName = (DataTypes.Enums.TREE_DETAILS_LOCALIZATION_TYPES)enumValue;
 				treeDetail = treeDetails.AsParallel().Where(x => x.Key == enumName.ToString()).FirstOrDefault() ?? null;
+				// The detail holds the contact person's id; the meter gets the name.
+				if (enumName == DataTypes.Enums.TREE_DETAILS_LOCALIZATION_TYPES.CONTACT_PERSON && treeDetail != null && int.TryParse(treeDetail.Value, out int personId))
+					return DatabaseConnection.DbSettings.SettingsControllerManager.PersonControllers.GetPersonById(personId)?.Name ?? string.Empty;
 			}
 
 			// A missing detail is exported as an empty string, never as NULL.

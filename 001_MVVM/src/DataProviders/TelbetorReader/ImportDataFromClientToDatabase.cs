@@ -2,6 +2,7 @@ namespace MVVM.DataProviders.TelbetorReader
 {
 	using DataTypes;
 	using DataTypes.Enums;
+	using MeterDatabaseSchemaTypes = DataTypes.MeterDatabaseSchemaTypes;
 	using Database;
 	using Domain.Settings;
 	using Helpers;
@@ -1274,7 +1275,7 @@ namespace MVVM.DataProviders.TelbetorReader
 							{
 								if (!reader.IsDBNull(j))
 								{
-									if (reader.GetName(j) != MeterDatabaseSchemaTypes.METER_VALUE_TYPES.TESk_1_ID.ToString() && reader.GetName(j) != MeterDatabaseSchemaTypes.METER_VALUE_TYPES.TES_ID.ToString())
+									if (reader.GetName(j) != MeterDatabaseSchemaTypes.METER_VALUE_TYPES.VALk_1_ID.ToString() && reader.GetName(j) != MeterDatabaseSchemaTypes.METER_VALUE_TYPES.TES_ID.ToString())
 									{
 										string typeOfValue = reader.GetName(j);
 										// Columns the parser maps to "Default" keep their raw
@@ -1283,7 +1284,7 @@ namespace MVVM.DataProviders.TelbetorReader
 																						? typeOfValue : valueParser.ParseValue(Helpers.EnumTools.TryParseEnum<MeterDatabaseSchemaTypes.METER_VALUE_TYPES>(typeOfValue)).ToString();
 										string value = string.Empty;
 
-										if (Helpers.EnumTools.TryParseEnum<MeterDatabaseSchemaTypes.METER_VALUE_TYPES>(reader.GetName(j)) == MeterDatabaseSchemaTypes.METER_VALUE_TYPES.VAL_TimeStamp)
+										if (Helpers.EnumTools.TryParseEnum<MeterDatabaseSchemaTypes.METER_VALUE_TYPES>(reader.GetName(j)) == MeterDatabaseSchemaTypes.METER_VALUE_TYPES.VAL_DateTime)
 										{
 											var timeValue = reader.GetValue(j);
 

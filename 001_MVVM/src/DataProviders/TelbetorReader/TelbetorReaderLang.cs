@@ -1,5 +1,3 @@
-using Database.DatabaseConnection;
-using Database.DatabaseConnection.DbSettings;
 using DataTypes.Enums;
 using Helpers;
 

@@ -1,7 +1,5 @@
-using Database.DatabaseConnection;
 using DataTypes;
 using DataTypes.Enums;
-using Domain.ModelClasses.Settings;
 using Helpers;
 using Helpers.ExtensionMethod;
 using Reader5;

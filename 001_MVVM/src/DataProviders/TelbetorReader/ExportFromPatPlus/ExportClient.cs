@@ -105,7 +105,7 @@ namespace MVVM.DataProviders.TelbetorReader.ExportFromPatPlus
 
                         // Pass all temporary tables data in to new client.
                         // ATTACH new client file
-                        ExecuteNonQuery( cmd, "ATTACH  '" + ( DataTypes.Constants.PathToPatAnalyzeClients + "\\" + DataTypes.Constants.ClientIdName ).Replace( "'" , "''" ) + "' AS " +
+                        ExecuteNonQuery( cmd, "ATTACH  '" + Path.Combine( DataTypes.Constants.PathToPatAnalyzeClients, DataTypes.Constants.ClientIdName ).Replace( "'" , "''" ) + "' AS " +
                             attachedClient + ";" );
 
                         //Create tables.
@@ -273,13 +273,13 @@ namespace MVVM.DataProviders.TelbetorReader.ExportFromPatPlus
                         //Address
                         ExecuteNonQuery( cmd , "INSERT OR REPLACE INTO TreeDetails ( Key , Value , TreeId ) " +
                             "Select " +
-                            "'" + DataTypes.Enums.TREE_DETAILS_CLIENT_TYPES.NAME.ToString() + "' , Value , TEMP_TREE_ID " +
+                            "'" + DataTypes.Enums.TREE_DETAILS_CLIENT_TYPES.ADDRESS.ToString() + "' , Value , TEMP_TREE_ID " +
                             "FROM TreeValue " +
                             "Where Key = 'Address' And Value != '' And length( Value ) <= 187 " );
                         //City
                         ExecuteNonQuery( cmd , "INSERT OR REPLACE INTO TreeDetails ( Key , Value , TreeId ) " +
                             "Select " +
-                            "'" + DataTypes.Enums.TREE_DETAILS_CLIENT_TYPES.ADDRESS.ToString() + "' , Value , TEMP_TREE_ID " +
+                            "'" + DataTypes.Enums.TREE_DETAILS_CLIENT_TYPES.CITY.ToString() + "' , Value , TEMP_TREE_ID " +
                             "FROM TreeValue " +
                             "Where Key = 'City'  And Value != '' And length( Value ) <= 50 " );
                         //ZIP

@@ -6,6 +6,7 @@ using System.Text;
 using System.Data.SQLite;
 using System.IO;
 using System.Data.OleDb;
+using Database;
 using DataTypes;
 
 namespace MVVM.DataProviders.TelbetorReader.ExportFromPatPlus
@@ -32,7 +33,7 @@ namespace MVVM.DataProviders.TelbetorReader.ExportFromPatPlus
         {
             this._clientFilePaths = _clientFilePath;
             SQL = EstablishConnectionWithClientFile(Constants.PathToPatAnalyze + "\\Configuration.db");
-            _pathToPatPlusSettings = Constants.PathToTempPatPlusFiles + "\\Settings.spps";
+            _pathToPatPlusSettings = Path.Combine(Constants.PathToTempPatPlusFiles, Constants.PatPlusSettings);
         }
         /// <summary>
         /// Metoda odpowiedzialna za eksporty tabel.

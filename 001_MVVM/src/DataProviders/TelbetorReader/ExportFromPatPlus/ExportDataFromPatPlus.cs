@@ -2,7 +2,6 @@ using DataTypes;
 using Database;
 using Domain.Settings;
 using LangDictionary.Properties;
-using MVVM.ViewModel;
 using MVVM.WindowService;
 using System;
 using System.Collections.Generic;
@@ -38,9 +37,13 @@ namespace MVVM.DataProviders.TelbetorReader.ExportFromPatPlus
             }
             directoryManagement.DeleteFiles();
             DatabaseConnection.EstablishConnection();
-            Setting setting = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(DataTypes.Enums.SETTING_TYPES.HAD_EXPORT_FROM_PATPLUS);
+            Setting setting = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(DataTypes.Enums.SETTING_TYPES.HAD_EXPORT_FROM_PATPLUS)
+                ?? new Setting { Key = DataTypes.Enums.SETTING_TYPES.HAD_EXPORT_FROM_PATPLUS.ToString() };
             setting.Value = "True";
-            DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.UpdateSetting(setting);
+            if (setting.Id == 0)
+                DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.AddSetting(setting);
+            else
+                DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.UpdateSetting(setting);
             return true;
         }
         /// <summary>

@@ -9,7 +9,7 @@ namespace MVVM.DataProviders.TelbetorReader.ExportFromPatPlus
     {
         public bool IsPatPlusFilesExists()
         {
-            if (Directory.Exists(Constants.PathToTelbetorPATplus))
+            if (File.Exists(Constants.PathToTelbetorPATplus + "\\" + Constants.PatPlusSettings) && Directory.Exists(Constants.PathToTelbetorPATplusClients))
             {
                 CreateDirectoryIfNotExists(Constants.PathToTempPatPlusFiles);
                 CreateDirectoryIfNotExists(Constants.PathToTempPatPlusClients);

@@ -1,3 +1,4 @@
+using Database;
 using Helpers;
 using System.Data.SQLite;
 

@@ -17,13 +17,13 @@ namespace MVVM.DataProviders.TelbetorReader.ImportFromXLS
         {
             XLSrows = new ObservableCollection<XLSrow>
             {
-                new XLSrow {IsImport=true, TraitTitle= LangDictionary.Properties.Resource.ID,IsImportEnabled = false, type = XLSTypes.CLIENT_ID},
-                new XLSrow {IsImport=true, TraitTitle=LangDictionary.Properties.Resource.Name,IsImportEnabled = false, type = XLSTypes.CLIENT_NAME},
-                new XLSrow {IsImport=false, TraitTitle= LangDictionary.Properties.Resource.Address, type = XLSTypes.CLIENT_ADDRESS},
-                new XLSrow { IsImport=false,TraitTitle =LangDictionary.Properties.Resource.PostalCode, type = XLSTypes.CLIENT_POSTAL_CODE},
-                new XLSrow { IsImport=false,TraitTitle =LangDictionary.Properties.Resource.City, type = XLSTypes.CLIENT_CITY},
-                new XLSrow { IsImport=false, TraitTitle=LangDictionary.Properties.Resource.Email, type = XLSTypes.CLIENT_EMAIL_ADDRESS},
-                new XLSrow { IsImport=false, TraitTitle = LangDictionary.Properties.Resource.PhoneNumber, type =XLSTypes.CLIENT_PHONE_LANDLINE}
+                new XLSrow {IsImport=true, TraitTitle= LangDictionary.Properties.Resource.ID,IsImportEnabled = false, type = XLSTypes.ClientId},
+                new XLSrow {IsImport=true, TraitTitle=LangDictionary.Properties.Resource.Name,IsImportEnabled = false, type = XLSTypes.ClientName},
+                new XLSrow {IsImport=false, TraitTitle= LangDictionary.Properties.Resource.Address, type = XLSTypes.ClientAddress},
+                new XLSrow { IsImport=false,TraitTitle =LangDictionary.Properties.Resource.PostalCode, type = XLSTypes.ClientZipCode},
+                new XLSrow { IsImport=false,TraitTitle =LangDictionary.Properties.Resource.City, type = XLSTypes.ClientCity},
+                new XLSrow { IsImport=false, TraitTitle=LangDictionary.Properties.Resource.Email, type = XLSTypes.ClientEmail},
+                new XLSrow { IsImport=false, TraitTitle = LangDictionary.Properties.Resource.PhoneNumber, type =XLSTypes.ClientPhoneNumber}
             };
             return XLSrows;
         }

@@ -16,22 +16,22 @@ namespace MVVM.DataProviders.TelbetorReader.ImportFromXLS
         {
             XLSrows = new ObservableCollection<XLSrow>
             {
-                new XLSrow {IsImport=true, IsImportEnabled=false, TraitTitle= LangDictionary.Properties.Resource.ID, type = XLSTypes.DEV_ID},
-                new XLSrow { IsImport=false,TraitTitle= LangDictionary.Properties.Resource.Name, type = XLSTypes.DEV_NAME},
-                new XLSrow { IsImport=false,TraitTitle = LangDictionary.Properties.Resource.Manufacturer, type = XLSTypes.DEV_MANUFACTURER},
-                new XLSrow { IsImport=false, TraitTitle = LangDictionary.Properties.Resource.Autoprocedure, type = XLSTypes.DEV_AUTOPROCEDURE},
-                new XLSrow { IsImport=false,TraitTitle= LangDictionary.Properties.Resource.Cycle, type = XLSTypes.DEV_CYCLE},
-                new XLSrow { IsImport=false,TraitTitle = LangDictionary.Properties.Resource.Model, type = XLSTypes.DEV_MODEL},
-                new XLSrow { IsImport=false,TraitTitle = LangDictionary.Properties.Resource.SerialNumber, type = XLSTypes.DEV_SERIAL_NUMBER},
-                new XLSrow { IsImport=false,TraitTitle = LangDictionary.Properties.Resource.YearOfManufacture, type = XLSTypes.DEV_YEAR_OF_MANUFACTURE},
-                new XLSrow { IsImport=false,TraitTitle = LangDictionary.Properties.Resource.Class, type = XLSTypes.DEV_CLASS},
-                new XLSrow { IsImport=false,TraitTitle = LangDictionary.Properties.Resource.NominalI, type = XLSTypes.DEV_NOMINAL_I},
-                new XLSrow { IsImport=false,TraitTitle = LangDictionary.Properties.Resource.Voltage, type = XLSTypes.DEV_VOLTAGE},
-                new XLSrow { IsImport=false,TraitTitle = LangDictionary.Properties.Resource.Power, type = XLSTypes.DEV_POWER},
-                new XLSrow { IsImport=false,TraitTitle = LangDictionary.Properties.Resource.Description, type = XLSTypes.DEV_DESCRIPTION},
-                new XLSrow { IsImport=false,TraitTitle =LangDictionary.Properties.Resource.Description1, type = XLSTypes.DEV_DESCRIPTION1},
-                new XLSrow { IsImport=false,TraitTitle =LangDictionary.Properties.Resource.Description2, type = XLSTypes.DEV_DESCRIPTION2},
-                new XLSrow { IsImport=false,TraitTitle =LangDictionary.Properties.Resource.Description3, type = XLSTypes.DEV_DESCRIPTION3}
+                new XLSrow {IsImport=true, IsImportEnabled=false, TraitTitle= LangDictionary.Properties.Resource.ID, type = XLSTypes.DeviceId},
+                new XLSrow { IsImport=false,TraitTitle= LangDictionary.Properties.Resource.Name, type = XLSTypes.DeviceName},
+                new XLSrow { IsImport=false,TraitTitle = LangDictionary.Properties.Resource.Manufacturer, type = XLSTypes.DeviceManufacturer},
+                new XLSrow { IsImport=false, TraitTitle = LangDictionary.Properties.Resource.Autoprocedure, type = XLSTypes.DeviceAutoprocedure},
+                new XLSrow { IsImport=false,TraitTitle= LangDictionary.Properties.Resource.Cycle, type = XLSTypes.DeviceCycle},
+                new XLSrow { IsImport=false,TraitTitle = LangDictionary.Properties.Resource.Model, type = XLSTypes.DeviceModel},
+                new XLSrow { IsImport=false,TraitTitle = LangDictionary.Properties.Resource.SerialNumber, type = XLSTypes.DeviceSerialNumer},
+                new XLSrow { IsImport=false,TraitTitle = LangDictionary.Properties.Resource.YearOfManufacture, type = XLSTypes.DeviceYearOfProduction},
+                new XLSrow { IsImport=false,TraitTitle = LangDictionary.Properties.Resource.Class, type = XLSTypes.DeviceClass},
+                new XLSrow { IsImport=false,TraitTitle = LangDictionary.Properties.Resource.NominalI, type = XLSTypes.DeviceTension},
+                new XLSrow { IsImport=false,TraitTitle = LangDictionary.Properties.Resource.Voltage, type = XLSTypes.DeviceVoltage},
+                new XLSrow { IsImport=false,TraitTitle = LangDictionary.Properties.Resource.Power, type = XLSTypes.DevicePower},
+                new XLSrow { IsImport=false,TraitTitle = LangDictionary.Properties.Resource.Description, type = XLSTypes.DeviceDescription},
+                new XLSrow { IsImport=false,TraitTitle =LangDictionary.Properties.Resource.Description1, type = XLSTypes.DeviceDescription1},
+                new XLSrow { IsImport=false,TraitTitle =LangDictionary.Properties.Resource.Description2, type = XLSTypes.DeviceDescription2},
+                new XLSrow { IsImport=false,TraitTitle =LangDictionary.Properties.Resource.Description3, type = XLSTypes.DeviceDescription3}
             };
 
             return XLSrows;

@@ -27,7 +27,7 @@ namespace MVVM.DataProviders.TelbetorReader.ImportFromXLS.ExcelImport
                     PropertyInfo[] publicProperties = valueOne.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
                     // ID traits are left out because they only identify the record and are never
                     // reported as differences.
-                    _traitWithSelectedXLSColumn = _traitWithSelectedXLSColumn.Where(k => k.Key != XLSTypes.CLIENT_ID && k.Key != XLSTypes.DEV_ID).
+                    _traitWithSelectedXLSColumn = _traitWithSelectedXLSColumn.Where(k => k.Key != XLSTypes.ClientId && k.Key != XLSTypes.DeviceId).
                     ToDictionary(x => x.Key, x => x.Value);
                     foreach (PropertyInfo pi in publicProperties)
                     {

@@ -11,7 +11,6 @@ using Domain.Client;
 using MVVM.ExcelModel;
 using Helpers.ExtensionMethod;
 using MVVM.Managers;
-using MVVM.Language.Lang;
 using System.Data.SQLite;
 using Helpers;
 using DataTypes.Enums;
@@ -51,7 +50,7 @@ namespace MVVM.DataProviders.TelbetorReader.ImportFromXLS.ExcelImport
                     databaseConnection.DbClient.ClientControllerManager.TreeControllers.AddTree(tree);
 
                     TreeDetails clientTreeDetailsAddress = new TreeDetails() { Key = TREE_DETAILS_CLIENT_TYPES.ADDRESS.ToString(), TreeId = tree.Id, Value = importXLSClient.ClientAddress };
-                    TreeDetails clientTreeDetailsZipCode = new TreeDetails() { Key = TREE_DETAILS_CLIENT_TYPES.ZIP_CODE.ToString(), TreeId = tree.Id, Value = importXLSClient.ClientZipCode };
+                    TreeDetails clientTreeDetailsZipCode = new TreeDetails() { Key = TREE_DETAILS_LOCALIZATION_TYPES.POSTAL_CODE.ToString(), TreeId = tree.Id, Value = importXLSClient.ClientZipCode };
                     TreeDetails clientTreeDetailsCity = new TreeDetails() { Key = TREE_DETAILS_CLIENT_TYPES.CITY.ToString(), TreeId = tree.Id, Value = importXLSClient.ClientCity };
                     TreeDetails clientTreeDetailsEmail = new TreeDetails() { Key = TREE_DETAILS_CLIENT_TYPES.EMAIL.ToString(), TreeId = tree.Id, Value = importXLSClient.ClientEmail };
                     TreeDetails clientTreeDetailsPhoneNumber = new TreeDetails() { Key = TREE_DETAILS_CLIENT_TYPES.PHONE_NUMBER.ToString(), TreeId = tree.Id, Value = importXLSClient.ClientPhoneNumber };
@@ -83,19 +82,19 @@ namespace MVVM.DataProviders.TelbetorReader.ImportFromXLS.ExcelImport
             Dictionary<string, string> dictDeviceDetails = new Dictionary<string, string>
             {
                 { TREE_DETAILS_DEVICE_TYPES.MANUFACTURER.ToString(), importXLSDevice.DeviceManufacturer },
-                { TREE_DETAILS_DEVICE_TYPES.AUTO_TEST_METHOD.ToString(), importXLSDevice.DeviceAutoprocedure },
-                { TREE_DETAILS_DEVICE_TYPES.TEST_INTERVAL.ToString(), importXLSDevice.DeviceCycle },
+                { TREE_DETAILS_DEVICE_TYPES.AUTOPROCEDURE_NAME.ToString(), importXLSDevice.DeviceAutoprocedure },
+                { TREE_DETAILS_DEVICE_TYPES.CYCLE.ToString(), importXLSDevice.DeviceCycle },
                 { TREE_DETAILS_DEVICE_TYPES.MODEL.ToString(), importXLSDevice.DeviceModel },
                 { TREE_DETAILS_DEVICE_TYPES.SERIAL_NUMBER.ToString(), importXLSDevice.DeviceSerialNumer },
-                { TREE_DETAILS_DEVICE_TYPES.MADE_YEAR.ToString(), importXLSDevice.DeviceYearOfProduction },
-                { TREE_DETAILS_DEVICE_TYPES.DEVICE_CLASS.ToString(), importXLSDevice.DeviceClass },
-                { TREE_DETAILS_DEVICE_TYPES.NOMINAL_VOLTAGE.ToString(), importXLSDevice.DeviceVoltage },
-                { TREE_DETAILS_DEVICE_TYPES.NOMINAL_TENSION.ToString(), importXLSDevice.DeviceTension },
-                { TREE_DETAILS_DEVICE_TYPES.NOMINAL_POWER.ToString(), importXLSDevice.DevicePower },
+                { TREE_DETAILS_DEVICE_TYPES.YEAR_OF_MANUFACTURE.ToString(), importXLSDevice.DeviceYearOfProduction },
+                { TREE_DETAILS_DEVICE_TYPES.CLASS.ToString(), importXLSDevice.DeviceClass },
+                { TREE_DETAILS_DEVICE_TYPES.VOLTAGE.ToString(), importXLSDevice.DeviceVoltage },
+                { TREE_DETAILS_DEVICE_TYPES.NOMINAL_I.ToString(), importXLSDevice.DeviceTension },
+                { TREE_DETAILS_DEVICE_TYPES.POWER.ToString(), importXLSDevice.DevicePower },
                 { TREE_DETAILS_DEVICE_TYPES.DESCRIPTION.ToString(), importXLSDevice.DeviceDescription },
-                { TREE_DETAILS_DEVICE_TYPES.CUSTOM_FIELD_1.ToString(), importXLSDevice.DeviceDescription1 },
-                { TREE_DETAILS_DEVICE_TYPES.CUSTOM_FIELD_2.ToString(), importXLSDevice.DeviceDescription2 },
-                { TREE_DETAILS_DEVICE_TYPES.CUSTOM_FIELD_3.ToString(), importXLSDevice.DeviceDescription3 },
+                { TREE_DETAILS_DEVICE_TYPES.DESCRIPTION1.ToString(), importXLSDevice.DeviceDescription1 },
+                { TREE_DETAILS_DEVICE_TYPES.DESCRIPTION2.ToString(), importXLSDevice.DeviceDescription2 },
+                { TREE_DETAILS_DEVICE_TYPES.DESCRIPTION3.ToString(), importXLSDevice.DeviceDescription3 },
                 { "2", importXLSDevice.DeviceName },
             };
 
@@ -112,7 +111,7 @@ namespace MVVM.DataProviders.TelbetorReader.ImportFromXLS.ExcelImport
             Dictionary<string, string> dictClientDetails = new Dictionary<string, string>
             {
                 { TREE_DETAILS_CLIENT_TYPES.EMAIL.ToString(), importXLClient.ClientEmail },
-                { TREE_DETAILS_CLIENT_TYPES.ZIP_CODE.ToString(), importXLClient.ClientZipCode },
+                { TREE_DETAILS_LOCALIZATION_TYPES.POSTAL_CODE.ToString(), importXLClient.ClientZipCode },
                 { TREE_DETAILS_CLIENT_TYPES.CITY.ToString(), importXLClient.ClientCity },
                 { TREE_DETAILS_CLIENT_TYPES.ADDRESS.ToString(), importXLClient.ClientAddress },
                 { TREE_DETAILS_CLIENT_TYPES.PHONE_NUMBER.ToString(), importXLClient.ClientPhoneNumber },
@@ -195,11 +194,11 @@ namespace MVVM.DataProviders.TelbetorReader.ImportFromXLS.ExcelImport
             // Pivots the key/value rows of TreeDetails into one column per key; max picks a single
             // value when a key is stored more than once.
             string selectCommendToGetClientFromDb = String.Format($@"SELECT Tree.ShortName, Tree.Name,
-                                max(distinct case when `Key` = 'Address' then Value end) as [Address],
-                                max(distinct case when `Key` = 'ZipCode' then Value end) as [ZipCode],
-                                max(distinct case when `Key` = 'City' then Value end) as [City],
-                                max(distinct case when `Key` = 'Email' then Value end) as [Email],
-                                max(distinct case when `Key` = 'PhoneNumber' then Value end) as [PhoneNumber]
+                                max(distinct case when `Key` = 'ADDRESS' then Value end) as [Address],
+                                max(distinct case when `Key` = 'POSTAL_CODE' then Value end) as [ZipCode],
+                                max(distinct case when `Key` = 'CITY' then Value end) as [City],
+                                max(distinct case when `Key` = 'EMAIL' then Value end) as [Email],
+                                max(distinct case when `Key` = 'PHONE_NUMBER' then Value end) as [PhoneNumber]
                                 FROM TreeDetails
                                 INNER JOIN Tree ON Tree.Id = TreeDetails.TreeId
                                 WHERE TreeDetails.TreeId = 1
@@ -238,20 +237,20 @@ namespace MVVM.DataProviders.TelbetorReader.ImportFromXLS.ExcelImport
             ImportXLSDevice importXLSDeviceExistInDb = null;
 
             string selectCommandToGetAllIteratedDevicesfromDb = "SELECT Tree.ShortName, Tree.Name, " +
-                                    "max(distinct case when `Key` = 'Manufacturer' then Value end) as [Manufacturer], " +
-                                    "max(distinct case when `Key` = 'AutoTestMethod' then Value end) as [AutoTestMethod], " +
-                                    "max(distinct case when `Key` = 'TestInterval' then Value end) as [TestInterval], " +
-                                    "max(distinct case when `Key` = 'Model' then Value end) as [Model], " +
-                                    "max(distinct case when `Key` = 'SerialNumber' then Value end) as [SerialNumber], " +
-                                    "max(distinct case when `Key` = 'MadeYear' then Value end) as [MadeYear], " +
-                                    "max(distinct case when `Key` = 'DeviceClass' then Value end) as [DeviceClass], " +
-                                    "max(distinct case when `Key` = 'NominalV' then Value end) as [NominalV], " +
-                                    "max(distinct case when `Key` = 'NominalI' then Value end) as [NominalI], " +
-                                    "max(distinct case when `Key` = 'NominalP' then Value end) as [NominalP], " +
-                                    "max(distinct case when `Key` = 'Description' then Value end) as [Description], " +
-                                    "max(distinct case when `Key` = 'Custom1' then Value end) as [Custom1], " +
-                                    "max(distinct case when `Key` = 'Custom2' then Value end) as [Custom2], " +
-                                    "max(distinct case when `Key` = 'Custom3' then Value end) as [Custom3] " +
+                                    "max(distinct case when `Key` = 'MANUFACTURER' then Value end) as [Manufacturer], " +
+                                    "max(distinct case when `Key` = 'AUTOPROCEDURE_NAME' then Value end) as [AutoTestMethod], " +
+                                    "max(distinct case when `Key` = 'CYCLE' then Value end) as [TestInterval], " +
+                                    "max(distinct case when `Key` = 'MODEL' then Value end) as [Model], " +
+                                    "max(distinct case when `Key` = 'SERIAL_NUMBER' then Value end) as [SerialNumber], " +
+                                    "max(distinct case when `Key` = 'YEAR_OF_MANUFACTURE' then Value end) as [MadeYear], " +
+                                    "max(distinct case when `Key` = 'CLASS' then Value end) as [DeviceClass], " +
+                                    "max(distinct case when `Key` = 'VOLTAGE' then Value end) as [NominalV], " +
+                                    "max(distinct case when `Key` = 'NOMINAL_I' then Value end) as [NominalI], " +
+                                    "max(distinct case when `Key` = 'POWER' then Value end) as [NominalP], " +
+                                    "max(distinct case when `Key` = 'DESCRIPTION' then Value end) as [Description], " +
+                                    "max(distinct case when `Key` = 'DESCRIPTION1' then Value end) as [Custom1], " +
+                                    "max(distinct case when `Key` = 'DESCRIPTION2' then Value end) as [Custom2], " +
+                                    "max(distinct case when `Key` = 'DESCRIPTION3' then Value end) as [Custom3] " +
                                     "FROM TreeDetails " + 
                                     "INNER JOIN Tree ON Tree.Id = TreeDetails.TreeId " + 
                                     "WHERE TreeDetails.TreeId = (Select Id From Tree Where ShortName = @deviceId) " +

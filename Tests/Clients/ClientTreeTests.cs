@@ -1,0 +1,136 @@
+using Database;
+using DataTypes;
+using DataTypes.Enums;
+using Domain.Client;
+using LangDictionary.Properties;
+using MVVM.CustomControls;
+using MVVM.Models;
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Tests.Clients
+{
+    public class ClientTreeTests
+    {
+        public ClientTreeTests()
+        {
+            TestFolder.Reset();
+            DatabaseConnection.EstablishConnection();
+        }
+
+        /// <summary>
+        /// A client file "id_*.db" holding the client, a localization and the devices.
+        /// </summary>
+        private static int[] MakeClient(string clientId, params string[] devices)
+        {
+            Constants.ClientIdName = clientId + "_1" + Constants.ClientFileExtension;
+            using (var connection = new DatabaseConnection())
+            {
+                var trees = connection.DbClient.ClientControllerManager.TreeControllers;
+                int clientTree = trees.AddTree(new Domain.Client.Tree { ShortName = clientId, Name = clientId + " Ltd", Type = (int)TREE_TYPES.CLIENT });
+                int room = trees.AddTree(new Domain.Client.Tree { ShortName = "Room", Name = "Room", ParentId = clientTree, Type = (int)TREE_TYPES.OBJECT });
+                return new[] { clientTree, room }.Concat(devices.Select(d => trees.AddTree(new Domain.Client.Tree { ShortName = d, Name = d + " name", ParentId = room, Type = (int)TREE_TYPES.DEVICE }))).ToArray();
+            }
+        }
+
+        [Fact]
+        public void ANewClientGetsItsDatabaseAndBecomesTheCurrentClient()
+        {
+            var model = new AddClientModel();
+            model.DetailsList[0].Value = "C-100";
+            model.DetailsList[1].Value = "Acme";
+            WINDOW_CLOSE_TYPES? closed = null;
+            model.TypeOfWindowClosed += (s, e) => closed = e.Type;
+
+            model.Ok();
+
+            Assert.Equal(WINDOW_CLOSE_TYPES.OK, closed);
+            Assert.StartsWith("C-100_", Constants.ClientIdName);
+            Assert.True(File.Exists(Path.Combine(Constants.PathToPatAnalyzeClients, Constants.ClientIdName)));
+            Assert.Equal(Constants.ClientIdName, DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.LAST_CLIENT_ID).Value);
+            using (var connection = new DatabaseConnection())
+            {
+                var root = connection.DbClient.ClientControllerManager.TreeControllers.GetTrees().Single();
+                Assert.Equal(("C-100", "Acme", (int)TREE_TYPES.CLIENT, (int?)null), (root.ShortName, root.Name, root.Type, root.ParentId));
+            }
+        }
+
+        [Fact]
+        public void MovingADeviceChangesItsParentAndMergingMovesItsTests()
+        {
+            int[] ids = MakeClient("C1", "D1", "D2");
+            int client = ids[0], device1 = ids[2], device2 = ids[3];
+            using (var connection = new DatabaseConnection())
+                connection.DbClient.ClientControllerManager.TestControllers.AddTest(new Test { TreeId = device1, Evaluation = (int)EVALUATION.PASS, TestDate = DateTime.Today });
+
+            var move = new MoveDeviceToOtherLocalizationModel(new Domain.Client.Tree { Id = device1, ParentId = ids[1] });
+            Assert.DoesNotContain(move.DetailsList, d => d.Id == ids[1] || d.Id == device2);
+            move.SelectedItem = move.DetailsList.Single(d => d.Id == client);
+            Domain.Client.Tree moved = null;
+            move.MoveDeviceChangedEvent += (s, e) => moved = e.Element;
+            move.Ok();
+
+            var merge = new MergeDeviceModel(new Domain.Client.Tree { Id = device1 });
+            Assert.Equal("C1/Room/D2", merge.DetailsList.Single().Value);
+            merge.SelectedItem = merge.DetailsList.Single();
+            merge.Ok();
+
+            using (var connection = new DatabaseConnection())
+            {
+                var manager = connection.DbClient.ClientControllerManager;
+                Assert.Equal(client, manager.TreeControllers.GetTreeById(device1).ParentId);
+                Assert.Equal(client, moved.ParentId);
+                Assert.Equal(device2, manager.TestControllers.GetTests().Single().TreeId);
+            }
+        }
+
+        [Fact]
+        public void SearchFindsADeviceByPartOfItsIdInEveryClientFile()
+        {
+            MakeClient("C1", "PUMP-17", "DRILL-3");
+            MakeClient("C2", "PUMP-99");
+            var model = new SearchDialogModel { SearchInAllCustomers = true, Phrase = "pump" };
+
+            model.Search();
+
+            Assert.Equal(new[] { "C1/PUMP-17", "C2/PUMP-99" }, model.SearchedItem.Select(x => x.ClientID + "/" + x.DeviceShortName).OrderBy(x => x));
+            Assert.Equal("C2_1" + Constants.ClientFileExtension, Constants.ClientIdName);
+
+            model.Phrase = "no such device";
+            model.Search();
+            Assert.Empty(model.SearchedItem);
+        }
+
+        [Fact]
+        public void TheTreeIsSortedInEverySortOrderWithLocalizationsBeforeDevices()
+        {
+            var client = new TreeExtended { Element = new Domain.Client.Tree { Id = 1, ShortName = "C1", Type = (int)TREE_TYPES.CLIENT } };
+            client.Children = new System.Collections.ObjectModel.ObservableCollection<TreeExtended>(new[]
+            {
+                Node(client, 5, "D-b", "Alpha", TREE_TYPES.DEVICE),
+                Node(client, 2, "Room-z", "Room", TREE_TYPES.OBJECT),
+                Node(client, 4, "D-a", "Zulu", TREE_TYPES.DEVICE),
+                Node(client, 3, "Room-a", "Room", TREE_TYPES.OBJECT)
+            });
+            client.Children[1].Children = new System.Collections.ObjectModel.ObservableCollection<TreeExtended> { Node(client.Children[1], 7, "D-2", "B", TREE_TYPES.DEVICE), Node(client.Children[1], 6, "D-1", "A", TREE_TYPES.DEVICE) };
+            var model = (TreeModel)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(TreeModel));
+
+            model.ChangeTreeSortView(SORT_TREE_ELEMENTS_TYPE.BY_ID, client, true);
+            Assert.Equal(new[] { "Room-a", "Room-z", "D-a", "D-b" }, client.Children.Select(x => x.Element.ShortName));
+            Assert.Equal(new[] { "D-1", "D-2" }, client.Children[1].Children.Select(x => x.Element.ShortName));
+
+            model.ChangeTreeSortView(SORT_TREE_ELEMENTS_TYPE.BY_NAME, client, true);
+            Assert.Equal(new[] { "Room-a", "Room-z", "D-b", "D-a" }, client.Children.Select(x => x.Element.ShortName));
+
+            model.ChangeTreeSortView(SORT_TREE_ELEMENTS_TYPE.FIRST_OBJECTS_FIRST, client, false);
+            Assert.Equal(new[] { 2, 3, 4, 5 }, client.Children.Select(x => x.Element.Id));
+        }
+
+        private static TreeExtended Node(TreeExtended parent, int id, string shortName, string name, TREE_TYPES type)
+        {
+            return new TreeExtended { Parent = parent, Element = new Domain.Client.Tree { Id = id, ShortName = shortName, Name = name, Type = (int)type, ParentId = parent.Element.Id } };
+        }
+    }
+}

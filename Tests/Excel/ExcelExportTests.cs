@@ -1,0 +1,62 @@
+using Database;
+using DataTypes;
+using DataTypes.Enums;
+using Domain.Client;
+using LangDictionary.Properties;
+using MVVM.Dictionary;
+using MVVM.Models;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+namespace Tests.Excel
+{
+    using Tree = Domain.Client.Tree;
+
+    public class ExcelExportTests
+    {
+        public ExcelExportTests()
+        {
+            TestFolder.Reset();
+            DatabaseConnection.EstablishConnection();
+            Constants.ClientIdName = "export" + Constants.ClientFileExtension;
+        }
+
+        [Fact]
+        public void TheSheetGetsAColumnPerCheckedBoxAndARowPerTestOfTheClientsDevices()
+        {
+            using (var connection = new DatabaseConnection())
+            {
+                var manager = connection.DbClient.ClientControllerManager;
+                int client = manager.TreeControllers.AddTree(new Tree { Type = (int)TREE_TYPES.CLIENT, ShortName = "CL1", Name = "Client One" });
+                foreach (string id in new[] { "D1", "D2" })
+                {
+                    int device = manager.TreeControllers.AddTree(new Tree { ParentId = client, Type = (int)TREE_TYPES.DEVICE, ShortName = id, Name = id + " name" });
+                    manager.TreeDetailsControllers.AddTreeDetails(new TreeDetails { TreeId = device, Key = TREE_DETAILS_DEVICE_TYPES.SERIAL_NUMBER.ToString(), Value = "SN-" + id });
+                    manager.TestControllers.AddTest(new Test { TreeId = device, Evaluation = (int)EVALUATION.FAIL, TestDate = new DateTime(2026, 5, 6) });
+                }
+            }
+
+            var model = new ExportModel();
+            model.TestTypItemSource = model.ValidElement(model.TestTypItemSource, false);
+            string[] columns = model.BuildHeaders().TrimEnd(',').Trim('\'').Split(new[] { "','" }, StringSplitOptions.None);
+            List<List<string>> rows;
+            using (var connection = new DatabaseConnection())
+            {
+                var manager = connection.DbClient.ClientControllerManager;
+                rows = manager.TestControllers.GetTests().ToList().Select((test, i) => model.BuildRow(test, i, manager)).ToList();
+            }
+
+            Assert.Equal(new[] { Resource.No, Resource.ClientID, Resource.ClientName, Resource.Localization, Resource.DateExport, Resource.TestNextDate, Resource.ID, Resource.Name, Resource.SerialNumber },
+                columns.Take(9));
+            Assert.Equal(Resource.TestDate, columns.Last());
+            Assert.Equal(3 + model.ElementItemSource.Count + model.ElementDescriptionItemSource.Count + model.TestItemSource.Count, columns.Length);
+            Assert.Equal(2, rows.Count);
+            Assert.All(rows, row => Assert.Equal(columns.Length, row.Count));
+            Assert.Equal(new[] { "2", "CL1", "Client One", "CL1/D2", DateTime.Now.ToString(Constants.DateFormat), "", "D2", "D2 name", "SN-D2" }, rows[1].Take(9));
+            Assert.Equal(VerdictDictionary.GetValueName(EVALUATION.FAIL), rows[1][Array.IndexOf(columns, Resource.Verdict)]);
+            Assert.Equal("06.05.2026", rows[1].Last());
+        }
+    }
+}

@@ -1,0 +1,178 @@
+using Database;
+using DataTypes;
+using DataTypes.Enums;
+using Domain.Client;
+using Domain.Settings;
+using LangDictionary.Properties;
+using MVVM.CustomControls;
+using MVVM.Interfaces;
+using MVVM.Models;
+using MVVM.Print;
+using System;
+using System.Linq;
+using Xunit;
+
+namespace Tests.Print
+{
+    public class ReportTests
+    {
+        private readonly Tree _localization;
+        private readonly int _inspectorTwo;
+
+        /// <summary>
+        /// A client with a localization and two devices: the drill passed on 10-03-2026 (inspector
+        /// one) and failed on 10-01-2025 (inspector two), the kettle failed on 12-03-2026
+        /// (inspector one); each test has a visual test and a protective conductor measurement.
+        /// </summary>
+        public ReportTests()
+        {
+            TestFolder.Reset();
+            DatabaseConnection.EstablishConnection();
+            var settings = DatabaseConnection.DbSettings.SettingsControllerManager;
+            settings.SettingControllers.AddSetting(new Setting { Key = SETTING_TYPES.LANGUAGE.ToString(), Value = LANGUAGE_TYPES.ENGLISH.ToString() });
+            int inspectorOne = settings.PersonControllers.AddPerson(new Person { Name = "Inspector One", Type = (int)PERSON_TYPES.INSPECTOR });
+            _inspectorTwo = settings.PersonControllers.AddPerson(new Person { Name = "Inspector Two", Type = (int)PERSON_TYPES.INSPECTOR });
+            ReportPages.Texts.Clear();
+
+            Constants.ClientIdName = "C1_1" + Constants.ClientFileExtension;
+            using (var connection = new DatabaseConnection())
+            {
+                var manager = connection.DbClient.ClientControllerManager;
+                int client = manager.TreeControllers.AddTree(new Tree { ShortName = "C1", Name = "Acme Ltd", Type = (int)TREE_TYPES.CLIENT });
+                int room = manager.TreeControllers.AddTree(new Tree { ShortName = "WS", Name = "Workshop", ParentId = client, Type = (int)TREE_TYPES.OBJECT });
+                int drill = AddDevice(manager, room, "DRL-01", "Drill", "S-100", "I");
+                int kettle = AddDevice(manager, room, "KTL-02", "Kettle", "S-200", "II");
+                AddTest(manager, drill, new DateTime(2026, 3, 10), EVALUATION.PASS, inspectorOne);
+                AddTest(manager, drill, new DateTime(2025, 1, 10), EVALUATION.FAIL, _inspectorTwo);
+                AddTest(manager, kettle, new DateTime(2026, 3, 12), EVALUATION.FAIL, inspectorOne);
+                _localization = manager.TreeControllers.GetTreeById(room);
+            }
+        }
+
+        private static int AddDevice(Database.Controllers.ClientControllerManager manager, int parent, string id, string name, string serial, string safetyClass)
+        {
+            int device = manager.TreeControllers.AddTree(new Tree { ShortName = id, Name = name, ParentId = parent, Type = (int)TREE_TYPES.DEVICE });
+            manager.TreeDetailsControllers.AddTreeDetails(new TreeDetails { TreeId = device, Key = TREE_DETAILS_DEVICE_TYPES.SERIAL_NUMBER.ToString(), Value = serial });
+            manager.TreeDetailsControllers.AddTreeDetails(new TreeDetails { TreeId = device, Key = TREE_DETAILS_DEVICE_TYPES.CLASS.ToString(), Value = safetyClass });
+            return device;
+        }
+
+        private static void AddTest(Database.Controllers.ClientControllerManager manager, int device, DateTime date, EVALUATION evaluation, int inspector)
+        {
+            int test = manager.TestControllers.AddTest(new Test { TreeId = device, TestDate = date, Evaluation = (int)evaluation, InspectorId = inspector });
+            string verdict = ((int)evaluation).ToString();
+            int visual = manager.ValueControllers.AddValue(new Value { TestId = test, Type = (int)VALUE_TYPES.VISUAL });
+            manager.ValueDetailsControllers.AddValueDetails(new ValueDetails { ValueId = visual, Key = VALUE_DETAILS_TYPES.VAL_VISUAL_TEXT.ToString(), Value = "Cable\u00011\u0002Plug\u0001" + verdict + "\u0002" });
+            manager.ValueDetailsControllers.AddValueDetails(new ValueDetails { ValueId = visual, Key = VALUE_DETAILS_TYPES.Verdict.ToString(), Value = verdict });
+            int rpe = manager.ValueControllers.AddValue(new Value { TestId = test, Type = (int)VALUE_TYPES.RPE });
+            manager.ValueDetailsControllers.AddValueDetails(new ValueDetails { ValueId = rpe, Key = VALUE_DETAILS_TYPES.VAL_RPE_RPE.ToString(), Value = evaluation == EVALUATION.PASS ? "0.12" : "0.45" });
+            manager.ValueDetailsControllers.AddValueDetails(new ValueDetails { ValueId = rpe, Key = VALUE_DETAILS_TYPES.VAL_RPE_RPE_Limit.ToString(), Value = "0.30" });
+            manager.ValueDetailsControllers.AddValueDetails(new ValueDetails { ValueId = rpe, Key = VALUE_DETAILS_TYPES.Verdict.ToString(), Value = verdict });
+        }
+
+        /// <summary>The print window over the localization with its devices, for the years given.</summary>
+        private PrintModel PrintWindow(RAPORT_TYPES type, int fromYear = 2026, int toYear = 2026)
+        {
+            var model = new PrintModel(_localization, type);
+            model.GetCurrentLanguage();
+            model.GetResearchType();
+            model.IncludeChildObject = true;
+            model.StartDate = new DateTime(fromYear, 1, 1);
+            model.EndDate = new DateTime(toYear, 12, 31);
+            return model;
+        }
+
+        [Theory]
+        [InlineData("general")]
+        [InlineData("detail")]
+        [InlineData("pat")]
+        [InlineData("pat2")]
+        [InlineData("summary")]
+        public void EachReportDrawsTheClientAndTheSelectedDevicesOnItsPages(string kind)
+        {
+            IPrintRaport report = kind == "general" ? new GeneralReport() : kind == "detail" ? new DetailReport() : kind == "pat" ? new PatReport()
+                : kind == "pat2" ? new PatReport2() : (IPrintRaport)new SummaryReport();
+            RAPORT_TYPES type = kind == "pat" ? RAPORT_TYPES.PAT : kind == "pat2" ? RAPORT_TYPES.RAPORTPAT2 : RAPORT_TYPES.None;
+
+            PrintWindow(type).ShowPreViewRaport(report);
+
+            int pages = (int)report.GetType().GetField("Pages").GetValue(report);
+            Assert.Contains("Acme Ltd", ReportPages.Texts);
+            switch (kind)
+            {
+                case "summary":
+                    Assert.Equal(1, pages);
+                    break;
+                case "pat":
+                case "pat2":
+                    // One page per test; the device's fields come from the print window's choice.
+                    Assert.Equal(2, pages);
+                    Assert.Contains("Drill", ReportPages.Texts);
+                    Assert.Contains("Kettle", ReportPages.Texts);
+                    Assert.Contains("S-100", ReportPages.Texts);
+                    Assert.Contains("S-200", ReportPages.Texts);
+                    // The visual test's items, as items (no comment: the tests have none).
+                    Assert.Contains("Plug", ReportPages.Texts);
+                    Assert.DoesNotContain(Resource.Comment, ReportPages.Texts);
+                    break;
+                default:
+                    Assert.Equal(1, pages);
+                    Assert.Contains("DRL-01", ReportPages.Texts);
+                    Assert.Contains("KTL-02", ReportPages.Texts);
+                    break;
+            }
+        }
+
+        [Fact]
+        public void PassFailDatesAndInspectorLeaveOutTheTestsTheyShould()
+        {
+            DateTime passed = new DateTime(2026, 3, 10), old = new DateTime(2025, 1, 10), kettle = new DateTime(2026, 3, 12);
+            DateTime[] Printed(Action<PrintModel> filter, int fromYear = 2026)
+            {
+                ReportPages.Texts.Clear();
+                PrintModel model = PrintWindow(RAPORT_TYPES.None, fromYear);
+                filter(model);
+                model.ShowPreViewRaport(new GeneralReport());
+                return new[] { passed, old, kettle }.Where(d => ReportPages.Texts.Contains(d.ToString(Constants.DateFormat))).ToArray();
+            }
+
+            Assert.Equal(new[] { passed, kettle }, Printed(m => { }));
+            Assert.Equal(new[] { passed }, Printed(m => { m.AllChecked = false; m.PositiveChecked = true; }));
+            Assert.Equal(new[] { kettle }, Printed(m => { m.AllChecked = false; m.NegativeChecked = true; }));
+            Assert.Equal(new[] { passed, old, kettle }, Printed(m => { }, 2025));
+            Assert.Equal(new[] { old }, Printed(m => { m.InspectorChecked = true; m.SelectedInspector = m.InspectorList.Single(p => p.Id == _inspectorTwo); }, 2025));
+        }
+
+        [Fact]
+        public void TheSummaryCountsDevicesByTheirLastVerdictAndTestsByTheirClass()
+        {
+            PrintWindow(RAPORT_TYPES.None, 2025).ShowPreViewRaport(new SummaryReport());
+
+            // Devices: the drill last passed, the kettle failed. Tests: one passed, two failed.
+            Assert.Equal("1", ReportPages.After(Resource.TestedDevices, Resource.Positive));
+            Assert.Equal("1", ReportPages.After(Resource.TestedDevices, Resource.Negative));
+            Assert.Equal("2", ReportPages.After(Resource.TestedDevices, Resource.SumTestedDevices));
+            Assert.Equal("1", ReportPages.After(Resource.ConductedTest, Resource.Positive));
+            Assert.Equal("2", ReportPages.After(Resource.ConductedTest, Resource.Negative));
+            Assert.Equal("2", ReportPages.After(Resource.MeasurementsList, Resource.Class + " I"));
+            Assert.Equal("1", ReportPages.After(Resource.MeasurementsList, Resource.Class + " II"));
+            Assert.Equal("0", ReportPages.After(Resource.MeasurementsList, Resource.Class + " III"));
+        }
+
+        [Fact]
+        public void TheReportNumberOfTheHeadingGrowsByOnePerPrintedReport()
+        {
+            var heading = new HeadingModel { NumberingRaports = true };
+            heading.RaportNumbering[0].Value = "12";
+            heading.Save();
+
+            PrintWindow(RAPORT_TYPES.None).PrintRaport(new GeneralReport());
+            Assert.Equal("13", new HeadingModel().RaportNumbering[0].Value);
+            PrintWindow(RAPORT_TYPES.None).PrintRaport(new GeneralReport());
+            Assert.Equal("14", new HeadingModel().RaportNumbering[0].Value);
+            // A preview shows the next number but keeps the stored one.
+            PrintWindow(RAPORT_TYPES.None).ShowPreViewRaport(new GeneralReport());
+            Assert.Equal("14", new HeadingModel().RaportNumbering[0].Value);
+        }
+    }
+}
