@@ -627,11 +627,11 @@ namespace MVVM.Print
 
                     if (treeDetails[i].Key.ToString() == TREE_DETAILS_CLIENT_TYPES.COMPANY_DEPARTMENT.ToString())
                         department = treeDetails[i].Value;
-                    else if (treeDetails[i].Key.ToString() == TREE_DETAILS_CLIENT_TYPES.STREET.ToString())
+                    else if (treeDetails[i].Key.ToString() == TREE_DETAILS_CLIENT_TYPES.ADDRESS.ToString())
                         street = treeDetails[i].Value;
                     else if (treeDetails[i].Key.ToString() == TREE_DETAILS_CLIENT_TYPES.NUMBER.ToString())
                         number = treeDetails[i].Value;
-                    else if (treeDetails[i].Key.ToString() == TREE_DETAILS_CLIENT_TYPES.PHONE.ToString())
+                    else if (treeDetails[i].Key.ToString() == TREE_DETAILS_CLIENT_TYPES.PHONE_NUMBER.ToString())
                         phone = treeDetails[i].Value;
                     else if (treeDetails[i].Key.ToString() == TREE_DETAILS_CLIENT_TYPES.EMAIL.ToString())
                         email = treeDetails[i].Value;

@@ -533,14 +533,14 @@ namespace MVVM.DataProviders.TelbetorReader
 
 					treeDetailsValidationResult = ExamineTreeValidations(TREE_TYPES.MAIN_TREE_ELEMENT,
 																		 Convert.ToString(meterDataRow["TRE_Value2"]),
-																		 TREE_DETAILS_LOCALIZATION_TYPES.ZIPCODE,
+																		 TREE_DETAILS_LOCALIZATION_TYPES.POSTAL_CODE,
 																		 TREE_DETAILS_DEVICE_TYPES.None,
 																		 TREE_DETAILS_CLIENT_TYPES.None);
 
 					if (treeDetailsValidationResult == TREE_VALIDATION_TYPES.LOCALIZATION
 						|| treeDetailsValidationResult == TREE_VALIDATION_TYPES.CORRECT)
 					{
-						AddTreeDetailsToPatAnalyzeDatabase(patAnalizeCommand, Convert.ToString(meterDataRow["TRE_Value2"]), TREE_DETAILS_LOCALIZATION_TYPES.ZIPCODE, patTreeId);
+						AddTreeDetailsToPatAnalyzeDatabase(patAnalizeCommand, Convert.ToString(meterDataRow["TRE_Value2"]), TREE_DETAILS_LOCALIZATION_TYPES.POSTAL_CODE, patTreeId);
 					}
 					else
 						treeDetailsValidationOnLocalizationChangeDetected = true;
@@ -561,14 +561,14 @@ namespace MVVM.DataProviders.TelbetorReader
 
 					treeDetailsValidationResult = ExamineTreeValidations(TREE_TYPES.MAIN_TREE_ELEMENT,
 																		 Convert.ToString(meterDataRow["TRE_Value4"]),
-																		 TREE_DETAILS_LOCALIZATION_TYPES.TELDATA,
+																		 TREE_DETAILS_LOCALIZATION_TYPES.PHONE_NUMBER,
 																		 TREE_DETAILS_DEVICE_TYPES.None,
 																		 TREE_DETAILS_CLIENT_TYPES.None);
 
 					if (treeDetailsValidationResult == TREE_VALIDATION_TYPES.LOCALIZATION
 						|| treeDetailsValidationResult == TREE_VALIDATION_TYPES.CORRECT)
 					{
-						AddTreeDetailsToPatAnalyzeDatabase(patAnalizeCommand, Convert.ToString(meterDataRow["TRE_Value4"]), TREE_DETAILS_LOCALIZATION_TYPES.TELDATA, patTreeId);
+						AddTreeDetailsToPatAnalyzeDatabase(patAnalizeCommand, Convert.ToString(meterDataRow["TRE_Value4"]), TREE_DETAILS_LOCALIZATION_TYPES.PHONE_NUMBER, patTreeId);
 					}
 					else
 						treeDetailsValidationOnLocalizationChangeDetected = true;
@@ -690,10 +690,10 @@ namespace MVVM.DataProviders.TelbetorReader
 						if (ExamineTreeValidations(TREE_TYPES.DEVICE,
 													Convert.ToString(meterDataRow["TRE_Value6"]),
 													TREE_DETAILS_LOCALIZATION_TYPES.None,
-													TREE_DETAILS_DEVICE_TYPES.PRODUCTION_YEAR,
+													TREE_DETAILS_DEVICE_TYPES.YEAR_OF_MANUFACTURE,
 													TREE_DETAILS_CLIENT_TYPES.None) == TREE_VALIDATION_TYPES.DEVICE)
 						{
-							AddTreeDetailsToPatAnalyzeDatabase(patAnalizeCommand, Convert.ToString(meterDataRow["TRE_Value6"]), TREE_DETAILS_DEVICE_TYPES.PRODUCTION_YEAR, patTreeId);
+							AddTreeDetailsToPatAnalyzeDatabase(patAnalizeCommand, Convert.ToString(meterDataRow["TRE_Value6"]), TREE_DETAILS_DEVICE_TYPES.YEAR_OF_MANUFACTURE, patTreeId);
 						}
 						else
 							treeDetailsValidationOnDeviceChangeDetected = true;
@@ -800,10 +800,10 @@ namespace MVVM.DataProviders.TelbetorReader
 					if (ExamineTreeValidations(TREE_TYPES.DEVICE,
 											  Convert.ToString(meterDataRow["TRE_Value15"]),
 											  TREE_DETAILS_LOCALIZATION_TYPES.None,
-											  TREE_DETAILS_DEVICE_TYPES.NOMINALI,
+											  TREE_DETAILS_DEVICE_TYPES.NOMINAL_I,
 											  TREE_DETAILS_CLIENT_TYPES.None) == TREE_VALIDATION_TYPES.DEVICE)
 					{
-						AddTreeDetailsToPatAnalyzeDatabase(patAnalizeCommand, Convert.ToString(meterDataRow["TRE_Value15"]), TREE_DETAILS_DEVICE_TYPES.NOMINALI, patTreeId);
+						AddTreeDetailsToPatAnalyzeDatabase(patAnalizeCommand, Convert.ToString(meterDataRow["TRE_Value15"]), TREE_DETAILS_DEVICE_TYPES.NOMINAL_I, patTreeId);
 					}
 					else
 						treeDetailsValidationOnDeviceChangeDetected = true;
@@ -822,10 +822,10 @@ namespace MVVM.DataProviders.TelbetorReader
 					if (ExamineTreeValidations(TREE_TYPES.DEVICE,
 										  Convert.ToString(meterDataRow["TRE_Value17"]),
 										  TREE_DETAILS_LOCALIZATION_TYPES.None,
-										  TREE_DETAILS_DEVICE_TYPES.NOMINALP,
+										  TREE_DETAILS_DEVICE_TYPES.POWER,
 										  TREE_DETAILS_CLIENT_TYPES.None) == TREE_VALIDATION_TYPES.DEVICE)
 					{
-						AddTreeDetailsToPatAnalyzeDatabase(patAnalizeCommand, Convert.ToString(meterDataRow["TRE_Value17"]), TREE_DETAILS_DEVICE_TYPES.NOMINALP, patTreeId);
+						AddTreeDetailsToPatAnalyzeDatabase(patAnalizeCommand, Convert.ToString(meterDataRow["TRE_Value17"]), TREE_DETAILS_DEVICE_TYPES.POWER, patTreeId);
 					}
 					else
 						treeDetailsValidationOnDeviceChangeDetected = true;
@@ -910,13 +910,13 @@ namespace MVVM.DataProviders.TelbetorReader
 										return TREE_VALIDATION_TYPES.CLIENT_WITH_CHANGES;
 									}
 									break;
-								case TREE_DETAILS_CLIENT_TYPES.ZIPCODE:
+								case TREE_DETAILS_CLIENT_TYPES.POSTAL_CODE:
 									if (clientFieldValidation.ExamineZipCode(value.Count()))
 									{
 										return TREE_VALIDATION_TYPES.CLIENT_WITH_CHANGES;
 									}
 									break;
-								case TREE_DETAILS_CLIENT_TYPES.TELDATA:
+								case TREE_DETAILS_CLIENT_TYPES.PHONE_NUMBER:
 									if (clientFieldValidation.ExaminePhoneNumber(value.Count()))
 									{
 										return TREE_VALIDATION_TYPES.CLIENT_WITH_CHANGES;
@@ -960,13 +960,13 @@ namespace MVVM.DataProviders.TelbetorReader
 										return TREE_VALIDATION_TYPES.LOCALIZATION_WITH_CHANGES;
 									}
 									break;
-								case TREE_DETAILS_LOCALIZATION_TYPES.ZIPCODE:
+								case TREE_DETAILS_LOCALIZATION_TYPES.POSTAL_CODE:
 									if (localizationFieldValidation.ExamineZipCode(value.Count()))
 									{
 										return TREE_VALIDATION_TYPES.LOCALIZATION_WITH_CHANGES;
 									}
 									break;
-								case TREE_DETAILS_LOCALIZATION_TYPES.TELDATA:
+								case TREE_DETAILS_LOCALIZATION_TYPES.PHONE_NUMBER:
 									if (localizationFieldValidation.ExaminePhoneNumber(value.Count()))
 									{
 										return TREE_VALIDATION_TYPES.LOCALIZATION_WITH_CHANGES;
@@ -1002,7 +1002,7 @@ namespace MVVM.DataProviders.TelbetorReader
 										return TREE_VALIDATION_TYPES.DEVICE_WITH_CHANGES;
 									}
 									break;
-								case TREE_DETAILS_DEVICE_TYPES.NOMINALP:
+								case TREE_DETAILS_DEVICE_TYPES.POWER:
 									// The regular expression test runs first, so int.Parse is only
 									// reached for text it accepts. Any other text counts as a
 									// change without being parsed.
@@ -1035,7 +1035,7 @@ namespace MVVM.DataProviders.TelbetorReader
 										return TREE_VALIDATION_TYPES.DEVICE_WITH_CHANGES;
 									}
 									break;
-								case TREE_DETAILS_DEVICE_TYPES.PRODUCTION_YEAR:
+								case TREE_DETAILS_DEVICE_TYPES.YEAR_OF_MANUFACTURE:
 									if (deviceFieldValidation.ExamineDeviceClass(value))
 									{
 										return TREE_VALIDATION_TYPES.DEVICE_WITH_CHANGES;

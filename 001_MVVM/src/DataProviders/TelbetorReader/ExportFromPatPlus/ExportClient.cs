@@ -285,13 +285,13 @@ namespace MVVM.DataProviders.TelbetorReader.ExportFromPatPlus
                         //ZIP
                         ExecuteNonQuery( cmd , "INSERT OR REPLACE INTO TreeDetails ( Key , Value , TreeId ) " +
                             "Select " +
-                            "'" + DataTypes.Enums.TREE_DETAILS_CLIENT_TYPES.ZIP.ToString() + "' , Value , TEMP_TREE_ID " +
+                            "'" + DataTypes.Enums.TREE_DETAILS_CLIENT_TYPES.POSTAL_CODE.ToString() + "' , Value , TEMP_TREE_ID " +
                             "FROM TreeValue " +
                             "Where Key = 'ZipCode'  And Value != '' And length( Value ) <= 10 " );
                         //Phone
                         ExecuteNonQuery( cmd , "INSERT OR REPLACE INTO TreeDetails ( Key , Value , TreeId ) " +
                             "Select " +
-                            "'" + DataTypes.Enums.TREE_DETAILS_CLIENT_TYPES.PHONE.ToString() + "' , Value , TEMP_TREE_ID " +
+                            "'" + DataTypes.Enums.TREE_DETAILS_CLIENT_TYPES.PHONE_NUMBER.ToString() + "' , Value , TEMP_TREE_ID " +
                             "FROM TreeValue " +
                             "Where Key = 'PhoneNumber'  And Value != '' And length( Value ) <= 50 " );
                         //EMAIL
@@ -309,13 +309,13 @@ namespace MVVM.DataProviders.TelbetorReader.ExportFromPatPlus
                         // Cycle
                         ExecuteNonQuery( cmd , "INSERT OR REPLACE INTO TreeDetails ( Key , Value , TreeId ) " +
                             "Select " +
-                            "'" + DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.TEST_CYCLE.ToString() + "' , Value , TEMP_TREE_ID " +
+                            "'" + DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.CYCLE.ToString() + "' , Value , TEMP_TREE_ID " +
                             "FROM TreeValue " +
                             "Where Key = 'Cycle'  And Value != '' And length( Value ) <= 2 And ( Value Between 1 and 99 )" );
                         // Year of production
                         ExecuteNonQuery( cmd , "INSERT OR REPLACE INTO TreeDetails ( Key , Value , TreeId ) " +
                             "Select " +
-                            "'" + DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.PRODUCTION_YEAR.ToString() + "' , Value , TEMP_TREE_ID " +
+                            "'" + DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.YEAR_OF_MANUFACTURE.ToString() + "' , Value , TEMP_TREE_ID " +
                             "FROM TreeValue " +
                             "Where Key = 'Year of production'  And Value != ''  And length( Value ) <= 4  And ( Value Between 1900 and 2100 )" );
                         // Serial No.
@@ -327,26 +327,26 @@ namespace MVVM.DataProviders.TelbetorReader.ExportFromPatPlus
                         // Class of protection
                         ExecuteNonQuery( cmd , "INSERT OR REPLACE INTO TreeDetails ( Key , Value , TreeId ) " +
                             "Select " +
-                            "'" + DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.CLASS_OF_PROTECTION.ToString() + "' , Value , TEMP_TREE_ID " +
+                            "'" + DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.CLASS.ToString() + "' , Value , TEMP_TREE_ID " +
                             "FROM TreeValue " +
                             "Where Key = 'Class of protection'  And Value != '' And length( Value ) <= 3  "+
                             "And ( Value Between 1 and 3  or Value = 'I' or Value = 'II' or Value = 'III' ) " );
                         // Nominal current
                         ExecuteNonQuery( cmd , "INSERT OR REPLACE INTO TreeDetails ( Key , Value , TreeId ) " +
                             "Select " +
-                            "'" + DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.IN.ToString() + "' , Value , TEMP_TREE_ID " +
+                            "'" + DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.NOMINAL_I.ToString() + "' , Value , TEMP_TREE_ID " +
                             "FROM TreeValue " +
                             "Where Key = 'Nominal current'  And Value != '' And length( Value ) <= 10 " );
                         // Nominal voltage
                         ExecuteNonQuery( cmd , "INSERT OR REPLACE INTO TreeDetails ( Key , Value , TreeId ) " +
                             "Select " +
-                            "'" + DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.NOMINAL_VOLTAGE.ToString() + "' , Value , TEMP_TREE_ID " +
+                            "'" + DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.VOLTAGE.ToString() + "' , Value , TEMP_TREE_ID " +
                             "FROM TreeValue " +
                             "Where Key = 'Nominal voltage'  And Value != '' And length( Value ) <= 10 " );
                         // Nominal power
                         ExecuteNonQuery( cmd , "INSERT OR REPLACE INTO TreeDetails ( Key , Value , TreeId ) " +
                             "Select " +
-                            "'" + DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.NOMINAL_POWER.ToString() + "' , Value , TEMP_TREE_ID " +
+                            "'" + DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.POWER.ToString() + "' , Value , TEMP_TREE_ID " +
                             "FROM TreeValue " +
                             "Where Key = 'Nominal power'  And Value != '' And length( Value ) <= 10 " );
                         // Description
@@ -358,19 +358,19 @@ namespace MVVM.DataProviders.TelbetorReader.ExportFromPatPlus
                         // Description 1
                         ExecuteNonQuery( cmd , "INSERT OR REPLACE INTO TreeDetails ( Key , Value , TreeId ) " +
                             "Select " +
-                            "'" + DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.DESCRIPTION_1.ToString() + "' , Value , TEMP_TREE_ID " +
+                            "'" + DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.DESCRIPTION1.ToString() + "' , Value , TEMP_TREE_ID " +
                             "FROM TreeValue " +
                             "Where Key = 'Description 1'  And Value != '' And length( Value ) <= 50 " );
                         // Description 2
                         ExecuteNonQuery( cmd , "INSERT OR REPLACE INTO TreeDetails ( Key , Value , TreeId ) " +
                             "Select " +
-                            "'" + DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.DESCRIPTION_2.ToString() + "' , Value , TEMP_TREE_ID " +
+                            "'" + DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.DESCRIPTION2.ToString() + "' , Value , TEMP_TREE_ID " +
                             "FROM TreeValue " +
                             "Where Key = 'Description 2'  And Value != '' And length( Value ) <= 50 " );
                         // Description 3
                         ExecuteNonQuery( cmd , "INSERT OR REPLACE INTO TreeDetails ( Key , Value , TreeId ) " +
                             "Select " +
-                            "'" + DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.DESCRIPTION_3.ToString() + "' , Value , TEMP_TREE_ID " +
+                            "'" + DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.DESCRIPTION3.ToString() + "' , Value , TEMP_TREE_ID " +
                             "FROM TreeValue " +
                             "Where Key = 'Description 3'  And Value != '' And length( Value ) <= 50 " );
                         // Model
@@ -403,19 +403,19 @@ namespace MVVM.DataProviders.TelbetorReader.ExportFromPatPlus
                             "On Tree.Id = Test.TreeId "+
                             "Inner Join TreeDetails "+
                             "On TreeDetails.TreeId = Tree.Id "+
-                            "Where Key = '" + DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.TEST_CYCLE.ToString() + "' And Value != '' "+
+                            "Where Key = '" + DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.CYCLE.ToString() + "' And Value != '' "+
                             "Order By Test.TestDate DESC " );
 
                         ExecuteNonQuery( cmd , "INSERT OR REPLACE INTO TreeDetails ( TreeId, Key, Value ) " +
                             "Select " +
-                            " Tree.Id , '" + DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.RETEST_DATE.ToString() + "'" +
+                            " Tree.Id , '" + DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.NextTestDate.ToString() + "'" +
                             ", date(Test.TestDate , '+' || TreeDetails.Value|| ' months')" +
                             "From Tree " +
                             "Inner Join Test " +
                             "On Tree.Id = Test.TreeId " +
                             "Inner Join TreeDetails " +
                             "On TreeDetails.TreeId = Tree.Id " +
-                            "Where Key = '" + DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.TEST_CYCLE.ToString() + "' And Value != '' " +
+                            "Where Key = '" + DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.CYCLE.ToString() + "' And Value != '' " +
                             "Order By Test.TestDate DESC " );
                         // Electrical test
                         ExecuteNonQuery( cmd , "Update ElectricalTestTemp Set TestId = ( Select NewId From TempTest Where ElectricalTestTemp.OldTestId =  OldId);" );
