@@ -58,5 +58,34 @@ namespace Tests.Excel
             Assert.Equal(VerdictDictionary.GetValueName(EVALUATION.FAIL), rows[1][Array.IndexOf(columns, Resource.Verdict)]);
             Assert.Equal("06.05.2026", rows[1].Last());
         }
+
+        [Fact]
+        public void AMeasurementColumnCarriesTheValueTheMeterSaved()
+        {
+            using (var connection = new DatabaseConnection())
+            {
+                var manager = connection.DbClient.ClientControllerManager;
+                int client = manager.TreeControllers.AddTree(new Tree { Type = (int)TREE_TYPES.CLIENT, ShortName = "CL1", Name = "Client One" });
+                int device = manager.TreeControllers.AddTree(new Tree { ParentId = client, Type = (int)TREE_TYPES.DEVICE, ShortName = "D1", Name = "Drill" });
+                int test = manager.TestControllers.AddTest(new Test { TreeId = device, Evaluation = (int)EVALUATION.PASS, TestDate = new DateTime(2026, 5, 6) });
+                int rpe = manager.ValueControllers.AddValue(new Value { TestId = test, Type = (int)VALUE_TYPES.RPE });
+                manager.ValueDetailsControllers.AddValueDetails(new ValueDetails { ValueId = rpe, Key = VALUE_DETAILS_TYPES.VAL_RPE_RPE.ToString(), Value = "0.05 Ohm" });
+                int visual = manager.ValueControllers.AddValue(new Value { TestId = test, Type = (int)VALUE_TYPES.VISUAL });
+                manager.ValueDetailsControllers.AddValueDetails(new ValueDetails { ValueId = visual, Key = VALUE_DETAILS_TYPES.Verdict.ToString(), Value = ((int)EVALUATION.PASS).ToString() });
+            }
+
+            var model = new ExportModel();
+            string[] columns = model.BuildHeaders().TrimEnd(',').Trim('\'').Split(new[] { "','" }, StringSplitOptions.None);
+            List<string> row;
+            using (var connection = new DatabaseConnection())
+            {
+                var manager = connection.DbClient.ClientControllerManager;
+                row = model.BuildRow(manager.TestControllers.GetTests().Single(), 0, manager);
+            }
+
+            Assert.Equal("0.05 Ohm", row[Array.IndexOf(columns, "RPE")]);
+            Assert.Equal(VerdictDictionary.GetValueName(EVALUATION.PASS), row[Array.IndexOf(columns, Resource.VisualTest)]);
+            Assert.Equal("", row[Array.IndexOf(columns, "IPE")]);
+        }
     }
 }

@@ -184,22 +184,22 @@ namespace MVVM.Models
         private void InitTestTyp()
         {
             TestTypItemSource = new ObservableCollection<CheckBoxExtended>();
-            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.VisualTest, Value = ((short)VALUE_TYPES.Visual).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = Resource.VisualTest, Value = ((short)VALUE_TYPES.VISUAL).ToString() });
             TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "RISO", Value = ((short)VALUE_TYPES.RISO).ToString() });
             TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "ISUB", Value = ((short)VALUE_TYPES.ISUB).ToString() });
             TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "IT", Value = ((short)VALUE_TYPES.IT).ToString() });
-            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "P", Value = ((short)VALUE_TYPES.P).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "P", Value = ((short)VALUE_TYPES.POWER).ToString() });
             TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "RPE", Value = ((short)VALUE_TYPES.RPE).ToString() });
             TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "IPE", Value = ((short)VALUE_TYPES.IPE).ToString() });
             TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "IDELTA", Value = ((short)VALUE_TYPES.IDELTA).ToString() });
             TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "HV", Value = ((short)VALUE_TYPES.HV).ToString() });
-            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "IClamp", Value = ((short)VALUE_TYPES.IClamp).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "IClamp", Value = ((short)VALUE_TYPES.ICLAMP).ToString() });
             TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "IEC", Value = ((short)VALUE_TYPES.IEC).ToString() });
             TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "IEC_Complete", Value = ((short)VALUE_TYPES.IECComplete).ToString() });
             TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "RCD", Value = ((short)VALUE_TYPES.RCD).ToString() });
             TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "RCDIEC", Value = ((short)VALUE_TYPES.RCDIEC).ToString() });
-            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "UP", Value = ((short)VALUE_TYPES.UP).ToString() });
-            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "UR", Value = ((short)VALUE_TYPES.UR).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "UP", Value = ((short)VALUE_TYPES.UPEAK).ToString() });
+            TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "UR", Value = ((short)VALUE_TYPES.UPRMS).ToString() });
             TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "RISO_LNPE", Value = ((short)VALUE_TYPES.RISO_LNPE).ToString() });
             TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "RISO_LNS", Value = ((short)VALUE_TYPES.RISO_LNS).ToString() });
             TestTypItemSource.Add(new CheckBoxExtended() { IsChecked = true, Content = "RISO_PES", Value = ((short)VALUE_TYPES.RISO_PES).ToString() });
@@ -651,7 +651,7 @@ namespace MVVM.Models
                     if (valueTyp == (short)VALUE_TYPES.RISO_PES)
                         values = dbController.ValueControllers.GetValues().Where(x => x.TestId == testElement.Id && x.Type == (short)VALUE_TYPES.RISO_PES_Alt).FirstOrDefault();
 
-                    if (valueTyp == (short)VALUE_TYPES.UP)
+                    if (valueTyp == (short)VALUE_TYPES.UPEAK)
                         values = dbController.ValueControllers.GetValues().Where(x => x.TestId == testElement.Id && x.Type == (short)VALUE_TYPES.UP_Alt).FirstOrDefault();
                 }
 
@@ -662,45 +662,45 @@ namespace MVVM.Models
                     ValueDetails valueDetailElement = null;
                     switch (testTyp)
                     {
-                        case VALUE_TYPES.Visual:
-                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.Result.ToString()).FirstOrDefault();
+                        case VALUE_TYPES.VISUAL:
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.Verdict.ToString()).FirstOrDefault();
                             break;
                         case VALUE_TYPES.RISO:
-                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.NominalVoltage.ToString()).FirstOrDefault();
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.VAL_RISO_Un.ToString()).FirstOrDefault();
                             break;
                         case VALUE_TYPES.IL:
-                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.IL.ToString()).FirstOrDefault();
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.VAL_IL_IL.ToString()).FirstOrDefault();
                             break;
                         case VALUE_TYPES.IT:
-                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.IT.ToString()).FirstOrDefault();
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.VAL_It_It.ToString()).FirstOrDefault();
                             break;
-                        case VALUE_TYPES.P:
-                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.P.ToString()).FirstOrDefault();
+                        case VALUE_TYPES.POWER:
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.VAL_P.ToString()).FirstOrDefault();
                             break;
                         case VALUE_TYPES.IP:
-                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.IP.ToString()).FirstOrDefault();
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.VAL_Ip_Ip.ToString()).FirstOrDefault();
                             break;
                         case VALUE_TYPES.ISUB:
-                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.ISUB.ToString()).FirstOrDefault();
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.VAL_ISUB_ISUB.ToString()).FirstOrDefault();
                             break;
                         case VALUE_TYPES.RPE:
-                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.RPE.ToString()).FirstOrDefault();
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.VAL_RPE_RPE.ToString()).FirstOrDefault();
                             break;
                         case VALUE_TYPES.IPE:
-                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.IPE.ToString()).FirstOrDefault();
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.VAL_IPE_IPE.ToString()).FirstOrDefault();
                             break;
                         case VALUE_TYPES.IDELTA:
-                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.IDELTA.ToString()).FirstOrDefault();
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.VAL_Idelta_Idelta.ToString()).FirstOrDefault();
                             break;
                         case VALUE_TYPES.HV:
                             valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.TestVoltage.ToString()).FirstOrDefault();
                             break;
-                        case VALUE_TYPES.IClamp:
-                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.IClamp.ToString()).FirstOrDefault();
+                        case VALUE_TYPES.ICLAMP:
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.VAL_Iclamp.ToString()).FirstOrDefault();
                             break;
                         case VALUE_TYPES.IEC:
                         case VALUE_TYPES.IECComplete:
-                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.Result.ToString()).FirstOrDefault();
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.VAL_Status.ToString()).FirstOrDefault();
                             if (valueDetailElement != null)
                             {
                                 int number = 0;
@@ -714,11 +714,11 @@ namespace MVVM.Models
                             break;
                         case VALUE_TYPES.RCD:
                         case VALUE_TYPES.RCDIEC:
-                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.TripTime.ToString()).FirstOrDefault();
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.VAL_RCD_taSinPositive1x.ToString()).FirstOrDefault();
                             break;
-                        case VALUE_TYPES.UP:
+                        case VALUE_TYPES.UPEAK:
                         case VALUE_TYPES.UP_Alt:
-                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.UP.ToString()).FirstOrDefault();
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.VAL_U0_U0.ToString()).FirstOrDefault();
                             // Falls back to the result key when the measured key is missing, so
                             // one column can come from either of the two keys.
                             if (valueDetailElement == null)
@@ -726,8 +726,8 @@ namespace MVVM.Models
                                 valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.UPResult.ToString()).FirstOrDefault();
                             }
                             break;
-                        case VALUE_TYPES.UR:
-                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.UR.ToString()).FirstOrDefault();
+                        case VALUE_TYPES.UPRMS:
+                            valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.VAL_UR_UR.ToString()).FirstOrDefault();
                             if (valueDetailElement == null)
                             {
                                 valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.URResult.ToString()).FirstOrDefault();
@@ -747,7 +747,7 @@ namespace MVVM.Models
                             valueDetailElement = valueDetail.Where(x => x.Key == VALUE_DETAILS_TYPES.NominalVoltage.ToString()).FirstOrDefault();
                             break;
                     }
-                    if (testTyp == VALUE_TYPES.Visual)
+                    if (testTyp == VALUE_TYPES.VISUAL)
                     {
                         // A visual result is stored as an EVALUATION number and exported as its
                         // verdict name; a value that is not numeric throws and is caught below,
