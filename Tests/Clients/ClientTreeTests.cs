@@ -87,6 +87,33 @@ namespace Tests.Clients
         }
 
         [Fact]
+        public void ChangingTheClientListsTheClientFilesAndSwitchesToTheChosenOne()
+        {
+            MakeClient("C1", "D1");
+            MakeClient("C2", "D2");
+            var main = (MainWindowModel)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(MainWindowModel));
+            main.InitObserver();
+            bool told = false;
+            main.GetObserverClientChanged.Add(new FlagObserver(() => told = true));
+            var model = new ChangeClientModel(main);
+
+            Assert.Equal(new[] { "C1", "C2" }, model.Clients.Select(x => x.Tree.ShortName).OrderBy(x => x));
+            model.SelectedClientWrapper = model.Clients.Single(x => x.Tree.ShortName == "C1");
+            model.Ok();
+
+            Assert.Equal("C1_1" + Constants.ClientFileExtension, Constants.ClientIdName);
+            Assert.Equal(Constants.ClientIdName, DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.LAST_CLIENT_ID).Value);
+            Assert.True(told);
+        }
+
+        private class FlagObserver : MVVM.Observer.IObserver<OBSERVER>
+        {
+            private readonly Action _action;
+            public FlagObserver(Action action) { _action = action; }
+            public void Update(OBSERVER flag) { _action(); }
+        }
+
+        [Fact]
         public void SearchFindsADeviceByPartOfItsIdInEveryClientFile()
         {
             MakeClient("C1", "PUMP-17", "DRILL-3");
