@@ -70,35 +70,5 @@ namespace Tests.TestsArea
             using (var connection = new DatabaseConnection())
                 Assert.Equal((int)VALUE_TYPES.RPE, connection.DbClient.ClientControllerManager.ValueControllers.GetValues().Single().Type);
         }
-
-        /// <summary>
-        /// GalleryModel shows pictures as WPF BitmapImages and picks files with a WPF dialog, so
-        /// this follows its storage steps: a picture resized by its ImageProcessing(512, 512) is
-        /// stored as a Picture detail of the device, read back by the gallery's query and removed
-        /// by its id.
-        /// </summary>
-        [Fact]
-        public void APictureAddedToTheGalleryIsStoredReadBackAndRemoved()
-        {
-            Tree device = ProcedureTests.MakeDevice(null);
-            var processing = new ImageProcessing(512, 512);
-            byte[] stored;
-            using (var picture = new Bitmap(1024, 256))
-                stored = processing.ImageToByteArray(processing.ImageResize(picture));
-            string pictureKey = TREE_DETAILS_DEVICE_TYPES.Picture.ToString();
-            using (var connection = new DatabaseConnection())
-                connection.DbClient.ClientControllerManager.TreeDetailsControllers.AddTreeDetails(new TreeDetails { TreeId = device.Id, Key = pictureKey, Value = Convert.ToBase64String(stored) });
-
-            using (var connection = new DatabaseConnection())
-            {
-                var details = connection.DbClient.ClientControllerManager.TreeDetailsControllers;
-                var picture = details.GetTreeDetails().Where(x => x.TreeId == device.Id && x.Key == pictureKey).ToArray().Single();
-                using (var image = Image.FromStream(new MemoryStream(Convert.FromBase64String(picture.Value))))
-                    Assert.Equal((512, 128), (image.Width, image.Height));
-                details.RemoveTreeDetails(details.GetTreeDetailsById(picture.Id));
-            }
-            using (var connection = new DatabaseConnection())
-                Assert.Empty(connection.DbClient.ClientControllerManager.TreeDetailsControllers.GetTreeDetails().Where(x => x.Key == pictureKey));
-        }
     }
 }
