@@ -35,15 +35,13 @@ namespace MVVM.ViewModels
 
         public void GenerateButtonsForAddClient()
         {
-            AddButton(Resource.Ok, model.Ok);
-            AddButton(Resource.Cancel, model.Close);
+            GenerateButtonsForWindow();
             AddButton(Resource.Help, model.HelpButton);
         }
 
         public void GenerateButtonsForPersonView()
         {
-            AddButton(Resource.Ok, model.Ok);
-            AddButton(Resource.Cancel, model.Close);
+            GenerateButtonsForWindow();
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using Database;
 using DataTypes.Enums;
 using Helpers;
 using MVVM.Models;
-using System.Windows.Input;
 
 namespace MVVM.ViewModels
 {
@@ -16,14 +15,9 @@ namespace MVVM.ViewModels
         public TreeViewModel(MainWindowModel mainWindowModel)
         {
             _treeModel = new TreeModel(mainWindowModel);
-            DeleteCommand = new RelayCommand<object>(async x => await _treeModel.DeleteTree());
-            MoveDeviceCommand = new RelayCommand<object>(x => _treeModel.ShowMoveDevice());
         }
 
         public TreeModel Model => _treeModel;
-
-        public ICommand DeleteCommand { get; }
-        public ICommand MoveDeviceCommand { get; }
 
         /// <summary>
         /// The tree's order: objects first (1), by ID (2), by name (3).
