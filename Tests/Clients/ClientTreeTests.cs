@@ -3,11 +3,16 @@ using DataTypes;
 using DataTypes.Enums;
 using Domain.Client;
 using LangDictionary.Properties;
+using DataTypes.EventsArgs;
 using MVVM.CustomControls;
+using MVVM.Dictionary;
 using MVVM.Models;
+using MVVM.ViewModels;
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Xunit;
 
 namespace Tests.Clients
@@ -36,13 +41,16 @@ namespace Tests.Clients
         }
 
         [Fact]
-        public void ANewClientGetsItsDatabaseAndBecomesTheCurrentClient()
+        public void ANewClientGetsItsDatabaseAndBecomesTheClientTheTreeShows()
         {
+            var main = MainWindowWithoutWindow();
             var model = new AddClientModel();
             model.DetailsList[0].Value = "C-100";
             model.DetailsList[1].Value = "Acme";
+            model.DetailsList[3].Value = "Olga";
             WINDOW_CLOSE_TYPES? closed = null;
             model.TypeOfWindowClosed += (s, e) => closed = e.Type;
+            model.TypeOfWindowClosed += main.OnTypeOfWindowClosed;
 
             model.Ok();
 
@@ -50,11 +58,60 @@ namespace Tests.Clients
             Assert.StartsWith("C-100_", Constants.ClientIdName);
             Assert.True(File.Exists(Path.Combine(Constants.PathToPatAnalyzeClients, Constants.ClientIdName)));
             Assert.Equal(Constants.ClientIdName, DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(SETTING_TYPES.LAST_CLIENT_ID).Value);
+            // The main window builds its tree of the new client (under Mono up to the first WPF icon).
+            Assert.Same(main.SelectedTreeViewModel, main.TreeViewModels.Single());
             using (var connection = new DatabaseConnection())
             {
                 var root = connection.DbClient.ClientControllerManager.TreeControllers.GetTrees().Single();
                 Assert.Equal(("C-100", "Acme", (int)TREE_TYPES.CLIENT, (int?)null), (root.ShortName, root.Name, root.Type, root.ParentId));
+                // Every row of the dialog is stored under its own key.
+                Assert.Equal(new[] { "DatePerformed", "Operator/Olga", "Realizer", "Examination", "Protection" },
+                    connection.DbClient.ClientControllerManager.TreeDetailsControllers.GetTreeDetails().Select(d => d.Value == "" ? d.Key : d.Key + "/" + d.Value));
             }
+        }
+
+        [Fact]
+        public void TheTreeGivesAClientWithoutANameANewOne()
+        {
+            Constants.ClientIdName = "C0_1" + Constants.ClientFileExtension;
+            using (var connection = new DatabaseConnection())
+                connection.DbClient.ClientControllerManager.TreeControllers.AddTree(new Domain.Client.Tree { ShortName = "C0", Name = "", Type = (int)TREE_TYPES.CLIENT });
+
+            new TreeViewModel(MainWindowWithoutWindow());
+
+            using (var connection = new DatabaseConnection())
+                Assert.True(Guid.TryParse(connection.DbClient.ClientControllerManager.TreeControllers.GetTrees().Single().Name, out _));
+        }
+
+        [Fact]
+        public void EveryLabelledRowOfADeviceKeepsItsValueThroughUpdate()
+        {
+            int device = MakeClient("C1", "D1")[2];
+            var editor = (EditTreeElementModel)FormatterServices.GetUninitializedObject(typeof(EditTreeElementModel));
+            editor.InitObserver(MainWindowWithoutWindow());
+            typeof(EditTreeElementModel).GetField("_treeSelected", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(editor, new Domain.Client.Tree { Id = device, Type = (int)TREE_TYPES.DEVICE });
+            var keys = new[] { TREE_DETAILS_DEVICE_TYPES.LastTestResult, TREE_DETAILS_DEVICE_TYPES.AllowableDeviation, TREE_DETAILS_DEVICE_TYPES.ActualVoltageMin, TREE_DETAILS_DEVICE_TYPES.ActualVoltageMax, TREE_DETAILS_DEVICE_TYPES.CurrentCalibrate, TREE_DETAILS_DEVICE_TYPES.PowerCalibrate, TREE_DETAILS_DEVICE_TYPES.PlugDepth };
+            editor.DetailsList = new System.Collections.ObjectModel.ObservableCollection<Detail>(new[] { new Detail { Key = Resource.ID, Value = "D1" }, new Detail { Key = Resource.Name, Value = "Drill" } }
+                .Concat(keys.Select((k, i) => new Detail { Key = TreeDetailsDictionary.GetTreeDetailName((int)TREE_TYPES.DEVICE, k.ToString()), Value = "4." + i })));
+
+            editor.Ok();
+            editor.DetailsList[8].Value = "4.5";
+            editor.Ok();
+
+            using (var connection = new DatabaseConnection())
+            {
+                var stored = connection.DbClient.ClientControllerManager.TreeDetailsControllers.GetTreeDetails().Where(d => d.TreeId == device).ToList();
+                Assert.Equal(keys.Select((k, i) => (k.ToString(), i == 6 ? "4.5" : "4." + i)), stored.Select(d => (d.Key, d.Value)));
+                Assert.All(stored, d => Assert.NotEqual("", TreeDetailsDictionary.GetTreeDetailName((int)TREE_TYPES.DEVICE, d.Key)));
+            }
+        }
+
+        private static MainWindowModel MainWindowWithoutWindow()
+        {
+            var main = (MainWindowModel)FormatterServices.GetUninitializedObject(typeof(MainWindowModel));
+            main.InitObserver();
+            main.TreeViewModels = new System.Collections.ObjectModel.ObservableCollection<TreeViewModel>();
+            return main;
         }
 
         [Fact]
@@ -91,7 +148,7 @@ namespace Tests.Clients
         {
             MakeClient("C1", "D1");
             MakeClient("C2", "D2");
-            var main = (MainWindowModel)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(MainWindowModel));
+            var main = (MainWindowModel)FormatterServices.GetUninitializedObject(typeof(MainWindowModel));
             main.InitObserver();
             bool told = false;
             main.GetObserverClientChanged.Add(new FlagObserver(() => told = true));

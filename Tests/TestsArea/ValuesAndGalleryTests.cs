@@ -4,13 +4,10 @@ using DataTypes.Enums;
 using Domain.Client;
 using Helpers;
 using LangDictionary.Properties;
-using MVVM.CustomControls;
 using MVVM.Dictionary;
 using MVVM.Models;
 using Newtonsoft.Json.Linq;
 using System;
-using System.Drawing;
-using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using Xunit;
@@ -18,8 +15,8 @@ using Xunit;
 namespace Tests.TestsArea
 {
     /// <summary>
-    /// The values and value details of a stored test as their screens list them, and the gallery
-    /// of a device.
+    /// The values and value details of a stored test as their screens list them, and the deletion
+    /// of a value.
     /// </summary>
     public class ValuesAndGalleryTests
     {

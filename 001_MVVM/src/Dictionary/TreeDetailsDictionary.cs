@@ -46,6 +46,13 @@ namespace MVVM.Dictionary
                     case TREE_DETAILS_DEVICE_TYPES.NOMINAL_I:                      detailName = LangDictionary.Properties.Resource.NominalIWithUnit;             break;
                     case TREE_DETAILS_DEVICE_TYPES.POWER:                          detailName = LangDictionary.Properties.Resource.PowerWithUnit;             break;
                     case TREE_DETAILS_DEVICE_TYPES.VOLTAGE:                        detailName = LangDictionary.Properties.Resource.VoltageWithUnit;                 break;
+                    case TREE_DETAILS_DEVICE_TYPES.LastTestResult:                 detailName = LangDictionary.Properties.Resource.LastTestResult;       break;
+                    case TREE_DETAILS_DEVICE_TYPES.AllowableDeviation:             detailName = LangDictionary.Properties.Resource.AllowableDeviation;   break;
+                    case TREE_DETAILS_DEVICE_TYPES.ActualVoltageMin:               detailName = LangDictionary.Properties.Resource.ActualVoltageMin;     break;
+                    case TREE_DETAILS_DEVICE_TYPES.ActualVoltageMax:               detailName = LangDictionary.Properties.Resource.ActualVoltageMax;     break;
+                    case TREE_DETAILS_DEVICE_TYPES.CurrentCalibrate:               detailName = LangDictionary.Properties.Resource.CurrentCalibrate;     break;
+                    case TREE_DETAILS_DEVICE_TYPES.PowerCalibrate:                 detailName = LangDictionary.Properties.Resource.PowerCalibrate;       break;
+                    case TREE_DETAILS_DEVICE_TYPES.PlugDepth:                      detailName = LangDictionary.Properties.Resource.PlugDepth;            break;
                 default:
                     break;
                 }
@@ -65,6 +72,11 @@ namespace MVVM.Dictionary
                     case TREE_DETAILS_LOCALIZATION_TYPES.PHONE_NUMBER:              detailName = LangDictionary.Properties.Resource.Telephone;         break;
                     case TREE_DETAILS_LOCALIZATION_TYPES.EMAIL:                     detailName = LangDictionary.Properties.Resource.Email;             break;
                     case TREE_DETAILS_LOCALIZATION_TYPES.CONTACT_PERSON:            detailName = LangDictionary.Properties.Resource.ContactPerson;            break;
+                    case TREE_DETAILS_LOCALIZATION_TYPES.DatePerformed:             detailName = LangDictionary.Properties.Resource.DatePerformed;             break;
+                    case TREE_DETAILS_LOCALIZATION_TYPES.Operator:                  detailName = LangDictionary.Properties.Resource.Operator;                  break;
+                    case TREE_DETAILS_LOCALIZATION_TYPES.Realizer:                  detailName = LangDictionary.Properties.Resource.Realizer;                  break;
+                    case TREE_DETAILS_LOCALIZATION_TYPES.Examination:               detailName = LangDictionary.Properties.Resource.Examination;               break;
+                    case TREE_DETAILS_LOCALIZATION_TYPES.Protection:                detailName = LangDictionary.Properties.Resource.Protection;                break;
                     default:
                         break;
                 }
@@ -170,6 +182,54 @@ namespace MVVM.Dictionary
             else if (name == LangDictionary.Properties.Resource.TestNextDate)
             {
                 TestNextDates = TREE_DETAILS_DEVICE_TYPES.NextTestDate.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.LastTestResult)
+            {
+                TestNextDates = TREE_DETAILS_DEVICE_TYPES.LastTestResult.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.AllowableDeviation)
+            {
+                TestNextDates = TREE_DETAILS_DEVICE_TYPES.AllowableDeviation.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.ActualVoltageMin)
+            {
+                TestNextDates = TREE_DETAILS_DEVICE_TYPES.ActualVoltageMin.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.ActualVoltageMax)
+            {
+                TestNextDates = TREE_DETAILS_DEVICE_TYPES.ActualVoltageMax.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.CurrentCalibrate)
+            {
+                TestNextDates = TREE_DETAILS_DEVICE_TYPES.CurrentCalibrate.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.PowerCalibrate)
+            {
+                TestNextDates = TREE_DETAILS_DEVICE_TYPES.PowerCalibrate.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.PlugDepth)
+            {
+                TestNextDates = TREE_DETAILS_DEVICE_TYPES.PlugDepth.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.DatePerformed)
+            {
+                TestNextDates = TREE_DETAILS_LOCALIZATION_TYPES.DatePerformed.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.Operator)
+            {
+                TestNextDates = TREE_DETAILS_LOCALIZATION_TYPES.Operator.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.Realizer)
+            {
+                TestNextDates = TREE_DETAILS_LOCALIZATION_TYPES.Realizer.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.Examination)
+            {
+                TestNextDates = TREE_DETAILS_LOCALIZATION_TYPES.Examination.ToString();
+            }
+            else if (name == LangDictionary.Properties.Resource.Protection)
+            {
+                TestNextDates = TREE_DETAILS_LOCALIZATION_TYPES.Protection.ToString();
             }
             // An empty string means no label matched. Order matters only if two resources share
             // the same text, because the first match wins.

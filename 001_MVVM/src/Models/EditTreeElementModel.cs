@@ -156,7 +156,8 @@ namespace MVVM.Models
         {
             DetailsList.Remove(DetailsList.Where(x => x.Key == Resource.ContactPerson).FirstOrDefault());
             // Convert.ToInt16 throws if the value is not a number or lies outside -32768..32767.
-            DetailsList.Add(new Detail { Id = e.ElementDetails.Id, Key = Resource.ContactPerson, Value = GetNameOfContractPerson(Convert.ToInt16(e.ElementDetails.Value)) });
+            string contactPerson = GetNameOfContractPerson(Convert.ToInt16(e.ElementDetails.Value));
+            DetailsList.Add(new Detail { Id = e.ElementDetails.Id, Key = Resource.ContactPerson, Value = contactPerson, ContactPerson = contactPerson });
 
         }
 

@@ -1109,6 +1109,7 @@ namespace MVVM.Models
         {
             switch (eventArgs.Type)
             {
+                case WINDOW_CLOSE_TYPES.OK:
                 case WINDOW_CLOSE_TYPES.REFRESH_TREEVIEW:
                     System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
                     InitTreeViewModel();

@@ -230,24 +230,6 @@ namespace MVVM.Models
             TestExtendeds.Remove(selectedTest);
         }
 
-        /// <summary>
-        /// Opens the merge dialog for the current tree node. A completed merge re-sends the tree
-        /// selection so the tree and this list reload.
-        /// </summary>
-        public void ShowMergeDevice()
-        {
-            ModalWindow modalWindow = new ModalWindow();
-
-            AddEditTreeElementViewModel addEditTreeElementViewModel = new AddEditTreeElementViewModel(new MergeDeviceModel(_treeSelected), _mainWindowModel);
-            addEditTreeElementViewModel.GenerateButtonsForWindow();
-
-            MergeDeviceModel mergeDeviceModel = addEditTreeElementViewModel.model as MergeDeviceModel;
-            mergeDeviceModel.ClosedWindow += modalWindow.OnWindowClosed;
-            mergeDeviceModel.MergeDeviceChangedEvent += MergeDeviceModel_MergeDeviceChangedEvent;
-
-            modalWindow.ShowWindow(addEditTreeElementViewModel, Resource.Merge, true, false, true);
-        }
-
         #endregion
 
         #region Protected Methods
@@ -270,13 +252,6 @@ namespace MVVM.Models
         {
             TestsVisibilityTabChanged?.Invoke(this, new VisibilityArgs { VisibilityType = type });
         }
-        #endregion
-        #region Private Methods
-        private void MergeDeviceModel_MergeDeviceChangedEvent(object sender, EventArgs e)
-        {
-            _currentTreeSelected.Send();
-        }
-
         #endregion
         #region Observer
         /// <summary>

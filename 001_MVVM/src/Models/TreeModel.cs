@@ -709,15 +709,14 @@ namespace MVVM.Models
 
         /// <summary>
         /// Makes sure a required client field is non-empty and no longer than number characters. An
-        /// empty or null value becomes the first number characters of a new Guid. A Guid string is
-        /// 36 characters long, so number must not exceed 36. A longer value is cut, so with number
+        /// empty or null value becomes a new Guid. A longer value, the Guid too, is cut, so with number
         /// 5, "Warehouse" becomes "Wareh".
         /// </summary>
         public string CheckClientRequiredValueAndRepair(string value, int number)
         {
             if (string.IsNullOrEmpty(value))
             {
-                value = Guid.NewGuid().ToString().Substring(0, number);
+                value = Guid.NewGuid().ToString();
             }
             if (value.Length >= number)
             {

@@ -36,7 +36,6 @@ namespace MVVM.ViewModels
         public void GenerateButtonsForAddClient()
         {
             GenerateButtonsForWindow();
-            AddButton(Resource.Help, model.HelpButton);
         }
 
         public void GenerateButtonsForPersonView()

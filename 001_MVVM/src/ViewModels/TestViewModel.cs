@@ -1,7 +1,6 @@
 using DataTypes.EventsArgs;
 using Helpers;
 using MVVM.Models;
-using System.Windows.Input;
 
 namespace MVVM.ViewModels
 {
@@ -24,14 +23,12 @@ namespace MVVM.ViewModels
             _testModel.GalleryVisibilityTabChanged += (s, e) => GalleryVisibility = e.VisibilityType.ToString();
             _testModel.ValueViewModelVisibilityChanged += (s, e) => ValuesVisibility = e.VisibilityType.ToString();
             _testModel.TestsTabItemSelected += (s, e) => SelectedTabIndex = (int)e.TestsTabItemSelected;
-            MergeDeviceCommand = new RelayCommand<object>(x => _testModel.ShowMergeDevice());
         }
 
         public TestModel Model => _testModel;
         public AddEditTreeElementViewModel AddEditTreeElementViewModel => _testModel.AddEditTreeElementViewModel;
         public GalleryViewModel GalleryViewModel => _testModel.GalleryViewModel;
         public ValueViewModel ValueViewModel => _testModel.MeasurementsResultsViewModel;
-        public ICommand MergeDeviceCommand { get; }
 
         /// <summary>
         /// Visibility names ("VISIBLE", "COLLAPSED"), which WPF reads as a Visibility.
