@@ -1,14 +1,17 @@
 // Stand-in for the licence library behind global::Registration, which no package registry serves.
 // It always answers "not registered": the program runs as a demo and nothing here can register it.
+// In demo its user name is the demo text, which the reports draw across every page.
 using System.Windows.Forms;
 
 public static class Registration
 {
     public const int NotRegistered = 0;
 
+    private const string DemoText = "DEMO";
+
     public static bool IsDemo => true;
 
-    public static string UserName => string.Empty;
+    public static string UserName => IsDemo ? DemoText : string.Empty;
 
     public static string PhoneNumber => string.Empty;
 
@@ -32,7 +35,7 @@ public static class Registration
 
     public static string GetFullInfo()
     {
-        return "DEMO";
+        return DemoText;
     }
 
     public static void ShowRegistrationForm()

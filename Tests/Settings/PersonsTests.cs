@@ -90,6 +90,15 @@ namespace Tests.Settings
 
             Assert.False(accounts.Save());
             Assert.Equal(string.Empty, Stored(Resource.New).Login);
+
+            // Nor in the own account's settings.
+            accounts.PersonsList[1].Person.Login = "ula";
+            Assert.True(accounts.Save());
+            MainWindowModel._currentUser = Stored("admin");
+            var account = new AccountSettingsModel();
+            account.AccountSetting.Single(x => x.Key == Resource.Login).Value = "ula";
+            account.SaveChanges();
+            Assert.Equal("admin", DatabaseConnection.DbSettings.SettingsControllerManager.PersonControllers.GetAllPersons().Single(x => x.Name == "admin").Login);
         }
 
         [Fact]

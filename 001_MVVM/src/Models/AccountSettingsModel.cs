@@ -49,7 +49,8 @@ namespace MVVM.Models
         {
             try
             {
-                var user = DatabaseConnection.DbSettings.SettingsControllerManager.PersonControllers.GetAllPersons().Where(x => x.Id != _currentAccount.Id && x.Login == _currentAccount.Login).FirstOrDefault();
+                string login = AccountSetting.Where(x => x.Key == Resource.Login).FirstOrDefault().Value;
+                var user = DatabaseConnection.DbSettings.SettingsControllerManager.PersonControllers.GetAllPersons().Where(x => x.Id != _currentAccount.Id && x.Login == login).FirstOrDefault();
 
                 if (user != null)
                 {
@@ -64,7 +65,7 @@ namespace MVVM.Models
                         _currentAccount.Name = AccountSetting.Where(x => x.Key == Resource.Name).FirstOrDefault().Value;
                         _currentAccount.Email = AccountSetting.Where(x => x.Key == Resource.Email).FirstOrDefault().Value;
                         _currentAccount.PhoneNumber = AccountSetting.Where(x => x.Key == Resource.Telephone).FirstOrDefault().Value;
-                        _currentAccount.Login = AccountSetting.Where(x => x.Key == Resource.Login).FirstOrDefault().Value;
+                        _currentAccount.Login = login;
 
                         if (Password != _currentAccount.Password)
                         {

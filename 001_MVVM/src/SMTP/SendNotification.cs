@@ -159,7 +159,7 @@ namespace MVVM.SMTP
         private void DisplaySMTPExceptionMessage(string message)
         {
             MessagePopupWindow messagePopup = new MessagePopupWindow(LangDictionary.Properties.Resource.Warning, message, OK);
-            messagePopup.ShowDialog();
+            DispatcherUtill.UiInvoke(() => messagePopup.ShowDialog());
         }
     }
 }

@@ -24,6 +24,7 @@ namespace MVVM.ViewModels
         {
             _mainWindowModel = new MainWindowModel();
             _mainWindowModel.SoftwareVersionChanged += (s, e) => OnPropertyChanged(nameof(SoftwareVersion));
+            _mainWindowModel.CheckRegistration();
             InitMenu();
         }
 

@@ -18,7 +18,6 @@ namespace MVVM.ViewModels
             DeleteCommand = new RelayCommand<object>(x => _meterModel.DeleteMeter());
             SaveCommand = new RelayCommand<object>(x => _meterModel.Save());
             CloseCommand = new RelayCommand<object>(x => _meterModel.Close());
-            HeaderMouseDownCommand = new RelayCommand<object>(x => _meterModel.Header_MouseDown());
         }
 
         public MeterModel Model => _meterModel;
@@ -26,6 +25,5 @@ namespace MVVM.ViewModels
         public ICommand DeleteCommand { get; }
         public ICommand SaveCommand { get; }
         public ICommand CloseCommand { get; }
-        public ICommand HeaderMouseDownCommand { get; }
     }
 }
