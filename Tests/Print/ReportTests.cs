@@ -21,7 +21,7 @@ namespace Tests.Print
 
         /// <summary>
         /// A client with a localization and two devices: the drill passed on 10-03-2026 (inspector
-        /// one) and failed on 10-01-2025 (inspector two), the kettle failed on 12-03-2026
+        /// one) and failed on 10-01-2025 (inspector two), the kettle failed on 12-03-2026 at 10:30
         /// (inspector one); each test has a visual test and a protective conductor measurement.
         /// </summary>
         public ReportTests()
@@ -44,7 +44,7 @@ namespace Tests.Print
                 int kettle = AddDevice(manager, room, "KTL-02", "Kettle", "S-200", "II");
                 AddTest(manager, drill, new DateTime(2026, 3, 10), EVALUATION.PASS, inspectorOne);
                 AddTest(manager, drill, new DateTime(2025, 1, 10), EVALUATION.FAIL, _inspectorTwo);
-                AddTest(manager, kettle, new DateTime(2026, 3, 12), EVALUATION.FAIL, inspectorOne);
+                AddTest(manager, kettle, new DateTime(2026, 3, 12, 10, 30, 0), EVALUATION.FAIL, inspectorOne);
                 _localization = manager.TreeControllers.GetTreeById(room);
             }
         }
@@ -140,6 +140,8 @@ namespace Tests.Print
             Assert.Equal(new[] { passed }, Printed(m => { m.AllChecked = false; m.PositiveChecked = true; }));
             Assert.Equal(new[] { kettle }, Printed(m => { m.AllChecked = false; m.NegativeChecked = true; }));
             Assert.Equal(new[] { passed, old, kettle }, Printed(m => { }, 2025));
+            // The kettle, tested at 10:30 on the last day of the range.
+            Assert.Equal(new[] { passed, kettle }, Printed(m => m.EndDate = kettle));
             Assert.Equal(new[] { old }, Printed(m => { m.InspectorChecked = true; m.SelectedInspector = m.InspectorList.Single(p => p.Id == _inspectorTwo); }, 2025));
         }
 

@@ -932,8 +932,10 @@ namespace MVVM.Print
             {
                 var tests = dbCon.DbClient.ClientControllerManager.TestControllers.GetTests();
 
-                // The date range is compared to the stored values as they are. Only the
-                // single-tree overload widens them to whole days.
+                // As in the single-tree overload, StartDate becomes midnight and EndDate 23:59:59
+                // of its day, so tests from the whole last day are included.
+                printSettingExtensionReference.StartDate = printSettingExtensionReference.StartDate.Date + new System.TimeSpan(00, 00, 00);
+                printSettingExtensionReference.EndDate = printSettingExtensionReference.EndDate.Date + new System.TimeSpan(23, 59, 59);
                 if (!printSettingExtensionReference.IncludeLastTest)
                 {
                     if (printSettingExtensionReference.Filter.Pass)
