@@ -18,6 +18,7 @@ namespace Tests.Print
     {
         private readonly Tree _localization;
         private readonly int _inspectorTwo;
+        private readonly int _kettleTest;
 
         /// <summary>
         /// A client with a localization and two devices: the drill passed on 10-03-2026 (inspector
@@ -44,7 +45,7 @@ namespace Tests.Print
                 int kettle = AddDevice(manager, room, "KTL-02", "Kettle", "S-200", "II");
                 AddTest(manager, drill, new DateTime(2026, 3, 10), EVALUATION.PASS, inspectorOne);
                 AddTest(manager, drill, new DateTime(2025, 1, 10), EVALUATION.FAIL, _inspectorTwo);
-                AddTest(manager, kettle, new DateTime(2026, 3, 12, 10, 30, 0), EVALUATION.FAIL, inspectorOne);
+                _kettleTest = AddTest(manager, kettle, new DateTime(2026, 3, 12, 10, 30, 0), EVALUATION.FAIL, inspectorOne);
                 _localization = manager.TreeControllers.GetTreeById(room);
             }
         }
@@ -57,17 +58,24 @@ namespace Tests.Print
             return device;
         }
 
-        private static void AddTest(Database.Controllers.ClientControllerManager manager, int device, DateTime date, EVALUATION evaluation, int inspector)
+        private static int AddTest(Database.Controllers.ClientControllerManager manager, int device, DateTime date, EVALUATION evaluation, int inspector)
         {
             int test = manager.TestControllers.AddTest(new Test { TreeId = device, TestDate = date, Evaluation = (int)evaluation, InspectorId = inspector });
             string verdict = ((int)evaluation).ToString();
             int visual = manager.ValueControllers.AddValue(new Value { TestId = test, Type = (int)VALUE_TYPES.VISUAL });
             manager.ValueDetailsControllers.AddValueDetails(new ValueDetails { ValueId = visual, Key = VALUE_DETAILS_TYPES.VAL_VISUAL_TEXT.ToString(), Value = "Cable\u00011\u0002Plug\u0001" + verdict + "\u0002" });
             manager.ValueDetailsControllers.AddValueDetails(new ValueDetails { ValueId = visual, Key = VALUE_DETAILS_TYPES.Verdict.ToString(), Value = verdict });
-            int rpe = manager.ValueControllers.AddValue(new Value { TestId = test, Type = (int)VALUE_TYPES.RPE });
-            manager.ValueDetailsControllers.AddValueDetails(new ValueDetails { ValueId = rpe, Key = VALUE_DETAILS_TYPES.VAL_RPE_RPE.ToString(), Value = evaluation == EVALUATION.PASS ? "0.12" : "0.45" });
-            manager.ValueDetailsControllers.AddValueDetails(new ValueDetails { ValueId = rpe, Key = VALUE_DETAILS_TYPES.VAL_RPE_RPE_Limit.ToString(), Value = "0.30" });
-            manager.ValueDetailsControllers.AddValueDetails(new ValueDetails { ValueId = rpe, Key = VALUE_DETAILS_TYPES.Verdict.ToString(), Value = verdict });
+            AddReading(manager, test, VALUE_TYPES.RPE, VALUE_DETAILS_TYPES.VAL_RPE_RPE, evaluation == EVALUATION.PASS ? "0.12" : "0.45", "0.30", evaluation);
+            return test;
+        }
+
+        /// <summary>A measured value with its reading, the reading's limit and its verdict, stored as SaveTestInDB stores them.</summary>
+        private static void AddReading(Database.Controllers.ClientControllerManager manager, int test, VALUE_TYPES type, VALUE_DETAILS_TYPES key, string reading, string limit, EVALUATION verdict)
+        {
+            int value = manager.ValueControllers.AddValue(new Value { TestId = test, Type = (int)type });
+            manager.ValueDetailsControllers.AddValueDetails(new ValueDetails { ValueId = value, Key = key.ToString(), Value = reading });
+            manager.ValueDetailsControllers.AddValueDetails(new ValueDetails { ValueId = value, Key = key + "_Limit", Value = limit });
+            manager.ValueDetailsControllers.AddValueDetails(new ValueDetails { ValueId = value, Key = VALUE_DETAILS_TYPES.Verdict.ToString(), Value = ((int)verdict).ToString() });
         }
 
         /// <summary>The print window over the localization with its devices, for the years given.</summary>
@@ -143,6 +151,21 @@ namespace Tests.Print
             // The kettle, tested at 10:30 on the last day of the range.
             Assert.Equal(new[] { passed, kettle }, Printed(m => m.EndDate = kettle));
             Assert.Equal(new[] { old }, Printed(m => { m.InspectorChecked = true; m.SelectedInspector = m.InspectorList.Single(p => p.Id == _inspectorTwo); }, 2025));
+        }
+
+        [Fact]
+        public void TheDetailedReportKeepsEveryReadingAcrossAPageBreak()
+        {
+            string[] readings = Enumerable.Range(10, 40).Select(i => "1." + i).ToArray();
+            using (var connection = new DatabaseConnection())
+                foreach (string reading in readings)
+                    AddReading(connection.DbClient.ClientControllerManager, _kettleTest, VALUE_TYPES.RPE, VALUE_DETAILS_TYPES.VAL_RPE_RPE, reading, "0.30", EVALUATION.FAIL);
+            var report = new DetailReport();
+
+            PrintWindow(RAPORT_TYPES.None).ShowPreViewRaport(report);
+
+            Assert.True(report.Pages > 1);
+            Assert.All(readings, reading => Assert.Contains(reading + " \u03a9", ReportPages.Texts));
         }
 
         [Fact]

@@ -456,10 +456,9 @@ namespace MVVM.Print
                             }
                             if (PrintValueRow(ref graphics, ref height, pageWidth, margineLeft, enter, pageHeight, valueDetailsRecords, (VALUE_TYPES)valueRecords[valueNumber].Type, valueDetVerdict))
                             {
-                                // The row is already drawn, so the index moves past it. The
-                                // skipValueRow flag itself is cleared when the next value is
-                                // handled.
-                                skipValueRow = true;
+                                // The row is already drawn, so the index moves past it and
+                                // the next value starts with its row enabled.
+                                skipValueRow = false;
                                 numberOfSkipValue++;
                                 return true;
                             }
