@@ -154,6 +154,21 @@ namespace Tests.Print
         }
 
         [Fact]
+        public void PatTwoShowsEachStoredReadingWithItsNameUnitValueLimitAndVerdict()
+        {
+            using (var connection = new DatabaseConnection())
+                AddReading(connection.DbClient.ClientControllerManager, _kettleTest, VALUE_TYPES.ISUB, VALUE_DETAILS_TYPES.VAL_ISUB_ISUB, "0.20", "0.50", EVALUATION.PASS);
+
+            PrintWindow(RAPORT_TYPES.RAPORTPAT2).ShowPreViewRaport(new PatReport2());
+
+            // A row is drawn as name, short name, unit, measured value, limit and verdict.
+            string[] Row(string measured) => ReportPages.Texts.Skip(ReportPages.Texts.IndexOf(measured) - 3).Take(6).ToArray();
+            Assert.Equal(new[] { Resource.ValueRPE, Resource.ShortCutValueRPE, "[\u03a9]", "0.12 ", "< 0.30 ", Resource.Positive }, Row("0.12 "));
+            Assert.Equal(new[] { Resource.ValueRPE, Resource.ShortCutValueRPE, "[\u03a9]", "0.45 ", "< 0.30 ", Resource.Negative }, Row("0.45 "));
+            Assert.Equal(new[] { Resource.ValueISUB, Resource.ShortCutValueISUB, "[mA]", "0.20 ", "< 0.50 ", Resource.Positive }, Row("0.20 "));
+        }
+
+        [Fact]
         public void TheDetailedReportKeepsEveryReadingAcrossAPageBreak()
         {
             string[] readings = Enumerable.Range(10, 40).Select(i => "1." + i).ToArray();

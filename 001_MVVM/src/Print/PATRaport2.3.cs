@@ -180,12 +180,26 @@ namespace MVVM.Print
                 case 22: return "< " + temp;
                 case 23: return "< " + temp;
                 case 25: return "< " + temp;
+                // The kinds the report's measurements are given under (PATRaport2.5.cs).
+                case (int)VALUE_TYPES.VALUE_R_PE:
+                case (int)VALUE_TYPES.VALUE_I_PE:
+                case (int)VALUE_TYPES.VALUE_I_SUB_COMP:
+                case (int)VALUE_TYPES.VALUE_IT:
+                case (int)VALUE_TYPES.VALUE_IL:
+                case (int)VALUE_TYPES.VALUE_IP:
+                case (int)VALUE_TYPES.VALUE_I_DELTA:
+                case (int)VALUE_TYPES.VALUE_I_CLAMP:
+                case (int)VALUE_TYPES.VALUE_U0_PEAK:
+                case (int)VALUE_TYPES.VALUE_U0_RMS: return "< " + temp;
                 case 11: return "> " + temp;
                 case 16: return "> " + temp;
                 case 17: return "> " + temp;
                 case 18: return "> " + temp;
                 case 19: return "> " + temp;
                 case 20: return "> " + temp;
+                case (int)VALUE_TYPES.VALUE_RISO:
+                case (int)VALUE_TYPES.UWELD_LN_S:
+                case (int)VALUE_TYPES.UWELD_PE_S: return "> " + temp;
                 default: return "---";
             }
 

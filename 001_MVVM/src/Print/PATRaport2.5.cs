@@ -6,6 +6,7 @@ using DataTypes;
 using Newtonsoft.Json;
 using System.Data.SQLite;
 using MVVM;
+using MVVM.Dictionary;
 using MVVM.Interfaces;
 using Database;
 using DataTypes.Enums;
@@ -20,6 +21,32 @@ namespace MVVM.Print
 {
     internal partial class PATRaport2 : PrintMain, IPrintRaport
     {
+        /// <summary>
+        /// The kind under which getName, getShortName and getLimit know each stored kind of
+        /// measured value.
+        /// </summary>
+        private static readonly Dictionary<VALUE_TYPES, VALUE_TYPES> ReportKinds = new Dictionary<VALUE_TYPES, VALUE_TYPES>
+        {
+            { VALUE_TYPES.RPE, VALUE_TYPES.VALUE_R_PE },
+            { VALUE_TYPES.RISO, VALUE_TYPES.VALUE_RISO },
+            { VALUE_TYPES.RISO_LNW, VALUE_TYPES.UWELD_LN_S },
+            { VALUE_TYPES.RISO_PEW, VALUE_TYPES.UWELD_PE_S },
+            { VALUE_TYPES.IPE, VALUE_TYPES.VALUE_I_PE },
+            { VALUE_TYPES.ISUB, VALUE_TYPES.VALUE_I_SUB_COMP },
+            { VALUE_TYPES.IT, VALUE_TYPES.VALUE_IT },
+            { VALUE_TYPES.IL, VALUE_TYPES.VALUE_IL },
+            { VALUE_TYPES.IP, VALUE_TYPES.VALUE_IP },
+            { VALUE_TYPES.IDELTA, VALUE_TYPES.VALUE_I_DELTA },
+            { VALUE_TYPES.ICLAMP, VALUE_TYPES.VALUE_I_CLAMP },
+            { VALUE_TYPES.IEC, VALUE_TYPES.VALUE_I_EC },
+            { VALUE_TYPES.POWER, VALUE_TYPES.VALUE_POWER },
+            { VALUE_TYPES.RCD, VALUE_TYPES.VALUE_RCD },
+            { VALUE_TYPES.PRCD, VALUE_TYPES.VALUE_RCD },
+            { VALUE_TYPES.UPEAK, VALUE_TYPES.VALUE_U0_PEAK },
+            { VALUE_TYPES.UPRMS, VALUE_TYPES.VALUE_U0_RMS },
+            { VALUE_TYPES.SELVPEL, VALUE_TYPES.UWELD_U0 }
+        };
+
         /// <summary>
         /// One page per test of a device, from numberOfSkipDevice and numberOfSkipTest on: the
         /// device, its fields, the visual test, the measurements and the footer. Returns true while
@@ -61,22 +88,29 @@ namespace MVVM.Print
                     height += enter;
                 }
 
-                // Each measured value gives three entries of its type (the layout DrawTestsTable
-                // reads): the reading under the key of its value name, its limit and its verdict.
+                // Entries in the layout DrawTestsTable reads, those of one kind next to each
+                // other: each value under the kind getName, getShortName and getLimit know; per
+                // reading (the readings with a limit, or all when none has one) an entry of
+                // Valuev 2 under the key "name_name" that DrawTestsTable builds for that kind,
+                // with the reading and its unit; then the limit (MPE_Limit) and the verdict
+                // (PAT_Result).
                 List<dynamic> measurements = new List<dynamic>();
-                foreach (Value value in values.Where(x => x.Type != (int)VALUE_TYPES.VISUAL))
+                foreach (Value value in values.Where(x => ReportKinds.ContainsKey((VALUE_TYPES)x.Type)).GroupBy(x => ReportKinds[(VALUE_TYPES)x.Type]).SelectMany(x => x))
                 {
                     ValueDetails[] own = details.Where(x => x.ValueId == value.Id).ToArray();
-                    ValueDetails reading = own.FirstOrDefault(x => own.Any(l => l.Key == x.Key + "_Limit"))
-                        ?? own.FirstOrDefault(x => x.Key != VALUE_DETAILS_TYPES.Verdict.ToString() && x.Key != VALUE_DETAILS_TYPES.DateTime.ToString());
-                    if (reading == null)
+                    ValueDetails[] readings = own.Where(x => own.Any(l => l.Key == x.Key + "_Limit")).ToArray();
+                    if (!readings.Any())
+                        readings = own.Where(x => x.Key != VALUE_DETAILS_TYPES.Verdict.ToString() && x.Key != VALUE_DETAILS_TYPES.DateTime.ToString()).ToArray();
+                    if (!readings.Any())
                         continue;
-                    string valueName = MVVM.Dictionary.ValueDictionary.GetValueName((VALUE_TYPES)value.Type);
-                    string limit = own.Where(x => x.Key == reading.Key + "_Limit").Select(x => x.Value).FirstOrDefault() ?? "---";
-                    string verdict = own.Where(x => x.Key == VALUE_DETAILS_TYPES.Verdict.ToString()).Select(x => x.Value).FirstOrDefault();
-                    measurements.Add(new { value.Type, Valuev = 2, Details = new { Key = valueName + "_" + valueName, reading.Value, Limit = limit } });
-                    measurements.Add(new { value.Type, Valuev = 0, Details = new { Key = VALUE_DETAILS_TYPES.MPE_Limit.ToString(), Value = limit, Limit = limit } });
-                    measurements.Add(new { value.Type, Valuev = 0, Details = new { Key = VALUE_DETAILS_TYPES.PAT_Result.ToString(), Value = verdict, Limit = limit } });
+                    int type = (int)ReportKinds[(VALUE_TYPES)value.Type];
+                    string valueName = ValueDictionary.GetValueName((VALUE_TYPES)type);
+                    foreach (ValueDetails reading in readings)
+                        measurements.Add(new { Type = type, Valuev = 2, Details = new { Key = valueName + "_" + valueName, Value = ValueDetailsDictionary.ValueDetalisDictionary(reading, null) } });
+                    ValueDetails limit = own.FirstOrDefault(x => x.Key == readings[0].Key + "_Limit");
+                    if (limit != null)
+                        measurements.Add(new { Type = type, Valuev = 0, Details = new { Key = VALUE_DETAILS_TYPES.MPE_Limit.ToString(), Value = ValueDetailsDictionary.ValueDetalisDictionary(limit, null) } });
+                    measurements.Add(new { Type = type, Valuev = 0, Details = new { Key = VALUE_DETAILS_TYPES.PAT_Result.ToString(), Value = own.Where(x => x.Key == VALUE_DETAILS_TYPES.Verdict.ToString()).Select(x => x.Value).FirstOrDefault() } });
                 }
                 DrawTestsTable(ref graphics, ref height, pageWidthMinusMargines, margineLeft, enter, pageHeight, measurements.ToArray(), test);
                 height += enter;
