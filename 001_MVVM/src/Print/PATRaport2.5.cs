@@ -50,7 +50,7 @@ namespace MVVM.Print
         /// <summary>
         /// One page per test of a device, from numberOfSkipDevice and numberOfSkipTest on: the
         /// device, its fields, the visual test, the measurements and the footer. Returns true while
-        /// another test follows.
+        /// another test follows, or when the page ended before the footer (the next page holds it).
         /// </summary>
         private bool DrawDeviceSection(ref Graphics graphics, ref float height, int pageWidth, float enter, int margineLeft, int pageWidthMinusMargines, float pageHeight)
         {
@@ -76,44 +76,54 @@ namespace MVVM.Print
                 int[] valueIds = values.Select(x => x.Id).ToArray();
                 ValueDetails[] details = connection.DbClient.ClientControllerManager.ValueDetailsControllers.GetValueDetails().Where(x => valueIds.Contains(x.ValueId)).ToArray();
 
-                DrawLeftInfoDevice(ref graphics, ref height, pageWidthMinusMargines, enter, margineLeft, deviceDetails, test);
-                height += enter;
-                DrawDeviceInfoTable(ref graphics, ref height, pageWidth, margineLeft, enter, deviceDetails);
-                height += enter;
-
-                ValueDetails visualText = details.FirstOrDefault(x => x.Key == VALUE_DETAILS_TYPES.VAL_VISUAL_TEXT.ToString());
-                if (visualText != null)
+                // When the page ended before the footer, this page holds the footer alone.
+                if (!skipVisualMeas)
                 {
-                    DrawVisualTestTable(ref graphics, ref height, pageWidthMinusMargines, margineLeft, enter, pageHeight, new { Details = visualText });
+                    DrawLeftInfoDevice(ref graphics, ref height, pageWidthMinusMargines, enter, margineLeft, deviceDetails, test);
                     height += enter;
-                }
+                    DrawDeviceInfoTable(ref graphics, ref height, pageWidth, margineLeft, enter, deviceDetails);
+                    height += enter;
 
-                // Entries in the layout DrawTestsTable reads, those of one kind next to each
-                // other: each value under the kind getName, getShortName and getLimit know; per
-                // reading (the readings with a limit, or all when none has one) an entry of
-                // Valuev 2 under the key "name_name" that DrawTestsTable builds for that kind,
-                // with the reading and its unit; then the limit (MPE_Limit) and the verdict
-                // (PAT_Result).
-                List<dynamic> measurements = new List<dynamic>();
-                foreach (Value value in values.Where(x => ReportKinds.ContainsKey((VALUE_TYPES)x.Type)).GroupBy(x => ReportKinds[(VALUE_TYPES)x.Type]).SelectMany(x => x))
-                {
-                    ValueDetails[] own = details.Where(x => x.ValueId == value.Id).ToArray();
-                    ValueDetails[] readings = own.Where(x => own.Any(l => l.Key == x.Key + "_Limit")).ToArray();
-                    if (!readings.Any())
-                        readings = own.Where(x => x.Key != VALUE_DETAILS_TYPES.Verdict.ToString() && x.Key != VALUE_DETAILS_TYPES.DateTime.ToString()).ToArray();
-                    if (!readings.Any())
-                        continue;
-                    int type = (int)ReportKinds[(VALUE_TYPES)value.Type];
-                    string valueName = ValueDictionary.GetValueName((VALUE_TYPES)type);
-                    foreach (ValueDetails reading in readings)
-                        measurements.Add(new { Type = type, Valuev = 2, Details = new { Key = valueName + "_" + valueName, Value = ValueDetailsDictionary.ValueDetalisDictionary(reading, null) } });
-                    ValueDetails limit = own.FirstOrDefault(x => x.Key == readings[0].Key + "_Limit");
-                    if (limit != null)
-                        measurements.Add(new { Type = type, Valuev = 0, Details = new { Key = VALUE_DETAILS_TYPES.MPE_Limit.ToString(), Value = ValueDetailsDictionary.ValueDetalisDictionary(limit, null) } });
-                    measurements.Add(new { Type = type, Valuev = 0, Details = new { Key = VALUE_DETAILS_TYPES.PAT_Result.ToString(), Value = own.Where(x => x.Key == VALUE_DETAILS_TYPES.Verdict.ToString()).Select(x => x.Value).FirstOrDefault() } });
+                    ValueDetails visualText = details.FirstOrDefault(x => x.Key == VALUE_DETAILS_TYPES.VAL_VISUAL_TEXT.ToString());
+                    if (visualText != null)
+                    {
+                        DrawVisualTestTable(ref graphics, ref height, pageWidthMinusMargines, margineLeft, enter, pageHeight, new { Details = visualText });
+                        height += enter;
+                    }
+
+                    // Entries in the layout DrawTestsTable reads, those of one kind next to each
+                    // other: each value under the kind getName, getShortName and getLimit know; per
+                    // reading (the readings with a limit, or all when none has one) an entry of
+                    // Valuev 2 under the key "name_name" that DrawTestsTable builds for that kind,
+                    // with the reading and its unit; then the limit (MPE_Limit) and the verdict
+                    // (PAT_Result).
+                    List<dynamic> measurements = new List<dynamic>();
+                    foreach (Value value in values.Where(x => ReportKinds.ContainsKey((VALUE_TYPES)x.Type)).GroupBy(x => ReportKinds[(VALUE_TYPES)x.Type]).SelectMany(x => x))
+                    {
+                        ValueDetails[] own = details.Where(x => x.ValueId == value.Id).ToArray();
+                        ValueDetails[] readings = own.Where(x => own.Any(l => l.Key == x.Key + "_Limit")).ToArray();
+                        if (!readings.Any())
+                            readings = own.Where(x => x.Key != VALUE_DETAILS_TYPES.Verdict.ToString() && x.Key != VALUE_DETAILS_TYPES.DateTime.ToString()).ToArray();
+                        if (!readings.Any())
+                            continue;
+                        int type = (int)ReportKinds[(VALUE_TYPES)value.Type];
+                        string valueName = ValueDictionary.GetValueName((VALUE_TYPES)type);
+                        foreach (ValueDetails reading in readings)
+                            measurements.Add(new { Type = type, Valuev = 2, Details = new { Key = valueName + "_" + valueName, Value = ValueDetailsDictionary.ValueDetalisDictionary(reading, null) } });
+                        ValueDetails limit = own.FirstOrDefault(x => x.Key == readings[0].Key + "_Limit");
+                        if (limit != null)
+                            measurements.Add(new { Type = type, Valuev = 0, Details = new { Key = VALUE_DETAILS_TYPES.MPE_Limit.ToString(), Value = ValueDetailsDictionary.ValueDetalisDictionary(limit, null) } });
+                        measurements.Add(new { Type = type, Valuev = 0, Details = new { Key = VALUE_DETAILS_TYPES.PAT_Result.ToString(), Value = own.Where(x => x.Key == VALUE_DETAILS_TYPES.Verdict.ToString()).Select(x => x.Value).FirstOrDefault() } });
+                    }
+                    DrawTestsTable(ref graphics, ref height, pageWidthMinusMargines, margineLeft, enter, pageHeight, measurements.ToArray(), test);
+                    height += enter;
+                    if (CheckIfEndOfPage(height, pageHeight))
+                    {
+                        skipVisualMeas = true;
+                        return true;
+                    }
                 }
-                DrawTestsTable(ref graphics, ref height, pageWidthMinusMargines, margineLeft, enter, pageHeight, measurements.ToArray(), test);
-                height += enter;
+                skipVisualMeas = false;
                 DrawFooter(ref graphics, height, pageWidth, margineLeft, pageWidthMinusMargines, enter, deviceDetails, test);
 
                 numberOfSkipTest++;
