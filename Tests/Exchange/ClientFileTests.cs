@@ -72,6 +72,11 @@ namespace Tests.Exchange
         public void ACpadbFromExportDataIsImportedIntoAnotherConfiguration()
         {
             ExchangeData.CreateClient();
+            var settings = DatabaseConnection.DbSettings.SettingsControllerManager;
+            int ewa = settings.PersonControllers.AddPerson(new Domain.Settings.Person { Name = "Ewa" });
+            int meter = settings.MeterControllers.AddMeter(new Domain.Settings.Meter { Name = "PAT-800", SerialNo = "M200" });
+            using (var db = new DatabaseConnection())
+                db.DbClient.ClientControllerManager.TestControllers.AddTest(new Domain.Client.Test { TreeId = 3, MeterId = meter, InspectorId = ewa, Evaluation = 1, Description = "second", TestDate = ExchangeData.TestDate.AddDays(1) });
             var expected = ExchangeData.Describe();
             string clientFile = Constants.ClientIdName;
             var dataBases = new Dictionary<string, string>
@@ -85,7 +90,10 @@ namespace Tests.Exchange
 
             TestFolder.Reset();
             DatabaseConnection.EstablishConnection();
-            DatabaseConnection.DbSettings.SettingsControllerManager.PersonControllers.AddPerson(new Domain.Settings.Person { Name = "Other" });
+            foreach (string name in new[] { "Ewa", "Jan" })
+                DatabaseConnection.DbSettings.SettingsControllerManager.PersonControllers.AddPerson(new Domain.Settings.Person { Name = name });
+            foreach (string serial in new[] { "M200", "M100" })
+                DatabaseConnection.DbSettings.SettingsControllerManager.MeterControllers.AddMeter(new Domain.Settings.Meter { Name = "PAT-800", SerialNo = serial });
             string folderName = Path.GetFileNameWithoutExtension(cpadb);
             string sumTempPath = Path.Combine(Path.GetTempPath(), folderName);
             if (Directory.Exists(sumTempPath))
@@ -100,7 +108,8 @@ namespace Tests.Exchange
 
             Assert.Equal(new[] { clientFile }, clients);
             Constants.ClientIdName = clientFile;
-            // "Other" took Jan's id in this configuration: the test names Jan only if it was moved on.
+            // Here Ewa and M200 hold the ids Jan and M100 had, and the other way round: each test
+            // keeps its inspector and meter only if no id is moved on twice.
             Assert.Equal(expected, ExchangeData.Describe());
         }
     }

@@ -129,8 +129,8 @@ namespace MVVM.DataProviders.TelbetorReader
 
                 //After add we get back wich id they got. And then we use the update querry, we get a refrence on how each test shuld be update.
                 UpdateTest(refrenceOfTestMetersId, sqlUpdateTheTestMeterId, sqlInspectorWereId);
-                // Each pair becomes one statement, for example "Update Test Set MeterId = 12 where
-                // MeterId == 5".
+                // Each pair becomes two statements, for example "Update Test Set MeterId = -12 where
+                // MeterId == 5", then "Update Test Set MeterId = 12 where MeterId == -12".
                 UpdateTest(refrenceOfTestInspectorsId, sqlUpdateTheTestInspectorsId, sqlMeterWhereId);
 
                 // This is also reached when a step logged an error and returned false.
@@ -424,9 +424,15 @@ namespace MVVM.DataProviders.TelbetorReader
                     foreach (var item in updateList)
                     {
                         // Numbers are joined straight into the SQL string. This works because both
-                        // key and value are ints. Pairs are applied one at a time in dictionary
-                        // order.
-                        cmd.CommandText = commandUpdate + item.Value + commandWhere + item.Key;
+                        // key and value are ints. Each pair first moves its rows to the negative
+                        // of the new id, which no row holds, so that a later pair whose old id is
+                        // this new id does not move them on again.
+                        cmd.CommandText = commandUpdate + (-item.Value) + commandWhere + item.Key;
+                        cmd.ExecuteNonQuery();
+                    }
+                    foreach (var item in updateList)
+                    {
+                        cmd.CommandText = commandUpdate + item.Value + commandWhere + (-item.Value);
                         cmd.ExecuteNonQuery();
                     }
                     // An empty updateList runs no statements and still returns true.
