@@ -1003,10 +1003,8 @@ namespace MVVM.DataProviders.TelbetorReader
 									}
 									break;
 								case TREE_DETAILS_DEVICE_TYPES.POWER:
-									// The regular expression test runs first, so int.Parse is only
-									// reached for text it accepts. Any other text counts as a
-									// change without being parsed.
-									if (!RegexUtil.regexNumbers.IsMatch(value) || deviceFieldValidation.ExamineAutoTestMethod(int.Parse(value)))
+									// Any text other than digits counts as a change.
+									if (!RegexUtil.regexNumbers.IsMatch(value) || deviceFieldValidation.ExamineNominalP(value.Count()))
 									{
 										return TREE_VALIDATION_TYPES.DEVICE_WITH_CHANGES;
 									}
@@ -1036,7 +1034,7 @@ namespace MVVM.DataProviders.TelbetorReader
 									}
 									break;
 								case TREE_DETAILS_DEVICE_TYPES.YEAR_OF_MANUFACTURE:
-									if (deviceFieldValidation.ExamineDeviceClass(value))
+									if (!RegexUtil.regexNumbers.IsMatch(value) || deviceFieldValidation.ExamineMadeYear(int.Parse(value)))
 									{
 										return TREE_VALIDATION_TYPES.DEVICE_WITH_CHANGES;
 									}
