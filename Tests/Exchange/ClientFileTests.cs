@@ -28,8 +28,16 @@ namespace Tests.Exchange
             int contactPerson = DatabaseConnection.DbSettings.SettingsControllerManager.PersonControllers.AddPerson(
                 new Domain.Settings.Person { Name = "Kowalski", Type = (int)DataTypes.Enums.PERSON_TYPES.CONTACT_PERSON });
             using (var db = new DatabaseConnection())
-                db.DbClient.ClientControllerManager.TreeDetailsControllers.AddTreeDetails(new Domain.Client.TreeDetails
+            {
+                var manager = db.DbClient.ClientControllerManager;
+                manager.TreeDetailsControllers.AddTreeDetails(new Domain.Client.TreeDetails
                     { TreeId = 2, Key = DataTypes.Enums.TREE_DETAILS_LOCALIZATION_TYPES.CONTACT_PERSON.ToString(), Value = contactPerson.ToString() });
+                manager.TreeDetailsControllers.AddTreeDetails(new Domain.Client.TreeDetails { TreeId = 3, Key = DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.YEAR_OF_MANUFACTURE.ToString(), Value = "2015" });
+                manager.TreeDetailsControllers.AddTreeDetails(new Domain.Client.TreeDetails { TreeId = 3, Key = DataTypes.Enums.TREE_DETAILS_DEVICE_TYPES.POWER.ToString(), Value = "1200" });
+                // An older test stored after the newer one.
+                var test = manager.TestControllers.GetTests().Single();
+                manager.TestControllers.AddTest(new Domain.Client.Test { TreeId = 3, MeterId = test.MeterId, InspectorId = test.InspectorId, Evaluation = test.Evaluation, Description = "older", TestDate = ExchangeData.TestDate.AddYears(-1) });
+            }
             var expected = ExchangeData.Describe();
             string file = Path.Combine(_exchangeFolder, "acme.client");
             Assert.True(new ExportDataFromDatabaseToClient().ExportClient(file));

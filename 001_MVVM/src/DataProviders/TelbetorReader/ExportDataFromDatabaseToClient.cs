@@ -262,6 +262,9 @@ namespace MVVM.DataProviders.TelbetorReader
 					var settings = DatabaseConnection.DbSettings.SettingsControllerManager;
 					var values = manager.ValueControllers.GetValues().ToList();
 					var details = manager.ValueDetailsControllers.GetValueDetails().ToList();
+					// The tests are numbered in date order, the order the import reads them in: it
+					// takes a test only when it is newer than the last one it stored.
+					var tests = manager.TestControllers.GetTests().ToList().OrderBy(x => x.TestDate).ToList();
 					foreach (var group in values.GroupBy(x => x.Type))
 					{
 						var keys = details.Where(d => group.Any(v => v.Id == d.ValueId)).Select(d => d.Key).Distinct().ToList();
@@ -270,7 +273,7 @@ namespace MVVM.DataProviders.TelbetorReader
 						{
 							command.Parameters.Clear();
 							command.Parameters.AddWithValue("@p0", value.Id);
-							command.Parameters.AddWithValue("@p1", value.TestId);
+							command.Parameters.AddWithValue("@p1", tests.FindIndex(x => x.Id == value.TestId) + 1);
 							for (int i = 0; i < keys.Count; i++)
 								command.Parameters.AddWithValue("@p" + (i + 2), details.FirstOrDefault(d => d.ValueId == value.Id && d.Key == keys[i])?.Value);
 							ExecuteNonQuery(command, $"INSERT INTO `{(DataTypes.Enums.VALUE_TYPES)group.Key}` (VALk_1_ID, TES_ID{string.Concat(keys.Select(k => $", `{k}`"))}) " +
@@ -278,11 +281,11 @@ namespace MVVM.DataProviders.TelbetorReader
 						}
 					}
 
-					foreach (var test in manager.TestControllers.GetTests().ToList())
+					foreach (var test in tests)
 					{
 						var meter = settings.MeterControllers.GetMeterById(test.MeterId);
 						command.Parameters.Clear();
-						command.Parameters.AddWithValue("@p0", test.Id);
+						command.Parameters.AddWithValue("@p0", tests.IndexOf(test) + 1);
 						command.Parameters.AddWithValue("@p1", test.TreeId);
 						command.Parameters.AddWithValue("@p2", test.TestDate);
 						command.Parameters.AddWithValue("@p3", test.Evaluation);
