@@ -1,8 +1,10 @@
 using Database;
 using DataTypes;
 using DataTypes.Enums;
+using Domain.Settings;
 using Helpers;
 using MVVM.Backups;
+using MVVM.CustomControls;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -17,8 +19,9 @@ namespace Tests.Exchange
         }
 
         /// <summary>
-        /// The start's backup, then the restore the way RestoreDB does it: the data folder is
-        /// replaced by the backup's content.
+        /// The start's backup goes to the folder last chosen for a backup (CreateBackupDB stores
+        /// the folder its dialog returns as below), then the restore the way RestoreDB does it:
+        /// the data folder is replaced by the backup's content.
         /// </summary>
         [Fact]
         public void TheBackupAtStartGoesWhereTheSettingsSayAndRestoresTheData()
@@ -26,13 +29,10 @@ namespace Tests.Exchange
             ExchangeData.CreateClient();
             var expected = ExchangeData.Describe();
             string folder = Path.Combine(TestFolder.Root, "backups");
-            var settings = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers;
             new AutomaticBackup();
             Assert.False(Directory.Exists(folder));
 
-            var saveDirectory = settings.GetSettingByType(SETTING_TYPES.SAVE_DIRECTORY);
-            saveDirectory.Value = folder;
-            settings.UpdateSetting(saveDirectory);
+            new SettingController().SaveUpdateSetting(new Setting { Key = SETTING_TYPES.SAVE_DIRECTORY.ToString(), Value = folder });
             new AutomaticBackup();
             string backup = Directory.GetFiles(folder, "*.cpadb").Single();
 

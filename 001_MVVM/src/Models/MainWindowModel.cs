@@ -1004,6 +1004,8 @@ namespace MVVM.Models
             FolderBrowserDialog dlg = new FolderBrowserDialog();
             if (dlg.ShowDialog() == DialogResult.OK)
             {
+                // The start's AutomaticBackup backs up into the folder chosen here.
+                new SettingController().SaveUpdateSetting(new Setting { Key = SETTING_TYPES.SAVE_DIRECTORY.ToString(), Value = dlg.SelectedPath });
                 DatabaseConnection.DisposeConnection();
 
                 bool createZip = ZipFileController.CreateFile(Constants.PathToPatAnalyze,
