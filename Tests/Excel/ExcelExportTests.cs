@@ -3,10 +3,13 @@ using DataTypes;
 using DataTypes.Enums;
 using Domain.Client;
 using LangDictionary.Properties;
+using MVVM.DataProviders;
 using MVVM.Dictionary;
 using MVVM.Models;
 using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
+using System.Globalization;
 using System.Linq;
 using Xunit;
 
@@ -86,6 +89,44 @@ namespace Tests.Excel
             Assert.Equal("0.05 Ohm", row[Array.IndexOf(columns, "RPE")]);
             Assert.Equal(VerdictDictionary.GetValueName(EVALUATION.PASS), row[Array.IndexOf(columns, Resource.VisualTest)]);
             Assert.Equal("", row[Array.IndexOf(columns, "IPE")]);
+        }
+
+        /// <summary>
+        /// Saving a test sets the device's next test date from its test period, here under a
+        /// current culture other than the one of the language setting (en-GB) the export reads with.
+        /// </summary>
+        [Fact]
+        public void TheNextTestDateColumnCarriesTheStoredDate()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            try
+            {
+                int test;
+                using (var connection = new DatabaseConnection())
+                {
+                    var manager = connection.DbClient.ClientControllerManager;
+                    int client = manager.TreeControllers.AddTree(new Tree { Type = (int)TREE_TYPES.CLIENT, ShortName = "CL1", Name = "Client One" });
+                    int device = manager.TreeControllers.AddTree(new Tree { ParentId = client, Type = (int)TREE_TYPES.DEVICE, ShortName = "D1", Name = "Drill" });
+                    manager.TreeDetailsControllers.AddTreeDetails(new TreeDetails { TreeId = device, Key = TREE_DETAILS_DEVICE_TYPES.CYCLE.ToString(), Value = "18" });
+                    test = manager.TestControllers.AddTest(new Test { TreeId = device, Evaluation = (int)EVALUATION.PASS, TestDate = new DateTime(2026, 5, 14) });
+                }
+                using (var connection = new SQLiteConnection("Data Source=" + Constants.PathToPatAnalyzeClients + "\\" + Constants.ClientIdName))
+                using (var command = connection.OpenAndReturn().CreateCommand())
+                    new CalculateCycle().BeginCalculateCycle(command, test, new DateTime(2026, 5, 14));
+
+                var model = new ExportModel();
+                string[] columns = model.BuildHeaders().TrimEnd(',').Trim('\'').Split(new[] { "','" }, StringSplitOptions.None);
+                using (var connection = new DatabaseConnection())
+                {
+                    var manager = connection.DbClient.ClientControllerManager;
+                    Assert.Equal("11/14/2027", model.BuildRow(manager.TestControllers.GetTests().Single(), 0, manager)[Array.IndexOf(columns, Resource.TestNextDate)]);
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }

@@ -123,7 +123,7 @@ namespace Tests.TestsArea
                 Assert.Equal((int)EVALUATION.FAIL, test.Evaluation);
                 Assert.Equal("meter", DatabaseConnection.DbSettings.SettingsControllerManager.MeterControllers.GetMeterById(test.MeterId).SerialNo);
                 Assert.Equal("Tester", DatabaseConnection.DbSettings.SettingsControllerManager.PersonControllers.GetPersonById(test.InspectorId).Name);
-                Assert.Equal(test.TestDate.AddMonths(12).ToString(), manager.TreeDetailsControllers.GetTreeDetails()
+                Assert.Equal(test.TestDate.AddMonths(12).ToString("yyyy-MM-dd"), manager.TreeDetailsControllers.GetTreeDetails()
                     .Single(x => x.TreeId == device.Id && x.Key == TREE_DETAILS_DEVICE_TYPES.NextTestDate.ToString()).Value);
 
                 var values = manager.ValueControllers.GetValues().Where(x => x.TestId == test.Id).ToList();

@@ -37,7 +37,8 @@ namespace MVVM.DataProviders
             command.Parameters.Clear();
             command.Parameters.AddWithValue("@p0", treeId);
             command.Parameters.AddWithValue("@p1", NextTestDateKey);
-            command.Parameters.AddWithValue("@p2", cycleStart.AddMonths(months).ToString());
+            // Stored as yyyy-MM-dd, which every reader parses back whatever its culture.
+            command.Parameters.AddWithValue("@p2", cycleStart.AddMonths(months).ToString("yyyy-MM-dd"));
             command.CommandText = "UPDATE TreeDetails SET Value = @p2 WHERE TreeId = @p0 AND Key = @p1";
             if (command.ExecuteNonQuery() == 0)
             {

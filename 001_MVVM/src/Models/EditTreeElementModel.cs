@@ -474,7 +474,7 @@ namespace MVVM.Models
                                             {
                                                 Key = TREE_DETAILS_DEVICE_TYPES.NextTestDate.ToString(),
                                                 TreeId = _treeSelected.Id,
-                                                Value = test.TestDate.AddMonths(int.Parse(DetailsList[i].Value)).ToString()
+                                                Value = test.TestDate.AddMonths(int.Parse(DetailsList[i].Value)).ToString("yyyy-MM-dd")
                                             };
                                             _databaseProvider.DbClient.ClientControllerManager.TreeDetailsControllers.AddTreeDetails(tr);
                                             // Index 9 is the LastTestDate row in the device
@@ -484,7 +484,7 @@ namespace MVVM.Models
                                         }
                                         else
                                         {
-                                            nextTestDate.Value = test.TestDate.AddMonths(int.Parse(DetailsList[i].Value)).ToString();
+                                            nextTestDate.Value = test.TestDate.AddMonths(int.Parse(DetailsList[i].Value)).ToString("yyyy-MM-dd");
                                             _databaseProvider.DbClient.ClientControllerManager.TreeDetailsControllers.UpdateTreeDetails(nextTestDate);
                                             DetailsList[9].Value = DateConvert(nextTestDate.Value);
                                         }

@@ -564,9 +564,9 @@ namespace MVVM.Models
                             DateTime date = DateTime.Now;
                             try
                             {
-                                // The stored date is read using the culture of the language
-                                // setting, so a value saved under a different language may fail to
-                                // parse and fall through to today.
+                                // The stored date (yyyy-MM-dd, see CalculateCycle) is read using
+                                // the culture of the language setting; a value that does not parse
+                                // falls through to today.
                                 date = DateTime.Parse(value.Value, new System.Globalization.CultureInfo(culture));
                             }
                             catch (FormatException)
