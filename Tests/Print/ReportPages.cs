@@ -27,6 +27,10 @@ namespace Tests.Print
         /// <summary>The texts the reports put in their cells, in drawing order.</summary>
         public static readonly List<string> Texts = new List<string>();
 
+        /// <summary>The page and the bottom of each visible text of PAT II, in drawing order.</summary>
+        public static readonly List<(string Text, int Page, float Bottom)> Placed = new List<(string, int, float)>();
+        private static int _page;
+
         public static int Draw(object report, Type reportType)
         {
             var document = new PrintDocument();
@@ -41,6 +45,7 @@ namespace Tests.Print
                 using (Graphics graphics = Graphics.FromImage(bitmap))
                 {
                     var args = new PrintPageEventArgs(graphics, new Rectangle(100, 100, 627, 969), new Rectangle(0, 0, 827, 1169), page);
+                    _page = pages + 1;
                     handler(document, args);
                     more = args.HasMorePages;
                     pages++;
@@ -67,6 +72,13 @@ namespace Tests.Print
             var page = new PageSettings(printer) { Landscape = false, Margins = new Margins(100, 100, 100, 100), PaperSize = new PaperSize("A4", 827, 1169) };
             typeof(PageSettings).GetField("printableArea", Instance)?.SetValue(page, new RectangleF(0, 0, 827, 1169));
             return page;
+        }
+
+        /// <summary>Records a PAT II text where it is seen on the page.</summary>
+        public static void Place(Graphics graphics, string text, float bottom)
+        {
+            if (!graphics.IsVisibleClipEmpty)
+                Placed.Add((text, _page, bottom));
         }
 
         /// <summary>The text drawn right after the first label that follows the heading.</summary>
@@ -158,12 +170,16 @@ namespace Tests.Print
         protected override bool DrawStringInRectangle(ref Graphics graphics, string text, float x, ref float y, int size, float enter, bool inCenter = false, bool isBoldFont = false)
         {
             ReportPages.Texts.Add(text);
-            return base.DrawStringInRectangle(ref graphics, text, x, ref y, size, enter, inCenter, isBoldFont);
+            bool drawn = base.DrawStringInRectangle(ref graphics, text, x, ref y, size, enter, inCenter, isBoldFont);
+            ReportPages.Place(graphics, text, y);
+            return drawn;
         }
         protected override bool DrawMainStringInRectangle(ref Graphics graphics, string text, float x, ref float y, int size, float enter, bool inCenter = false, Brush rectangleColorFill = null, bool isBold = false)
         {
             ReportPages.Texts.Add(text);
-            return base.DrawMainStringInRectangle(ref graphics, text, x, ref y, size, enter, inCenter, rectangleColorFill, isBold);
+            bool drawn = base.DrawMainStringInRectangle(ref graphics, text, x, ref y, size, enter, inCenter, rectangleColorFill, isBold);
+            ReportPages.Place(graphics, text, y);
+            return drawn;
         }
         bool IPrintRaport.ShowPrintPreView()
         {

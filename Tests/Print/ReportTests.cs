@@ -34,6 +34,7 @@ namespace Tests.Print
             int inspectorOne = settings.PersonControllers.AddPerson(new Person { Name = "Inspector One", Type = (int)PERSON_TYPES.INSPECTOR });
             _inspectorTwo = settings.PersonControllers.AddPerson(new Person { Name = "Inspector Two", Type = (int)PERSON_TYPES.INSPECTOR });
             ReportPages.Texts.Clear();
+            ReportPages.Placed.Clear();
 
             Constants.ClientIdName = "C1_1" + Constants.ClientFileExtension;
             using (var connection = new DatabaseConnection())
@@ -113,8 +114,9 @@ namespace Tests.Print
                     break;
                 case "pat":
                 case "pat2":
-                    // One page per test; the device's fields come from the print window's choice.
-                    Assert.Equal(2, pages);
+                    // One page per test (PAT II: its footer on the next); the device's fields come
+                    // from the print window's choice.
+                    Assert.Equal(kind == "pat" ? 2 : 4, pages);
                     Assert.Contains("Drill", ReportPages.Texts);
                     Assert.Contains("Kettle", ReportPages.Texts);
                     Assert.Contains("S-100", ReportPages.Texts);
@@ -166,6 +168,19 @@ namespace Tests.Print
             Assert.Equal(new[] { Resource.ValueRPE, Resource.ShortCutValueRPE, "[\u03a9]", "0.12 ", "< 0.30 ", Resource.Positive }, Row("0.12 "));
             Assert.Equal(new[] { Resource.ValueRPE, Resource.ShortCutValueRPE, "[\u03a9]", "0.45 ", "< 0.30 ", Resource.Negative }, Row("0.45 "));
             Assert.Equal(new[] { Resource.ValueISUB, Resource.ShortCutValueISUB, "[mA]", "0.20 ", "< 0.50 ", Resource.Positive }, Row("0.20 "));
+        }
+
+        [Fact]
+        public void PatTwoPutsTheFooterOnTheNextPageWhenItDoesNotFitBelowTheTable()
+        {
+            PrintWindow(RAPORT_TYPES.RAPORTPAT2).ShowPreViewRaport(new PatReport2());
+
+            // The drill's table ends about 930 units down, less than a footer's height above the
+            // page's end; the signatures come on the next page and nothing runs below the paper.
+            int tablePage = ReportPages.Placed.First(x => x.Text == "0.12 ").Page;
+            Assert.Equal(tablePage + 1, ReportPages.Placed.First(x => x.Text == Resource.PATRaport2Sings).Page);
+            Assert.Equal(tablePage + 1, ReportPages.Placed.First(x => x.Text == Resource.PATRaport2Client).Page);
+            Assert.All(ReportPages.Placed, x => Assert.True(x.Bottom <= 1169, x.Text + " ends at " + x.Bottom));
         }
 
         [Fact]

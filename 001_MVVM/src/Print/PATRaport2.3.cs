@@ -415,7 +415,8 @@ namespace MVVM.Print
             return string.Empty;
         }
 
-        private void DrawFooter(ref Graphics graphics,
+        /// <summary>The footer from startHeight down; returns the bottom of its signature space.</summary>
+        private float DrawFooter(ref Graphics graphics,
             float startHeight,
             int pageWidth,
             int margineLeft,
@@ -571,6 +572,7 @@ namespace MVVM.Print
                                    pageWidthMinusMargines / 2,
                                    enter);
             DrawVerticalLine(ref graphics, startHeight, pageWidth - margineRight, startTempHeight + 50, false);
+            return startTempHeight + 50;
         }
 
         private List<Meter> GetMetersFromDatabase()

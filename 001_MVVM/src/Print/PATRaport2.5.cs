@@ -13,6 +13,8 @@ using DataTypes.Enums;
 using Domain.Client;
 using System.Collections.Generic;
 using System.Linq;
+using System.Drawing;
+using System.Drawing.Drawing2D;
 using Graphics = System.Drawing.Graphics;
 
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
@@ -50,7 +52,8 @@ namespace MVVM.Print
         /// <summary>
         /// One page per test of a device, from numberOfSkipDevice and numberOfSkipTest on: the
         /// device, its fields, the visual test, the measurements and the footer. Returns true while
-        /// another test follows, or when the page ended before the footer (the next page holds it).
+        /// another test follows, or when the footer did not fit below the measurements (the next page
+        /// holds it).
         /// </summary>
         private bool DrawDeviceSection(ref Graphics graphics, ref float height, int pageWidth, float enter, int margineLeft, int pageWidthMinusMargines, float pageHeight)
         {
@@ -76,7 +79,7 @@ namespace MVVM.Print
                 int[] valueIds = values.Select(x => x.Id).ToArray();
                 ValueDetails[] details = connection.DbClient.ClientControllerManager.ValueDetailsControllers.GetValueDetails().Where(x => valueIds.Contains(x.ValueId)).ToArray();
 
-                // When the page ended before the footer, this page holds the footer alone.
+                // When the footer did not fit on the page before, this page holds the footer alone.
                 if (!skipVisualMeas)
                 {
                     DrawLeftInfoDevice(ref graphics, ref height, pageWidthMinusMargines, enter, margineLeft, deviceDetails, test);
@@ -117,7 +120,13 @@ namespace MVVM.Print
                     }
                     DrawTestsTable(ref graphics, ref height, pageWidthMinusMargines, margineLeft, enter, pageHeight, measurements.ToArray(), test);
                     height += enter;
-                    if (CheckIfEndOfPage(height, pageHeight))
+                    // The footer has to fit whole above the page's end: its height is taken by
+                    // drawing it once with nothing visible.
+                    GraphicsState state = graphics.Save();
+                    graphics.SetClip(RectangleF.Empty);
+                    float footerHeight = DrawFooter(ref graphics, height, pageWidth, margineLeft, pageWidthMinusMargines, enter, deviceDetails, test) - height;
+                    graphics.Restore(state);
+                    if (CheckIfEndOfPage(height + footerHeight, pageHeight))
                     {
                         skipVisualMeas = true;
                         return true;
