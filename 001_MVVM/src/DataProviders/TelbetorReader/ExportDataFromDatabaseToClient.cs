@@ -22,6 +22,7 @@ namespace MVVM.DataProviders.TelbetorReader
 		#region Fields
 
 		private bool canCreate = true;
+		private bool _treeExported;
 		private SQLiteConnection _sqlConnection;
 		private SQLiteConnection _sqlitePatDbConnection;
 		#endregion
@@ -47,8 +48,8 @@ namespace MVVM.DataProviders.TelbetorReader
 			}
 
 			// Tables are created before any rows are inserted. Each step logs and swallows its own
-			// exception, so true is returned whenever the file could be deleted, even if a later
-			// step failed.
+			// exception; true is returned only when the file could be deleted and the Tree rows
+			// were written.
 			if (canCreate)
 			{
 				// Every catch below also resets the cursor, so a failing step does not leave the
@@ -68,7 +69,7 @@ namespace MVVM.DataProviders.TelbetorReader
 				DisposeConnection(_sqlConnection);
 				Cursor.Current = Cursors.Default;
 
-				return true;
+				return _treeExported;
 			}
 
 			return false;
@@ -180,6 +181,7 @@ namespace MVVM.DataProviders.TelbetorReader
 		/// </summary>
 		private void InsertDataToTableTree()
 		{
+			_treeExported = false;
 			try
 			{
 				using (DatabaseConnection db = new DatabaseConnection())
@@ -238,6 +240,7 @@ namespace MVVM.DataProviders.TelbetorReader
 						}
 					}
 					transaction.Commit();
+					_treeExported = true;
 				}
 			}
 			catch (Exception exception)
