@@ -543,6 +543,7 @@ namespace DataTypes.Enums
         RISO_IISO,
         RISO_LNPE,
         RISO_LNS,
+        RISO_NPE_LIMIT,
         RISO_NPE_RESULT,
         RISO_NS_LIMIT,
         RISO_NS_RESULT,

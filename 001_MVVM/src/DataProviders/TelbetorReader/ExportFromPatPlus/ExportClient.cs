@@ -68,6 +68,7 @@ namespace MVVM.DataProviders.TelbetorReader.ExportFromPatPlus
             // The paths are kept as given. ExportTables enumerates them through Count() and
             // ElementAt(), so the sequence must give the same order on every enumeration.
             _clientFilePaths = clientFilePaths;
+            _clientIdName = DataTypes.Constants.ClientIdName;
         }
         #endregion
 
@@ -86,10 +87,23 @@ namespace MVVM.DataProviders.TelbetorReader.ExportFromPatPlus
 
                 // Each source file gets its own connection. Every exit path releases it through
                 // DisposeConnections.
-                SQL = EstablishConnectionWithClientFile( _clientFilePaths.ElementAt( i ) );
+                SQL = null;
+                try
+                {
+                    SQL = EstablishConnectionWithClientFile( _clientFilePaths.ElementAt( i ) );
 
-                // Create client file id name and connection.
-                CreateNewClient();
+                    // Create client file id name and connection.
+                    CreateNewClient();
+                }
+                catch( Exception ex )
+                {
+                    if( SQL != null )
+                    {
+                        DisposeConnections();
+                    }
+                    Helpers.Logger.LogError( ex );
+                    continue;
+                }
 
                 // From here on, any failure removes the new client file created for this source.
                 try
@@ -643,7 +657,7 @@ namespace MVVM.DataProviders.TelbetorReader.ExportFromPatPlus
         {
             InsertIntoValueDetails( cmd , DataTypes.Enums.VALUE_DETAILS_TYPES.RISO_NPE_RESULT.ToString() , "RISO_LNPE" );
             ExecuteNonQuery( cmd , "INSERT OR REPLACE INTO ValueDetails ( ValueId , Key , Value  )" +
-                       "SELECT Distinct NewId , '" + DataTypes.Enums.VALUE_DETAILS_TYPES.SMALLMETER_RPE_LIMIT.ToString() + "' , Value " +
+                       "SELECT Distinct NewId , '" + DataTypes.Enums.VALUE_DETAILS_TYPES.RISO_NPE_LIMIT.ToString() + "' , Value " +
                        "FROM ElectricalResult b  " +
                        "Inner Join ElectricalTestTemp a " +
                        "On  a.NewId = b.ElectricalTestId " +
@@ -717,31 +731,30 @@ namespace MVVM.DataProviders.TelbetorReader.ExportFromPatPlus
             // or 5x).
             for( int i = 1; i <= 4; i += 1 )
             {
-                // Each "ElectricalTestId = (Select ...)" is a scalar subquery, and SQLite uses
-                // only its first row. So the condition compares against the first electrical test
-                // that has the matching PHASEn or x5n entry.
+                // Each "ElectricalTestId IN (Select ...)" matches every electrical test that has
+                // the matching PHASEn or x5n entry.
                 ExecuteNonQuery( cmd , "INSERT OR REPLACE INTO ValueDetails ( ValueId , Key , Value  )" +
                      "SELECT  ElectricalTestId , '" + DataTypes.Enums.VALUE_DETAILS_TYPES.SMALLMETER_RCD_IISO_POSITIVE.ToString() + "' , Value " +
-                     "FROM ElectricalResult Where ElectricalTestId = (Select ElectricalTestId From ElectricalResult Where Key = 'PHASE" + i.ToString() + 
-                     "' And Value = '0°') And ElectricalTestId = (Select ElectricalTestId From ElectricalResult Where Key = 'x5" + i.ToString() +
+                     "FROM ElectricalResult Where ElectricalTestId IN (Select ElectricalTestId From ElectricalResult Where Key = 'PHASE" + i.ToString() + 
+                     "' And Value = '0°') And ElectricalTestId IN (Select ElectricalTestId From ElectricalResult Where Key = 'x5" + i.ToString() +
                      "' And Value = '1x') And Key = 'TIME" + i.ToString() + "'" );
 
                 ExecuteNonQuery( cmd , "INSERT OR REPLACE INTO ValueDetails ( ValueId , Key , Value  )" +
                      "SELECT  ElectricalTestId , '" + DataTypes.Enums.VALUE_DETAILS_TYPES.SMALLMETER_RCD_IISO_NEGATIVE.ToString() + "' , Value " +
-                     "FROM ElectricalResult Where ElectricalTestId = (Select ElectricalTestId From ElectricalResult Where Key = 'PHASE" + i.ToString() +
-                         "' And Value = '180°') And ElectricalTestId = (Select ElectricalTestId From ElectricalResult Where Key = 'x5" + i.ToString() +
+                     "FROM ElectricalResult Where ElectricalTestId IN (Select ElectricalTestId From ElectricalResult Where Key = 'PHASE" + i.ToString() +
+                         "' And Value = '180°') And ElectricalTestId IN (Select ElectricalTestId From ElectricalResult Where Key = 'x5" + i.ToString() +
                          "' And Value = '1x') And Key = 'TIME" + i.ToString() + "'" );
 
                 ExecuteNonQuery( cmd , "INSERT OR REPLACE INTO ValueDetails ( ValueId , Key , Value  )" +
                      "SELECT  ElectricalTestId , '" + DataTypes.Enums.VALUE_DETAILS_TYPES.SMALLMETER_RCD_TIME_POSITIVE.ToString() + "' , Value " +
-                     "FROM ElectricalResult Where ElectricalTestId = (Select ElectricalTestId From ElectricalResult Where Key = 'PHASE" + i.ToString() +
-                         "' And Value = '0°') And ElectricalTestId = (Select ElectricalTestId From ElectricalResult Where Key = 'x5" + i.ToString() +
+                     "FROM ElectricalResult Where ElectricalTestId IN (Select ElectricalTestId From ElectricalResult Where Key = 'PHASE" + i.ToString() +
+                         "' And Value = '0°') And ElectricalTestId IN (Select ElectricalTestId From ElectricalResult Where Key = 'x5" + i.ToString() +
                          "' And Value = '5x') And Key = 'TIME" + i.ToString() + "'" );
 
                 ExecuteNonQuery( cmd , "INSERT OR REPLACE INTO ValueDetails ( ValueId , Key , Value  )" +
                      "SELECT  ElectricalTestId , '" + DataTypes.Enums.VALUE_DETAILS_TYPES.SMALLMETER_RCD_TIME_NEGATIVE.ToString() + "' , Value " +
-                     "FROM ElectricalResult Where ElectricalTestId = (Select ElectricalTestId From ElectricalResult Where Key = 'PHASE" + i.ToString() +
-                         "' And Value = '180°') And ElectricalTestId = (Select ElectricalTestId From ElectricalResult Where Key = 'x5" + i.ToString() +
+                     "FROM ElectricalResult Where ElectricalTestId IN (Select ElectricalTestId From ElectricalResult Where Key = 'PHASE" + i.ToString() +
+                         "' And Value = '180°') And ElectricalTestId IN (Select ElectricalTestId From ElectricalResult Where Key = 'x5" + i.ToString() +
                          "' And Value = '5x') And Key = 'TIME" + i.ToString() + "'" );
             }
 
@@ -792,8 +805,8 @@ namespace MVVM.DataProviders.TelbetorReader.ExportFromPatPlus
         }
         private void ImportISUB( SQLiteCommand cmd )
         {
-            InsertIntoValueDetails( cmd , DataTypes.Enums.VALUE_DETAILS_TYPES.ISUB_ISUB_LIMIT.ToString() , "ISUB_ISUB" );
-            InsertIntoValueDetails( cmd , DataTypes.Enums.VALUE_DETAILS_TYPES.ISUB_ISUB.ToString() , "ISUB_ISUB_Limit" );
+            InsertIntoValueDetails( cmd , DataTypes.Enums.VALUE_DETAILS_TYPES.ISUB_ISUB.ToString() , "ISUB_ISUB" );
+            InsertIntoValueDetails( cmd , DataTypes.Enums.VALUE_DETAILS_TYPES.ISUB_ISUB_LIMIT.ToString() , "ISUB_ISUB_Limit" );
         }
         private void ImportPower( SQLiteCommand cmd )
         {
@@ -900,7 +913,6 @@ namespace MVVM.DataProviders.TelbetorReader.ExportFromPatPlus
             // GetClientName also clears DataTypes.Constants.ClientIdName as a side effect.
             var currentClientFileName = GetClientName( SQL );
  
-            _clientIdName = DataTypes.Constants.ClientIdName;
            // The log gets the source client name before any of that file's rename lines.
            notepad.AddClientLine( currentClientFileName );
 
@@ -995,7 +1007,7 @@ namespace MVVM.DataProviders.TelbetorReader.ExportFromPatPlus
         /// </summary>
         private void SetClientIdNameBack()
         {
-            // This restores the value saved during the last CreateNewClient call.
+            // This restores the value saved in Init.
             DataTypes.Constants.ClientIdName = _clientIdName;
         }
 
