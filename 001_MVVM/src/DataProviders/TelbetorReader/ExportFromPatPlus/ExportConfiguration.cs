@@ -70,15 +70,18 @@ namespace MVVM.DataProviders.TelbetorReader.ExportFromPatPlus
                     }
 
                     ExecuteNonQuery(cmd, "CREATE TABLE IF NOT EXISTS TEMP_Person (Id INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT, PhoneNumber TEXT, Status INTEGER, Email TEXT, Type INTEGER, Login TEXT, Password TEXT)");
-                    ExecuteNonQuery(cmd, "INSERT OR REPLACE INTO TEMP_Person (Name ,PhoneNumber ,Status ,Email ,Type ,Login , Password) SELECT Name ,PhoneNumber ,Status ,Email ,Type ,Login , Password FROM Person");
+                    ExecuteNonQuery(cmd, "INSERT OR REPLACE INTO TEMP_Person (Id, Name ,PhoneNumber ,Status ,Email ,Type ,Login , Password) SELECT Id, Name ,PhoneNumber ,Status ,Email ,Type ,Login , Password FROM Person");
                     ExecuteNonQuery(cmd, "DROP TABLE Person");
                     ExecuteNonQuery(cmd, "ALTER TABLE TEMP_Person RENAME TO Person" );
                     
-                    //Odłączamy połaczenia
-                    ExecuteNonQuery(cmd, "DETACH DATABASE '" + attachedSettings + "';");
                 }
                 catch(Exception e)
                 { Helpers.Logger.LogError(e); }
+                finally
+                {
+                    //Odłączamy połaczenia
+                    ExecuteNonQuery(cmd, "DETACH DATABASE '" + attachedSettings + "';");
+                }
             }
         }
         /// <summary>
@@ -109,7 +112,7 @@ namespace MVVM.DataProviders.TelbetorReader.ExportFromPatPlus
                     }
 
                     ExecuteNonQuery(cmd, "CREATE TABLE IF NOT EXISTS TEMP_Person (Id INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT, PhoneNumber TEXT, Status INTEGER, Email TEXT, Type INTEGER, Login TEXT, Password TEXT)");
-                    ExecuteNonQuery(cmd, "INSERT OR REPLACE INTO TEMP_Person (Name ,PhoneNumber ,Status ,Email ,Type ,Login , Password) SELECT Name ,PhoneNumber ,Status ,Email ,Type ,Login , Password FROM Person");
+                    ExecuteNonQuery(cmd, "INSERT OR REPLACE INTO TEMP_Person (Id, Name ,PhoneNumber ,Status ,Email ,Type ,Login , Password) SELECT Id, Name ,PhoneNumber ,Status ,Email ,Type ,Login , Password FROM Person");
                     ExecuteNonQuery(cmd, "DROP TABLE Person");
                     ExecuteNonQuery(cmd, "ALTER TABLE TEMP_Person RENAME TO Person");
                     
@@ -194,7 +197,7 @@ namespace MVVM.DataProviders.TelbetorReader.ExportFromPatPlus
                     }
 
                     ExecuteNonQuery(cmd, "CREATE TABLE IF NOT EXISTS TEMP_Meter (Id INTEGER PRIMARY KEY AUTOINCREMENT, SerialNo TEXT, Type INTEGER, Status INTEGER, Name TEXT, Cycle INTEGER, TestDate DATETIME)");
-                    ExecuteNonQuery(cmd, "INSERT OR REPLACE INTO TEMP_Meter (SerialNo,Type ,Status , Name, Cycle, TestDate) SELECT SerialNo ,Type ,Status , Name, Cycle, TestDate FROM Meter");
+                    ExecuteNonQuery(cmd, "INSERT OR REPLACE INTO TEMP_Meter (Id, SerialNo,Type ,Status , Name, Cycle, TestDate) SELECT Id, SerialNo ,Type ,Status , Name, Cycle, TestDate FROM Meter");
                     ExecuteNonQuery(cmd, "DROP TABLE Meter");
                     ExecuteNonQuery(cmd, "ALTER TABLE TEMP_Meter RENAME TO Meter ");
                 }
