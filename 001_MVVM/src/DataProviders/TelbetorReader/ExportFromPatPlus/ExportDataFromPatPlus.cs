@@ -34,6 +34,7 @@ namespace MVVM.DataProviders.TelbetorReader.ExportFromPatPlus
                        "Import się nie powiódł. Plik konfiguracyjny jest uszkodzony lub nie istnieje.",
                        DataTypes.Enums.MESSAGE_POPUP_TYPES.YES);
                 window.ShowDialog();
+                return false;
             }
             directoryManagement.DeleteFiles();
             DatabaseConnection.EstablishConnection();
