@@ -15,7 +15,8 @@ namespace MVVM.DataProviders.TelbetorReader.ExportFromPatPlus
                 CreateDirectoryIfNotExists(Constants.PathToTempPatPlusClients);
                 CopyFilesFromAppDataToTemp();
                 GetClientFiles();
-                DeleteExistingDatabases();
+                if (new ConfigurationStructureValidate(Constants.PathToTelbetorPATplus + "\\" + Constants.PatPlusSettings).IsStructureValid())
+                    DeleteExistingDatabases();
                
                 return true;
             }
