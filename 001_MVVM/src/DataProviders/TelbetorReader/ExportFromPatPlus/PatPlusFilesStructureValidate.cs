@@ -35,11 +35,13 @@ namespace MVVM.DataProviders.TelbetorReader.ExportFromPatPlus
             SQLiteDataReader readerTableNameExist = cmd.ExecuteReader();
             while (readerTableNameExist.Read())
             {
-                // Returning inside the loop stops at the first matching row; the reader is not
-                // disposed here.
+                // Returning inside the loop stops at the first matching row; the reader is
+                // disposed before returning.
+                readerTableNameExist.Dispose();
                 cmd.Dispose();
                 return true;
             }
+            readerTableNameExist.Dispose();
             cmd.Dispose();
             _result = false;
             return _result;
