@@ -18,7 +18,7 @@ namespace MVVM.Dictionary
         /// </summary>
         public static readonly Dictionary<XLSTypes, string> importLabelWithSelectedColumn = new Dictionary<XLSTypes, string>()
         {
-            { XLSTypes.ClientName, GetXLSRow(XLSTypes.ClientName, _clientXLSPanel).SelectedXLSColumnHeader}
+            { XLSTypes.ClientName, _clientXLSPanel == null ? null : GetXLSRow(XLSTypes.ClientName, _clientXLSPanel).SelectedXLSColumnHeader}
         };
 
         private static XLSPanel _clientXLSPanel;
