@@ -41,6 +41,7 @@ namespace MVVM.Dictionary
                     case TREE_DETAILS_DEVICE_TYPES.DESCRIPTION3:                   detailName = LangDictionary.Properties.Resource.Description3;                break;
                     case TREE_DETAILS_DEVICE_TYPES.AUTOPROCEDURE_NAME:             detailName = LangDictionary.Properties.Resource.Autoprocedure;          break;
                     case TREE_DETAILS_DEVICE_TYPES.TEST_DATE:                      detailName = LangDictionary.Properties.Resource.Date;              break;
+                    case TREE_DETAILS_DEVICE_TYPES.NextTestDate:                   detailName = LangDictionary.Properties.Resource.TestNextDate;      break;
                     // Labels for nominal current, power and voltage come from the "WithUnit"
                     // resources; the reverse lookup accepts both forms.
                     case TREE_DETAILS_DEVICE_TYPES.NOMINAL_I:                      detailName = LangDictionary.Properties.Resource.NominalIWithUnit;             break;
