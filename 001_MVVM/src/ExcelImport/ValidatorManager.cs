@@ -30,14 +30,13 @@ namespace MVVM.ExcelImport
         }
 
         /// <summary>
-        /// The bounds here are a numeric range, not a length. A value that does not parse becomes
-        /// 0, so "abc" passes whenever minLenght is 0 or below.
+        /// The bounds here are a numeric range, not a length. A value that does not parse fails.
         /// </summary>
         public string ValidateInt(string sentence, int minLenght, int maxLenght)
         {
             int number = 0;
-            int.TryParse(sentence, out number);
-            if (number >= minLenght && number <= maxLenght)
+            bool result = int.TryParse(sentence, out number);
+            if (result && number >= minLenght && number <= maxLenght)
             {
                 return sentence;
             }
