@@ -249,6 +249,8 @@ namespace MVVM.Models
             catch (Exception ex)
             {
                 Logger.LogError(ex);
+                MessagePopupWindow errorPopupWindow = new MessagePopupWindow(Resource.Warning, ex.Message, MESSAGE_POPUP_TYPES.INFORMATION);
+                errorPopupWindow.ShowDialog();
             }
         }
 
