@@ -269,10 +269,10 @@ namespace MVVM.Models
         {
             if (detailList.Where(x => x.Key == Type.ToString()).FirstOrDefault() is var detail && detail != null)
             {              
-                // Place holds a person id. It is shown as the person's name with a combo box of
-                // active contact persons, and a selection there saves at once through
-                // ComboBoxSelectionChange.
-                if (Type.ToString() == TREE_DETAILS_DEVICE_TYPES.Place.ToString())
+                // Place and CONTACT_PERSON hold a person id. It is shown as the person's name with
+                // a combo box of active contact persons, and a selection there saves at once
+                // through ComboBoxSelectionChange.
+                if (Type.ToString() == TREE_DETAILS_DEVICE_TYPES.Place.ToString() || Type.ToString() == TREE_DETAILS_LOCALIZATION_TYPES.CONTACT_PERSON.ToString())
                 {
                     var place = detailList.Where(x => x.Key == Type.ToString()).FirstOrDefault().Value;
                     var contactPersons = GetAllContactPersons();
@@ -555,10 +555,10 @@ namespace MVVM.Models
                                         _databaseProvider.DbClient.ClientControllerManager.TreeDetailsControllers.UpdateTreeDetails(tree_detail);
                                     }
                                 }
-                                // A Place row that already holds a value is not written here. Its
-                                // value is the person's name from the grid, while storage keeps
-                                // the id.
-                                if (tree_detail.Key != TREE_DETAILS_DEVICE_TYPES.Place.ToString() || tree_detail.Value == String.Empty)
+                                // A Place or CONTACT_PERSON row that already holds a value is not
+                                // written here. Its value is the person's name from the grid,
+                                // while storage keeps the id.
+                                if ((tree_detail.Key != TREE_DETAILS_DEVICE_TYPES.Place.ToString() && tree_detail.Key != TREE_DETAILS_LOCALIZATION_TYPES.CONTACT_PERSON.ToString()) || tree_detail.Value == String.Empty)
                                 {
                                     _databaseProvider.DbClient.ClientControllerManager.TreeDetailsControllers.UpdateTreeDetails(tree_detail);
                                 }
