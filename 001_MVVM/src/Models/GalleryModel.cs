@@ -80,9 +80,12 @@ namespace MVVM.Models
                             // A file that cannot be read as an image throws here; the catch below
                             // logs it, and files after it in the selection are not added, while
                             // those before it stay stored.
-                            var image = System.Drawing.Image.FromFile(item);
-                            image = _imageProcessing.ImageResize(image);
-                            byte[] imageArray = _imageProcessing.ImageToByteArray(image);
+                            byte[] imageArray;
+                            using (var image = System.Drawing.Image.FromFile(item))
+                            using (var resized = _imageProcessing.ImageResize(image))
+                            {
+                                imageArray = _imageProcessing.ImageToByteArray(resized);
+                            }
 
                             // The stored Base64 text is made from this BitmapImage, not from
                             // imageArray, so the database holds the same bytes that the gallery

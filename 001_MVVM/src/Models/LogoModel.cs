@@ -79,7 +79,7 @@ namespace MVVM.Models
             // A cancelled dialog leaves the current image unchanged and returns it.
             if (dialog.ShowDialog() == DialogResult.OK)
             {
-                var iDraw = System.Drawing.Image.FromFile(dialog.FileName);
+                using (var iDraw = System.Drawing.Image.FromFile(dialog.FileName))
                 // The picture is redrawn onto a white canvas of the same size, so transparent
                 // areas become white.
                 using (var temp = new System.Drawing.Bitmap(iDraw.Width, iDraw.Height))

@@ -166,7 +166,7 @@ namespace MVVM.Models
                 if (openFileDialog.ShowDialog() == true)
                 {
                     System.Windows.Media.Imaging.BitmapImage bitMap;
-                    Image image = Image.FromFile(openFileDialog.FileName);
+                    using (Image image = Image.FromFile(openFileDialog.FileName))
                     // The picture is copied onto a canvas of the same size filled with white
                     // first, so transparent areas become white and not black.
                     using (Bitmap bitmap = new Bitmap(image.Width, image.Height))
