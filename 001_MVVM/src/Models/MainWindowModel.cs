@@ -1042,12 +1042,24 @@ namespace MVVM.Models
                     {
                         DatabaseConnection.DisposeConnection();
 
-                        if (Directory.Exists(Constants.PathToPatAnalyze))
+                        string restoreTempPath = Constants.PathToPatAnalyze + "_restore";
+                        if (Directory.Exists(restoreTempPath))
                         {
-                            Directory.Delete(Constants.PathToPatAnalyze, true);
+                            Directory.Delete(restoreTempPath, true);
                         }
 
-                        var createZip = ZipFileController.UnZipFile(dlg.FileName, Constants.PathToPatAnalyze);
+                        var createZip = ZipFileController.UnZipFile(dlg.FileName, restoreTempPath);
+
+                        if (createZip)
+                        {
+                            if (Directory.Exists(Constants.PathToPatAnalyze))
+                            {
+                                Directory.Delete(Constants.PathToPatAnalyze, true);
+                            }
+
+                            Directory.Move(restoreTempPath, Constants.PathToPatAnalyze);
+                        }
+
                         DatabaseConnection.EstablishConnection();
 
                         window = new MessagePopupWindow(Resource.Restore, Resource.BackupRestored, MESSAGE_POPUP_TYPES.INFO);
