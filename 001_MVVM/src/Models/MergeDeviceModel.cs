@@ -1,3 +1,4 @@
+using DataTypes.Enums;
 using Helpers;
 using MVVM.CustomControls;
 using MVVM.Interfaces;
@@ -12,6 +13,7 @@ using Domain.Client;
 using Database;
 using Database.Controllers;
 using MVVM.Managers;
+using MVVM.WindowService;
 using LangDictionary.Properties;
 
 namespace MVVM.Models
@@ -142,12 +144,13 @@ namespace MVVM.Models
                     }
                     Tree tree = new Tree() { Id = SelectedItem.Id };
                     OnMergeDevice(tree);
+                    Close();
                 }
                 catch (Exception ex)
                 {
                     Logger.LogError(ex);
+                    new MessagePopupWindow(Resource.Warning, ex.Message, MESSAGE_POPUP_TYPES.INFORMATION).ShowDialog();
                 }
-                Close();
             }
         }
 
