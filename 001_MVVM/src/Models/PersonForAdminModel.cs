@@ -163,6 +163,7 @@ namespace MVVM.Models
                 SettingsControllerManager settingsCM = new SettingsControllerManager();
                 List<Person> allPerson = settingsCM.PersonControllers.GetAllPersons();
                 bool isIncorrectValue = false;
+                var originalTypes = _personsList.Select(x => x.Person.Type).ToList();
 
                 for (int i = 0; i < _personsList.Count; i++)
                 {
@@ -189,6 +190,8 @@ namespace MVVM.Models
                         isIncorrectValue = true;
                         MessagePopupWindow messageNameExistWindow = new MessagePopupWindow(Resource.Update, Resource.FailUpdate + "\n" + Resource.Login + ": " + inList.Login, MESSAGE_POPUP_TYPES.INFO);
                         messageNameExistWindow.ShowDialog();
+                        for (int j = 0; j <= i; j++)
+                            _personsList[j].Person.Type = originalTypes[j];
                         return false;
                     }
                     else
