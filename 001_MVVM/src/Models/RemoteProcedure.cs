@@ -91,11 +91,35 @@ namespace MVVM.Models
         {
             get
             {
-                // Values are inserted as they are, with no escaping. Replacements run in order, so
-                // a marker such as %3% inside ShortName or Name is itself replaced by a later
-                // field.
-                return "{\"shortName\": \"%1%\",\"name\": \"%2%\",\"testMethod\": \"%3%\",\"langSignature\": \"%4%\",\"autoProcedures\": \"%5%\"}".Replace("%1%", this.ShortName).Replace("%2%", this.Name).Replace("%3%", this.TestMethod).Replace("%4%", this.Lang).Replace("%5%", this.AutoProcedure);
+                // Each value is escaped as a JSON string and placed in its own key, so one field's
+                // text never alters another.
+                return "{\"shortName\": \"" + EscapeJson(this.ShortName) + "\",\"name\": \"" + EscapeJson(this.Name) + "\",\"testMethod\": \"" + EscapeJson(this.TestMethod) + "\",\"langSignature\": \"" + EscapeJson(this.Lang) + "\",\"autoProcedures\": \"" + EscapeJson(this.AutoProcedure) + "\"}";
             }
+        }
+
+        private static string EscapeJson(string value)
+        {
+            if (value == null)
+                return "";
+            var sb = new System.Text.StringBuilder(value.Length);
+            foreach (char c in value)
+            {
+                switch (c)
+                {
+                    case '"': sb.Append("\\\""); break;
+                    case '\\': sb.Append("\\\\"); break;
+                    case '\n': sb.Append("\\n"); break;
+                    case '\r': sb.Append("\\r"); break;
+                    case '\t': sb.Append("\\t"); break;
+                    default:
+                        if (c < 0x20)
+                            sb.Append("\\u").Append(((int)c).ToString("x4"));
+                        else
+                            sb.Append(c);
+                        break;
+                }
+            }
+            return sb.ToString();
         }
 
         /// <summary>
