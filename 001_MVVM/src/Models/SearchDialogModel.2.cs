@@ -136,12 +136,12 @@ namespace MVVM.Models
         /// </summary>
         public void Search()
         {
+            // Constants.ClientIdName is global and selects which customer file
+            // DatabaseConnection opens, so it is saved here and put back afterwards.
+            string currentClientIdName = Constants.ClientIdName;
             try
             {
                 SearchedItem.Clear();
-                // Constants.ClientIdName is global and selects which customer file
-                // DatabaseConnection opens, so it is saved here and put back afterwards.
-                string currentClientIdName = Constants.ClientIdName;
                 if (SearchInAllCustomers)
                 {
                     List<string> clientIdNames = Directory.GetFiles(Constants.PathToPatAnalyzeClients, Constants.PatAnalyzeFileExtension, SearchOption.TopDirectoryOnly).ToList();
@@ -157,13 +157,15 @@ namespace MVVM.Models
                 {
                     CreateSearchItem();
                 }
-                // This restore sits inside the try, so if a search throws, the last scanned
-                // customer stays selected.
-                Constants.ClientIdName = currentClientIdName;
             }
             catch (Exception e)
             {
                 Logger.LogError(e, string.Empty, true);
+            }
+            finally
+            {
+                // Put back even if a search throws, so the previous customer stays selected.
+                Constants.ClientIdName = currentClientIdName;
             }
         }
 
