@@ -136,12 +136,12 @@ namespace MVVM.Models
         /// </summary>
         public void Search()
         {
+            // Constants.ClientIdName is global and selects which customer file
+            // DatabaseConnection opens, so it is saved here and put back afterwards.
+            string currentClientIdName = Constants.ClientIdName;
             try
             {
                 SearchedItem.Clear();
-                // Constants.ClientIdName is global and selects which customer file
-                // DatabaseConnection opens, so it is saved here and put back afterwards.
-                string currentClientIdName = Constants.ClientIdName;
                 if (SearchInAllCustomers)
                 {
                     List<string> clientIdNames = Directory.GetFiles(Constants.PathToPatAnalyzeClients, Constants.PatAnalyzeFileExtension, SearchOption.TopDirectoryOnly).ToList();
@@ -157,13 +157,15 @@ namespace MVVM.Models
                 {
                     CreateSearchItem();
                 }
-                // This restore sits inside the try, so if a search throws, the last scanned
-                // customer stays selected.
-                Constants.ClientIdName = currentClientIdName;
             }
             catch (Exception e)
             {
                 Logger.LogError(e, string.Empty, true);
+            }
+            finally
+            {
+                // The saved customer is put back even if a search throws.
+                Constants.ClientIdName = currentClientIdName;
             }
         }
 
@@ -255,9 +257,8 @@ namespace MVVM.Models
                         if (listOfNextTestDates != null && listOfNextTestDates.Any())
                         {
                             // Next-test dates are stored as text and parsed with the current
-                            // culture; a value that does not parse throws and ends the whole
-                            // search.
-                            treeDetails = listOfNextTestDates.Where(x => Convert.ToDateTime(x.Value) >= DateFrom && Convert.ToDateTime(x.Value) <= DateTo).ToList();
+                            // culture; a value that does not parse is skipped.
+                            treeDetails = listOfNextTestDates.Where(x => DateTime.TryParse(x.Value, out DateTime nextTestDate) && nextTestDate >= DateFrom && nextTestDate <= DateTo).ToList();
                         }
 
                         if (treeDetails != null && treeDetails.Any())
