@@ -71,9 +71,9 @@ namespace MVVM.Models
             set
             {
                 SetProperty(ref _selectedItem, value);
-                SelectedItem.RefreshTreeFlag = false;
                 if (_selectedItem != null)
                 {
+                    SelectedItem.RefreshTreeFlag = false;
                     // Broadcasting the new selection lets the observers, including this class
                     // through Update, refresh their cached selected record.
                     _currentTreeSelected.GetTreeSelected = _selectedItem.Element;
@@ -167,7 +167,7 @@ namespace MVVM.Models
                 }
                 // The saved label mode is applied to the whole tree after every rebuild.
                 lastSelectedTreeView = DatabaseConnection.DbSettings.SettingsControllerManager.SettingControllers.GetSettingByType(DataTypes.Enums.SETTING_TYPES.LOC_TREE_VIEW);
-                ShowTreeView(CheckTreeView(lastSelectedTreeView.Value));
+                ShowTreeView(CheckTreeView(lastSelectedTreeView?.Value));
             }
             catch (Exception ex)
             {
@@ -407,6 +407,10 @@ namespace MVVM.Models
                             }
                             tempObject = parentTree;
                             objCounter++;
+                        }
+                        else
+                        {
+                            break;
                         }
                     }
                     while (tempObject.ParentId != null);
@@ -978,12 +982,18 @@ namespace MVVM.Models
         private TreeExtended selectedElement;
         /// <summary>
         /// Only leaves are searched. If several leaves share the short name, the last one found
-        /// wins. The match field is not cleared between calls, so with no match the previous result
-        /// is focused again.
+        /// wins. The match field is cleared before each search, so with no match nothing is
+        /// focused.
         /// </summary>
         public void FocusOnProperDevice(string deviceShortName)
         {
+            _treeExtendedDevice = null;
             TreeExtendedRecurension(TreeElementsExtended.FirstOrDefault(), deviceShortName);
+            if (_treeExtendedDevice == null)
+            {
+                System.Windows.Forms.Cursor.Current = Cursors.Default;
+                return;
+            }
             _treeExtendedDevice.IsExpanded = true;
             _treeExtendedDevice.IsSelected = true;
             SelectedItem = _treeExtendedDevice;
