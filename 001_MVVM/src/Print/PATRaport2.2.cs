@@ -263,7 +263,7 @@ namespace MVVM.Print
                 // The skip index advances by the size of the whole group, so the group's rows are
                 // not drawn again for its other entries.
                 numberOfSkipMeas += valueDetails.Where(x => x != null && x.Type == valueDetails[i].Type).Count();
-                i = numberOfSkipMeas;
+                i = numberOfSkipMeas - 1;
             }
             // The field is reset so the next call starts again from the first entry.
             numberOfSkipMeas = 0;
