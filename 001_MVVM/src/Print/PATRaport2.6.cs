@@ -184,7 +184,7 @@ namespace MVVM.Print
             );
             foreach (Signal<List<DataTypes.ChartPoints>> item in convertedList)
             {
-                foreach (var keyvaluePair in dataOis.dictionaryweldSignal)
+                foreach (var keyvaluePair in dataOis.dictionaryweldSignal.ToList())
                 {
                     if (keyvaluePair.Value.Key == item.Key)
                     {
@@ -359,14 +359,11 @@ namespace MVVM.Print
         #region Report
         public void HandleData(DataRow inDataRow)
         {
-            // The previous report is disposed before it is replaced, so its resources are released
-            // before the new one is built.
-            if (VariablesMVVM.OISR != null)
+            // The report filled by SetValues is kept, and a new one is built only when none exists.
+            if (VariablesMVVM.OISR == null)
             {
-                VariablesMVVM.OISR.Dispose();
-                VariablesMVVM.OISR = null;
+                VariablesMVVM.OISR = new MVVM.Reports.WynikPAT(NastawyGlowne.currentLanguage);
             }
-            VariablesMVVM.OISR = new MVVM.Reports.WynikPAT(NastawyGlowne.currentLanguage);
 
             #region header
             {
@@ -490,7 +487,7 @@ namespace MVVM.Print
             // The position in this array picks the emptiness rule in the switch below. An index
             // without its own case reaches default, which returns from HandleData and skips the
             // temp cleanup and the printing.
-            List<SlaveDataGrid>[] dataGridToDelete = { listGraphicArray, listChanges, listErrors, listCompleteProgram, KeyGraphHeader, listShotWeldProgram, listShotWeldProgramSignals };
+            List<SlaveDataGrid>[] dataGridToDelete = { listGraphicArray, listChanges, listErrors, listCompleteProgram, null, listShotWeldProgram, listShotWeldProgramSignals };
             #region Deleting ListGraphic at proper index - YEL caused by error!
             if (listGraphicArray != null)
                 foreach (var item in listGraphicArray)
@@ -501,8 +498,13 @@ namespace MVVM.Print
                             item.ShotProgram.Channel = "";
                         }
                     // ActualProgram.Details must be a List<object> whose index 2 is a string[].
-                    // The channel is taken from its first element, so an empty array throws.
-                    item.ActualProgram.Channel = ((string[])((List<object>)item.ActualProgram.Details)[2])[0];
+                    // The channel is taken from its first element when the array has one.
+                    if (item.ActualProgram != null && item.ActualProgram.Details != null)
+                    {
+                        string[] channels = (string[])((List<object>)item.ActualProgram.Details)[2];
+                        if (channels.Length > 0)
+                            item.ActualProgram.Channel = channels[0];
+                    }
 
                 }
             #endregion
@@ -782,7 +784,10 @@ namespace MVVM.Print
                 // from there would find no image data.
                 ms.Position = 0;
 
-                VariablesMVVM.OISR.customerLogoQr.Details.Value = Bitmap.FromStream(ms) as Image;
+                using (Image fromStream = Bitmap.FromStream(ms))
+                {
+                    VariablesMVVM.OISR.customerLogoQr.Details.Value = new Bitmap(fromStream);
+                }
             }
 
         }
