@@ -83,7 +83,7 @@ namespace MVVM.Print
                 DrawColumnInRow(ref graphics, Resource.Comment, height, enter, columnWidth, ref lengthColumnHeight, xLineEnter);
                 xLineEnter += columnWidth;
                 // The comment text gets a wide cell after the label column.
-                columnWidth = pageWidth - margineLeft * 2 - 50;
+                columnWidth = pageWidth - margineLeft - columnWidth;
 
                 DrawColumnInRow(ref graphics, details[details.Length - 3], height, enter, columnWidth, ref lengthColumnHeight, xLineEnter);
                 xLineEnter += columnWidth;
