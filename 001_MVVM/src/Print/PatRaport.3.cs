@@ -179,7 +179,7 @@ namespace MVVM.Print
                         {
                             // Each DEM row looks up the entry whose Key matches the current key in
                             // Uweld0measurements.
-                            string measReplay = temp.Where(x => x.GetType().GetProperty("Key") != null && x.GetType().GetProperty("Key").GetValue(x).ToString() == Uweld0measurements[iterationNumer].ToString()).Select(x => x.GetType().GetProperty("Value").GetValue(x)).FirstOrDefault();
+                            string measReplay = temp.Where(x => x.GetType().GetProperty("Key") != null && x.GetType().GetProperty("Key").GetValue(x).ToString() == Uweld0measurements[iterationNumer % Uweld0measurements.Count].ToString()).Select(x => x.GetType().GetProperty("Value").GetValue(x)).FirstOrDefault();
                             DrawColumnInRow(ref graphics, measReplay, height, enter, columnWidth, ref tempHeight, iterate, false);
                             temp.Remove(temp.Where(x => x.GetType().GetProperty("Details") == null).FirstOrDefault());
                             iterate += columnWidth;
@@ -201,7 +201,7 @@ namespace MVVM.Print
                     {
                         // The DEM limit is stored under the key name plus "_Limit". When no such
                         // entry exists, "---" is shown.
-                        string limitKey = Uweld0measurements[iterationNumer].ToString() + "_Limit";
+                        string limitKey = Uweld0measurements[iterationNumer % Uweld0measurements.Count].ToString() + "_Limit";
                         dynamic value = temp.Where(x => x.GetType().GetProperty("Key") != null && x.GetType().GetProperty("Key").GetValue(x).ToString() == limitKey).FirstOrDefault() != null ?
                             temp.Where(x => x.GetType().GetProperty("Key") != null && x.GetType().GetProperty("Key").GetValue(x).ToString() == limitKey).Select(x => x.GetType().GetProperty("Value").GetValue(x)).FirstOrDefault() : "---";
                         DrawColumnInRow(ref graphics, value, height, enter, columnWidth, ref tempHeight, iterate);
@@ -225,8 +225,8 @@ namespace MVVM.Print
                         height, enter, columnWidth, ref tempHeight, iterate,false);
                     iterate += columnWidth;
                     // For DEM, the Details entry is kept so every key row of the same entry can
-                    // still reach it.
-                    if (building != DataTypes.Enums.VALUE_DETAILS_TYPES.DEM.ToString())
+                    // still reach it. A model value already removed its Details entry above.
+                    if (building != DataTypes.Enums.VALUE_DETAILS_TYPES.DEM.ToString() && valueDetails[i].Type != (int)DataTypes.Enums.VALUE_TYPES.ModelValue)
                     {
                         temp.Remove(temp.Where(x => x.GetType().GetProperty("Details") != null).FirstOrDefault());
                     }
@@ -256,11 +256,10 @@ namespace MVVM.Print
                     }
                 }
 
-                // Moving past the value's detail entries makes i land on the next value. The
-                // loop's i++ then adds one more, so this works only if the entries count and
-                // offsets line up with that increment.
+                // Moving past the value's detail entries makes numberOfSkipMeas point at the next
+                // value. i is set one before it because the loop's i++ adds one more.
                 numberOfSkipMeas+=valueDetails.Where(x => x.GetType().GetProperty("Key") != null && x.GetType().GetProperty("Key").GetValue(x).ToString() == valueDetails[i].GetType().GetProperty("Id").GetValue(valueDetails[i]).ToString()).Count();
-                i =numberOfSkipMeas;
+                i =numberOfSkipMeas - 1;
             }
 
             // Close the table with vertical lines at each of the four column edges and at the
