@@ -631,8 +631,8 @@ namespace MVVM.Print
                             }
 
                             // A test counts as automatic when its values carry two or more
-                            // distinct types. DrawManualTest uses the opposite rule, one type or
-                            // fewer, so every test falls into exactly one of the two tables.
+                            // distinct types. DrawManualTest takes tests with exactly one type,
+                            // so no test falls into both tables.
                             if (listValueType.Count() >= 2)
                             {
                                 var jj = treeDetail.Where(x => x.Key == TREE_DETAILS_DEVICE_TYPES.AUTOPROCEDURE_NAME.ToString()
@@ -767,6 +767,8 @@ namespace MVVM.Print
                 // tuple removed and added again, which moves it to the end of the list. Row order
                 // therefore follows when each type was last updated.
                 List<Tuple<VALUE_TYPES, int, int>> listOfManual = new List<Tuple<VALUE_TYPES, int, int>>();
+                sumAll = 0;
+                sumPositive = 0;
                 foreach (var test in tests)
                 {
                     var arra = tests.Join(entity.DbClient.ClientControllerManager.ValueControllers.GetValues(),
@@ -787,13 +789,11 @@ namespace MVVM.Print
                         }
                     }
 
-                    // Tests with no values at all also pass this check. ElementAt(0) then throws
-                    // on the empty list.
-                    if (listValueType.Count() <= 1)
+                    // Tests with no values at all do not pass this check.
+                    if (listValueType.Count() == 1)
                     {
-                        // sumAll and sumPositive are static and are rebuilt from all tests on
-                        // every PrintPage call. A continued manual table therefore starts with the
-                        // totals already doubled.
+                        // sumAll and sumPositive are static; they are cleared above and rebuilt
+                        // from all tests on every PrintPage call.
                         sumAll++;
                         var jes = false;
 
