@@ -185,6 +185,17 @@ namespace Tests.Clients
             model.Phrase = "no such device";
             model.Search();
             Assert.Empty(model.SearchedItem);
+
+            // By next test date, a device whose date is empty is passed over.
+            int[] saws = MakeClient("C3", "SAW-1", "SAW-2");
+            using (var connection = new DatabaseConnection())
+            {
+                connection.DbClient.ClientControllerManager.TreeDetailsControllers.AddTreeDetails(new TreeDetails { TreeId = saws[2], Key = TREE_DETAILS_DEVICE_TYPES.NextTestDate.ToString(), Value = "" });
+                connection.DbClient.ClientControllerManager.TreeDetailsControllers.AddTreeDetails(new TreeDetails { TreeId = saws[3], Key = TREE_DETAILS_DEVICE_TYPES.NextTestDate.ToString(), Value = "2026-05-01" });
+            }
+            model = new SearchDialogModel { Phrase = "-", IncludeId = false, IncludeName = false, IncludeDate = true, SearchAfterNextTestDate = true, DateFrom = new DateTime(2026, 1, 1), DateTo = new DateTime(2026, 12, 31) };
+            model.Search();
+            Assert.Equal(new[] { "SAW-2" }, model.SearchedItem.Select(x => x.DeviceShortName));
         }
 
         [Fact]

@@ -68,8 +68,8 @@ namespace Tests.Exchange
                 "INSERT INTO Tree VALUES (1, NULL, 1, 'Acme Ltd', 'ACME', 1), (2, 1, 2, 'Hall', 'Hall', NULL), (3, 2, 3, 'Drill', 'D1', NULL);" +
                 "INSERT INTO TreeValue (Key, Value, TreeId) VALUES ('City', 'Gdansk', 1), ('Producer', 'Bosch', 3);" +
                 "INSERT INTO Test VALUES (5, '2024-03-04 10:00:00', '1', 3, 7, '', 'yearly', 3);" +
-                "INSERT INTO ElectricalTest VALUES (9, 'RPE', 5, '2024-03-04 10:00:00', '1');" +
-                "INSERT INTO ElectricalResult (Key, Value, ElectricalTestId) VALUES ('RPE_RPE', '0.05', 9);");
+                "INSERT INTO ElectricalTest VALUES (9, 'RPE', 5, '2024-03-04 10:00:00', '1'), (10, 'ISUB', 5, '2024-03-04 10:00:00', '1');" +
+                "INSERT INTO ElectricalResult (Key, Value, ElectricalTestId) VALUES ('RPE_RPE', '0.05', 9), ('ISUB_ISUB', '0.12', 10), ('ISUB_ISUB_Limit', '0.75', 10);");
         }
 
         [Fact]
@@ -77,8 +77,10 @@ namespace Tests.Exchange
         {
             CreatePatPlusFiles();
             DatabaseConnection.EstablishConnection();
+            Constants.ClientIdName = "current.db";
 
             Assert.True(new ExportDataFromPatPlus().TryExport());
+            Assert.Equal("current.db", Constants.ClientIdName);
 
             var settings = DatabaseConnection.DbSettings.SettingsControllerManager;
             var persons = settings.PersonControllers.GetAllPersons();
@@ -99,6 +101,8 @@ namespace Tests.Exchange
             Assert.Contains("/ACME/Hall/D1 MANUFACTURER=Bosch", client);
             Assert.Contains("/ACME/Hall/D1 test 2024-03-04T10:00:00 1 yearly M100 Jan", client);
             Assert.Contains($"/ACME/Hall/D1 {VALUE_TYPES.RPE} {VALUE_DETAILS_TYPES.RPE_RPE}=0.05", client);
+            Assert.Contains($"/ACME/Hall/D1 {VALUE_TYPES.ISUB} {VALUE_DETAILS_TYPES.ISUB_ISUB}=0.12", client);
+            Assert.Contains($"/ACME/Hall/D1 {VALUE_TYPES.ISUB} {VALUE_DETAILS_TYPES.ISUB_ISUB_LIMIT}=0.75", client);
         }
 
         [Fact]
@@ -107,6 +111,11 @@ namespace Tests.Exchange
             ExchangeData.CreateClient();
 
             Assert.False(new ExportDataFromPatPlus().IsPatPlusFilesExists());
+            Assert.True(File.Exists(Path.Combine(Constants.PathToPatAnalyzeClients, "acme.db")));
+
+            // A settings file without the PATplus tables is not taken over either.
+            Run(Path.Combine(Constants.PathToTelbetorPATplus, Constants.PatPlusSettings), "CREATE TABLE Other (Id INTEGER);");
+            new ExportDataFromPatPlus().IsPatPlusFilesExists();
             Assert.True(File.Exists(Path.Combine(Constants.PathToPatAnalyzeClients, "acme.db")));
         }
     }

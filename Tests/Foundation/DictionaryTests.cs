@@ -33,6 +33,7 @@ namespace Tests.Foundation
             Assert.Equal(Resource.SerialNumber, TreeDetailsDictionary.GetTreeDetailName((int)TREE_TYPES.DEVICE, TREE_DETAILS_DEVICE_TYPES.SERIAL_NUMBER.ToString()));
             Assert.Equal(Resource.PostalCode, TreeDetailsDictionary.GetTreeDetailName((int)TREE_TYPES.OBJECT, TREE_DETAILS_LOCALIZATION_TYPES.POSTAL_CODE.ToString()));
             Assert.Equal(Resource.City, TreeDetailsDictionary.GetTreeDetailName((int)TREE_TYPES.CLIENT, TREE_DETAILS_LOCALIZATION_TYPES.CITY.ToString()));
+            Assert.Equal(Resource.TestNextDate, TreeDetailsDictionary.GetTreeDetailName((int)TREE_TYPES.DEVICE, TreeDetailsDictionary.TreeDetailsStrToEnumDictionary(Resource.TestNextDate)));
             Assert.Equal(TREE_DETAILS_DEVICE_TYPES.NOMINAL_I.ToString(), TreeDetailsDictionary.TreeDetailsStrToEnumDictionary(Resource.NominalI));
             Assert.Equal(TREE_DETAILS_LOCALIZATION_TYPES.PHONE_NUMBER.ToString(), TreeDetailsDictionary.TreeDetailsStrToEnumDictionary(Resource.Telephone));
 

@@ -116,6 +116,7 @@ namespace Tests.TestsArea
             Assert.True(saved && closed);
             var sent = JObject.Parse(File.ReadAllText(Path.Combine(MeterFolder, "Procedure.txt")));
             Assert.Equal(("D1", "Drill", "PROC-7"), ((string)sent["shortName"], (string)sent["name"], (string)sent["autoProcedures"]));
+            Assert.Equal("12\" saw", (string)JObject.Parse(new RemoteProcedure { Name = "12\" saw" }.ProcedureSettings)["name"]);
             using (var connection = new DatabaseConnection())
             {
                 var manager = connection.DbClient.ClientControllerManager;
