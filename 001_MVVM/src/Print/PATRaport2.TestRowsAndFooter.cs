@@ -180,7 +180,7 @@ namespace MVVM.Print
                 case 22: return "< " + temp;
                 case 23: return "< " + temp;
                 case 25: return "< " + temp;
-                // The kinds the report's measurements are given under (PATRaport2.5.cs).
+                // The kinds the report's measurements are given under (PATRaport2.DeviceSection.cs).
                 case (int)VALUE_TYPES.VALUE_R_PE:
                 case (int)VALUE_TYPES.VALUE_I_PE:
                 case (int)VALUE_TYPES.VALUE_I_SUB_COMP:
