@@ -95,146 +95,146 @@ namespace MVVM.Dictionary
         {
             // Reverses GetTreeDetailName by comparing against the resources of the current UI
             // language, so a label saved under another language returns an empty string.
-            string TestNextDates = "";
+            string detailKey = "";
             if (name == LangDictionary.Properties.Resource.SerialNumber)
             {
-                TestNextDates = TREE_DETAILS_DEVICE_TYPES.SERIAL_NUMBER.ToString();
+                detailKey = TREE_DETAILS_DEVICE_TYPES.SERIAL_NUMBER.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.Manufacturer)
             {
-                TestNextDates = TREE_DETAILS_DEVICE_TYPES.MANUFACTURER.ToString();
+                detailKey = TREE_DETAILS_DEVICE_TYPES.MANUFACTURER.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.Model)
             {
-                TestNextDates = TREE_DETAILS_DEVICE_TYPES.MODEL.ToString();
+                detailKey = TREE_DETAILS_DEVICE_TYPES.MODEL.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.YearOfManufacture)
             {
-                TestNextDates = TREE_DETAILS_DEVICE_TYPES.YEAR_OF_MANUFACTURE.ToString();
+                detailKey = TREE_DETAILS_DEVICE_TYPES.YEAR_OF_MANUFACTURE.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.Cycle)
             {
-                TestNextDates = TREE_DETAILS_DEVICE_TYPES.CYCLE.ToString();
+                detailKey = TREE_DETAILS_DEVICE_TYPES.CYCLE.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.Class)
             {
-                TestNextDates = TREE_DETAILS_DEVICE_TYPES.CLASS.ToString();
+                detailKey = TREE_DETAILS_DEVICE_TYPES.CLASS.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.NominalIWithUnit || name == LangDictionary.Properties.Resource.NominalI)
             {
-                TestNextDates = TREE_DETAILS_DEVICE_TYPES.NOMINAL_I.ToString();
+                detailKey = TREE_DETAILS_DEVICE_TYPES.NOMINAL_I.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.PowerWithUnit || name == LangDictionary.Properties.Resource.Power)
             {
-                TestNextDates = TREE_DETAILS_DEVICE_TYPES.POWER.ToString();
+                detailKey = TREE_DETAILS_DEVICE_TYPES.POWER.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.VoltageWithUnit || name == LangDictionary.Properties.Resource.Voltage)
             {
-                TestNextDates = TREE_DETAILS_DEVICE_TYPES.VOLTAGE.ToString();
+                detailKey = TREE_DETAILS_DEVICE_TYPES.VOLTAGE.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.Date)
             {
-                TestNextDates = TREE_DETAILS_DEVICE_TYPES.TEST_DATE.ToString();
+                detailKey = TREE_DETAILS_DEVICE_TYPES.TEST_DATE.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.Autoprocedure)
             {
-                TestNextDates = TREE_DETAILS_DEVICE_TYPES.AUTOPROCEDURE_NAME.ToString();
+                detailKey = TREE_DETAILS_DEVICE_TYPES.AUTOPROCEDURE_NAME.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.Description)
             {
-                TestNextDates = TREE_DETAILS_DEVICE_TYPES.DESCRIPTION.ToString();
+                detailKey = TREE_DETAILS_DEVICE_TYPES.DESCRIPTION.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.Description1)
             {
-                TestNextDates = TREE_DETAILS_DEVICE_TYPES.DESCRIPTION1.ToString();
+                detailKey = TREE_DETAILS_DEVICE_TYPES.DESCRIPTION1.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.Description2)
             {
-                TestNextDates = TREE_DETAILS_DEVICE_TYPES.DESCRIPTION2.ToString();
+                detailKey = TREE_DETAILS_DEVICE_TYPES.DESCRIPTION2.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.Description3)
             {
-                TestNextDates = TREE_DETAILS_DEVICE_TYPES.DESCRIPTION3.ToString();
+                detailKey = TREE_DETAILS_DEVICE_TYPES.DESCRIPTION3.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.Address)
             {
-                TestNextDates = TREE_DETAILS_LOCALIZATION_TYPES.ADDRESS.ToString();
+                detailKey = TREE_DETAILS_LOCALIZATION_TYPES.ADDRESS.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.PostalCode)
             {
-                TestNextDates = TREE_DETAILS_LOCALIZATION_TYPES.POSTAL_CODE.ToString();
+                detailKey = TREE_DETAILS_LOCALIZATION_TYPES.POSTAL_CODE.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.City)
             {
-                TestNextDates = TREE_DETAILS_LOCALIZATION_TYPES.CITY.ToString();
+                detailKey = TREE_DETAILS_LOCALIZATION_TYPES.CITY.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.PhoneNumber || name == LangDictionary.Properties.Resource.Telephone)
             {
-                TestNextDates = TREE_DETAILS_LOCALIZATION_TYPES.PHONE_NUMBER.ToString();
+                detailKey = TREE_DETAILS_LOCALIZATION_TYPES.PHONE_NUMBER.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.ContactPerson)
             {
-                TestNextDates = TREE_DETAILS_LOCALIZATION_TYPES.CONTACT_PERSON.ToString();
+                detailKey = TREE_DETAILS_LOCALIZATION_TYPES.CONTACT_PERSON.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.Email)
             {
-                TestNextDates = TREE_DETAILS_LOCALIZATION_TYPES.EMAIL.ToString();
+                detailKey = TREE_DETAILS_LOCALIZATION_TYPES.EMAIL.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.TestNextDate)
             {
-                TestNextDates = TREE_DETAILS_DEVICE_TYPES.NextTestDate.ToString();
+                detailKey = TREE_DETAILS_DEVICE_TYPES.NextTestDate.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.LastTestResult)
             {
-                TestNextDates = TREE_DETAILS_DEVICE_TYPES.LastTestResult.ToString();
+                detailKey = TREE_DETAILS_DEVICE_TYPES.LastTestResult.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.AllowableDeviation)
             {
-                TestNextDates = TREE_DETAILS_DEVICE_TYPES.AllowableDeviation.ToString();
+                detailKey = TREE_DETAILS_DEVICE_TYPES.AllowableDeviation.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.ActualVoltageMin)
             {
-                TestNextDates = TREE_DETAILS_DEVICE_TYPES.ActualVoltageMin.ToString();
+                detailKey = TREE_DETAILS_DEVICE_TYPES.ActualVoltageMin.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.ActualVoltageMax)
             {
-                TestNextDates = TREE_DETAILS_DEVICE_TYPES.ActualVoltageMax.ToString();
+                detailKey = TREE_DETAILS_DEVICE_TYPES.ActualVoltageMax.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.CurrentCalibrate)
             {
-                TestNextDates = TREE_DETAILS_DEVICE_TYPES.CurrentCalibrate.ToString();
+                detailKey = TREE_DETAILS_DEVICE_TYPES.CurrentCalibrate.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.PowerCalibrate)
             {
-                TestNextDates = TREE_DETAILS_DEVICE_TYPES.PowerCalibrate.ToString();
+                detailKey = TREE_DETAILS_DEVICE_TYPES.PowerCalibrate.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.PlugDepth)
             {
-                TestNextDates = TREE_DETAILS_DEVICE_TYPES.PlugDepth.ToString();
+                detailKey = TREE_DETAILS_DEVICE_TYPES.PlugDepth.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.DatePerformed)
             {
-                TestNextDates = TREE_DETAILS_LOCALIZATION_TYPES.DatePerformed.ToString();
+                detailKey = TREE_DETAILS_LOCALIZATION_TYPES.DatePerformed.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.Operator)
             {
-                TestNextDates = TREE_DETAILS_LOCALIZATION_TYPES.Operator.ToString();
+                detailKey = TREE_DETAILS_LOCALIZATION_TYPES.Operator.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.Realizer)
             {
-                TestNextDates = TREE_DETAILS_LOCALIZATION_TYPES.Realizer.ToString();
+                detailKey = TREE_DETAILS_LOCALIZATION_TYPES.Realizer.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.Examination)
             {
-                TestNextDates = TREE_DETAILS_LOCALIZATION_TYPES.Examination.ToString();
+                detailKey = TREE_DETAILS_LOCALIZATION_TYPES.Examination.ToString();
             }
             else if (name == LangDictionary.Properties.Resource.Protection)
             {
-                TestNextDates = TREE_DETAILS_LOCALIZATION_TYPES.Protection.ToString();
+                detailKey = TREE_DETAILS_LOCALIZATION_TYPES.Protection.ToString();
             }
             // An empty string means no label matched. Order matters only if two resources share
             // the same text, because the first match wins.
-            return TestNextDates;
+            return detailKey;
         }
     }
 }
