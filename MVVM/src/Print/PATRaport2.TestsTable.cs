@@ -29,7 +29,7 @@ namespace MVVM.Print
 
             SizeF sizeText = new SizeF();
             // The header height is the tallest of the five wrapped labels. The widths measured
-            // here, including the +2 and +1, must match the widths used when drawing at 63–75, or
+            // here, including the +2 and +1, must match the widths used when drawing the labels below, or
             // the grey band will not fit the text.
             sizeText = graphics.MeasureString(Resource.PATRaport2TestName, FontSizeBold, (int)(0.4f * pageWidth));
             sizeHight = sizeText.Height;
@@ -99,14 +99,14 @@ namespace MVVM.Print
             for (int i = numberOfSkipMeas; i < valueDetails.Length; i++)
             {
                 // itemArray holds every non-null entry of this Type. Entries are removed from it
-                // at 201, so it is a working copy for this group.
+                // below, so it is a working copy for this group.
                 var itemArray = valueDetails.Where(x => x != null && x.Type == valueDetails[i].Type).ToList();
                 // The number of rows drawn for the group is the number of entries with Valuev
                 // equal to 2.
-                var itemArray1 = itemArray.Where((x) => x.Valuev == 2).ToList().Count;
+                var rowCount = itemArray.Where((x) => x.Valuev == 2).ToList().Count;
                 var valueName = ValueDictionary.GetValueName(Enum.Parse(typeof(VALUE_TYPES), valueDetails[i].Type.ToString()));
 
-                List<VALUE_DETAILS_TYPES> Uweld0measurements = new List<VALUE_DETAILS_TYPES>();
+                List<VALUE_DETAILS_TYPES> rowKeys = new List<VALUE_DETAILS_TYPES>();
                 var buildKeyOfValue = string.Empty;
                 if (valueDetails[i].Type == 8)
                 {
@@ -167,11 +167,11 @@ namespace MVVM.Print
                 else if (valueDetails[i].Type == 25)
                 {
                     buildKeyOfValue = VALUE_DETAILS_TYPES.PAT_Uweld.ToString();
-                    Uweld0measurements.Add(VALUE_DETAILS_TYPES.UwPE0_Measured);
-                    Uweld0measurements.Add(VALUE_DETAILS_TYPES.UwPE_Measured);
+                    rowKeys.Add(VALUE_DETAILS_TYPES.UwPE0_Measured);
+                    rowKeys.Add(VALUE_DETAILS_TYPES.UwPE_Measured);
                     // The Uweld test draws one row per measurement kind. One entry with Valuev 2
                     // gives 1 × 2 = 2 rows.
-                    itemArray1 *= Uweld0measurements.Count;
+                    rowCount *= rowKeys.Count;
                 }
                 else
                 {
@@ -184,7 +184,7 @@ namespace MVVM.Print
                 string evaluation = string.Empty;
                 string lim = string.Empty;
 
-                for (int iterationNumer = 0; iterationNumer < itemArray1; iterationNumer++)
+                for (int iterationNumer = 0; iterationNumer < rowCount; iterationNumer++)
                 {
                     if (valueDetails[i].Type == 3)
                     {
@@ -217,8 +217,8 @@ namespace MVVM.Print
                     else if (buildKeyOfValue == VALUE_DETAILS_TYPES.PAT_Uweld.ToString())
                     {
                         // iterationNumer picks which Uweld measurement this row shows, so the row
-                        // order follows Uweld0measurements.
-                        measuredValue = itemArray.Where((x) => x.Details.Key == Uweld0measurements[iterationNumer].ToString()).Select(x => x.Details.Value).FirstOrDefault();
+                        // order follows rowKeys.
+                        measuredValue = itemArray.Where((x) => x.Details.Key == rowKeys[iterationNumer].ToString()).Select(x => x.Details.Value).FirstOrDefault();
                     }
                     else
                     {
@@ -235,7 +235,7 @@ namespace MVVM.Print
                     }
                     else if (buildKeyOfValue == VALUE_DETAILS_TYPES.PAT_Uweld.ToString())
                     {
-                        lim = itemArray.Where((x) => x.Details.Key == Uweld0measurements[iterationNumer].ToString()).Select(x => x.Details.Limit).FirstOrDefault();
+                        lim = itemArray.Where((x) => x.Details.Key == rowKeys[iterationNumer].ToString()).Select(x => x.Details.Limit).FirstOrDefault();
                     }
                     else
                     {

@@ -50,7 +50,7 @@ namespace MVVM.Print
                 // Enum.Parse throws if Type does not name a VALUE_TYPES member.
                 dynamic modelValue = MVVM.Dictionary.ValueDictionary.GetValueName(Enum.Parse(typeof(DataTypes.Enums.VALUE_TYPES), valueDetails[i].Type.ToString()));
             
-                List<DataTypes.Enums.VALUE_DETAILS_TYPES> Uweld0measurements = new List<DataTypes.Enums.VALUE_DETAILS_TYPES>();
+                List<DataTypes.Enums.VALUE_DETAILS_TYPES> rowKeys = new List<DataTypes.Enums.VALUE_DETAILS_TYPES>();
 
                 // building is later compared against the DEM name to switch the result and limit
                 // columns to per-key lookups.
@@ -114,11 +114,11 @@ namespace MVVM.Print
                 else if (valueDetails[i].Type == (int)DataTypes.Enums.VALUE_TYPES.DEM)
                 {
                     building = DataTypes.Enums.VALUE_DETAILS_TYPES.DEM.ToString();
-                    Uweld0measurements.Add(DataTypes.Enums.VALUE_DETAILS_TYPES.DEM_DEVIATION);
-                    Uweld0measurements.Add(DataTypes.Enums.VALUE_DETAILS_TYPES.MEASUREMENT_UNCERTAINTY);
-                    // A DEM value gets one row for each key in Uweld0measurements for every
+                    rowKeys.Add(DataTypes.Enums.VALUE_DETAILS_TYPES.DEM_DEVIATION);
+                    rowKeys.Add(DataTypes.Enums.VALUE_DETAILS_TYPES.MEASUREMENT_UNCERTAINTY);
+                    // A DEM value gets one row for each key in rowKeys for every
                     // Details entry, so one Details entry gives two rows.
-                    repeatForAll *= Uweld0measurements.Count;
+                    repeatForAll *= rowKeys.Count;
                 }
                 else
                 {
@@ -178,8 +178,8 @@ namespace MVVM.Print
                         else if (building == DataTypes.Enums.VALUE_DETAILS_TYPES.DEM.ToString())
                         {
                             // Each DEM row looks up the entry whose Key matches the current key in
-                            // Uweld0measurements.
-                            string measReplay = temp.Where(x => x.GetType().GetProperty("Key") != null && x.GetType().GetProperty("Key").GetValue(x).ToString() == Uweld0measurements[iterationNumer % Uweld0measurements.Count].ToString()).Select(x => x.GetType().GetProperty("Value").GetValue(x)).FirstOrDefault();
+                            // rowKeys.
+                            string measReplay = temp.Where(x => x.GetType().GetProperty("Key") != null && x.GetType().GetProperty("Key").GetValue(x).ToString() == rowKeys[iterationNumer % rowKeys.Count].ToString()).Select(x => x.GetType().GetProperty("Value").GetValue(x)).FirstOrDefault();
                             DrawColumnInRow(ref graphics, measReplay, height, enter, columnWidth, ref tempHeight, iterate, false);
                             temp.Remove(temp.Where(x => x.GetType().GetProperty("Details") == null).FirstOrDefault());
                             iterate += columnWidth;
@@ -201,7 +201,7 @@ namespace MVVM.Print
                     {
                         // The DEM limit is stored under the key name plus "_Limit". When no such
                         // entry exists, "---" is shown.
-                        string limitKey = Uweld0measurements[iterationNumer % Uweld0measurements.Count].ToString() + "_Limit";
+                        string limitKey = rowKeys[iterationNumer % rowKeys.Count].ToString() + "_Limit";
                         dynamic value = temp.Where(x => x.GetType().GetProperty("Key") != null && x.GetType().GetProperty("Key").GetValue(x).ToString() == limitKey).FirstOrDefault() != null ?
                             temp.Where(x => x.GetType().GetProperty("Key") != null && x.GetType().GetProperty("Key").GetValue(x).ToString() == limitKey).Select(x => x.GetType().GetProperty("Value").GetValue(x)).FirstOrDefault() : "---";
                         DrawColumnInRow(ref graphics, value, height, enter, columnWidth, ref tempHeight, iterate);
