@@ -612,7 +612,7 @@ namespace MVVM.Print
                             // This join scans all tests, values and value details on every outer
                             // iteration and keeps only the current test. Its cost grows with the
                             // square of the number of tests.
-                            var arra = tests.Join(
+                            var testValueDetails = tests.Join(
                             entity.DbClient.ClientControllerManager.ValueControllers.GetValues(),
                             tst => new int?(tst.Id),
                             value => value.TestId,
@@ -622,7 +622,7 @@ namespace MVVM.Print
                             .Select(all => new { all.firstTemp.value.Type, all.valueDetail }).ToArray();
 
                             var listValueType = new List<int>();
-                            foreach (var item in arra)
+                            foreach (var item in testValueDetails)
                             {
                                 if (!listValueType.Contains(item.Type)) 
                                 {
@@ -635,13 +635,13 @@ namespace MVVM.Print
                             // so no test falls into both tables.
                             if (listValueType.Count() >= 2)
                             {
-                                var jj = treeDetail.Where(x => x.Key == TREE_DETAILS_DEVICE_TYPES.AUTOPROCEDURE_NAME.ToString()
+                                var procedureNames = treeDetail.Where(x => x.Key == TREE_DETAILS_DEVICE_TYPES.AUTOPROCEDURE_NAME.ToString()
                                 && x.TreeId == test.TreeId).OrderBy(x => x.Value).Select(x => x.Value).Distinct().ToArray();
 
                                 // A test is matched to a procedure only through the first,
                                 // alphabetically lowest, procedure name of its device. Tests with
                                 // an evaluation other than 1 or -1 are not counted.
-                                if (jj.Length >= 1 && jj[0].Equals(name))
+                                if (procedureNames.Length >= 1 && procedureNames[0].Equals(name))
                                 {
 
                                     if (test.Evaluation == -1)
@@ -771,7 +771,7 @@ namespace MVVM.Print
                 sumPositive = 0;
                 foreach (var test in tests)
                 {
-                    var arra = tests.Join(entity.DbClient.ClientControllerManager.ValueControllers.GetValues(),
+                    var testValueDetails = tests.Join(entity.DbClient.ClientControllerManager.ValueControllers.GetValues(),
                     tst => new int?(tst.Id),
                     value => value.TestId,
                     (tst, value) => new { test = tst, value }).Join(entity.DbClient.ClientControllerManager.ValueDetailsControllers.GetValueDetails(),
@@ -781,7 +781,7 @@ namespace MVVM.Print
                     .Select(all => new { all.firstTemp.value.Type, all.valueDetail }).ToArray();
 
                     var listValueType = new List<int>();
-                    foreach (var item in arra)
+                    foreach (var item in testValueDetails)
                     {
                         if (!listValueType.Contains(item.Type))
                         {
@@ -795,7 +795,7 @@ namespace MVVM.Print
                         // sumAll and sumPositive are static; they are cleared above and rebuilt
                         // from all tests on every PrintPage call.
                         sumAll++;
-                        var jes = false;
+                        var found = false;
 
                         foreach (var itemEve in listOfManual)
                         {
@@ -818,12 +818,12 @@ namespace MVVM.Print
                                 }
 
 
-                                jes = true;
+                                found = true;
                                 break;
                             }
                         }
 
-                        if (!jes)
+                        if (!found)
                         {
                             listOfManual.Add(new Tuple<VALUE_TYPES, int, int>((VALUE_TYPES)listValueType.ElementAt(0), 1, test.Evaluation == 1 ? 1 : 0));
                         }
