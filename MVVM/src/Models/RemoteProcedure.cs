@@ -1,3 +1,5 @@
+using Newtonsoft.Json;
+
 namespace MVVM.Models
 {
 
@@ -91,35 +93,10 @@ namespace MVVM.Models
         {
             get
             {
-                // Each value is escaped as a JSON string and placed in its own key, so one field's
+                // Each value is written as a JSON string in its own key, so one field's
                 // text never alters another.
-                return "{\"shortName\": \"" + EscapeJson(this.ShortName) + "\",\"name\": \"" + EscapeJson(this.Name) + "\",\"testMethod\": \"" + EscapeJson(this.TestMethod) + "\",\"langSignature\": \"" + EscapeJson(this.Lang) + "\",\"autoProcedures\": \"" + EscapeJson(this.AutoProcedure) + "\"}";
+                return "{\"shortName\": " + JsonConvert.ToString(this.ShortName ?? "") + ",\"name\": " + JsonConvert.ToString(this.Name ?? "") + ",\"testMethod\": " + JsonConvert.ToString(this.TestMethod ?? "") + ",\"langSignature\": " + JsonConvert.ToString(this.Lang ?? "") + ",\"autoProcedures\": " + JsonConvert.ToString(this.AutoProcedure ?? "") + "}";
             }
-        }
-
-        private static string EscapeJson(string value)
-        {
-            if (value == null)
-                return "";
-            var sb = new System.Text.StringBuilder(value.Length);
-            foreach (char c in value)
-            {
-                switch (c)
-                {
-                    case '"': sb.Append("\\\""); break;
-                    case '\\': sb.Append("\\\\"); break;
-                    case '\n': sb.Append("\\n"); break;
-                    case '\r': sb.Append("\\r"); break;
-                    case '\t': sb.Append("\\t"); break;
-                    default:
-                        if (c < 0x20)
-                            sb.Append("\\u").Append(((int)c).ToString("x4"));
-                        else
-                            sb.Append(c);
-                        break;
-                }
-            }
-            return sb.ToString();
         }
 
         /// <summary>
