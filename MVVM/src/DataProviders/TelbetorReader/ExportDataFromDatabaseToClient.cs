@@ -22,7 +22,6 @@ namespace MVVM.DataProviders.TelbetorReader
 		#region Fields
 
 		private bool canCreate = true;
-		private bool _treeExported;
 		private SQLiteConnection _sqlConnection;
 		private SQLiteConnection _sqlitePatDbConnection;
 		#endregion
@@ -60,7 +59,7 @@ namespace MVVM.DataProviders.TelbetorReader
 				CreateTestTable();
 				CreateConfigTable();
 				var stopWatch = Stopwatch.StartNew();
-				InsertDataToTableTree();
+				bool treeExported = InsertDataToTableTree();
 				InsertDataToTableTests();
 				stopWatch.Stop();
 				var time = stopWatch.ElapsedMilliseconds;
@@ -69,7 +68,7 @@ namespace MVVM.DataProviders.TelbetorReader
 				DisposeConnection(_sqlConnection);
 				Cursor.Current = Cursors.Default;
 
-				return _treeExported;
+				return treeExported;
 			}
 
 			return false;
@@ -177,11 +176,10 @@ namespace MVVM.DataProviders.TelbetorReader
 		}
 
 		/// <summary>
-		/// Insert data to table Tree
+		/// Insert data to table Tree; true when the rows were written
 		/// </summary>
-		private void InsertDataToTableTree()
+		private bool InsertDataToTableTree()
 		{
-			_treeExported = false;
 			try
 			{
 				using (DatabaseConnection db = new DatabaseConnection())
@@ -240,13 +238,14 @@ namespace MVVM.DataProviders.TelbetorReader
 						}
 					}
 					transaction.Commit();
-					_treeExported = true;
 				}
+				return true;
 			}
 			catch (Exception exception)
 			{
 				Cursor.Current = Cursors.Default;
 				Logger.LogError(exception);
+				return false;
 			}
 		}
 
