@@ -146,6 +146,17 @@ namespace Tests.Excel
             Assert.True(raport.IsMessageInNotepad);
         }
 
+        [Fact]
+        public async Task ADeviceStoredWithoutDetailsTakesTheSheetValuesOfTheNextImport()
+        {
+            await Import(MappedModel(), Sheet(new object[] { "CL1", "Client One", "Krakow", "D2", "Saw", "", "" }), new Notepad());
+            await Import(MappedModel(), Sheet(new object[] { "CL1", "Client One", "Krakow", "D2", "Saw", "Hilti", "24" }), new Notepad());
+
+            var client = ReadClient("CL1");
+            Assert.Equal("Hilti", Detail(client, "D2", TREE_DETAILS_DEVICE_TYPES.MANUFACTURER));
+            Assert.Equal("24", Detail(client, "D2", TREE_DETAILS_DEVICE_TYPES.CYCLE));
+        }
+
         [Theory]
         [InlineData(XLS_MERGE_TYPES.XLS, "Makita")]
         [InlineData(XLS_MERGE_TYPES.DATABASE, "Bosch")]

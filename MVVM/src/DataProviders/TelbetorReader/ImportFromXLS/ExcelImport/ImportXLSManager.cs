@@ -229,8 +229,8 @@ namespace MVVM.DataProviders.TelbetorReader.ImportFromXLS.ExcelImport
         }
 
         /// <summary>
-        /// Returns the stored device with the spreadsheet's id and its pivoted details, or null
-        /// when the device has no detail rows.
+        /// Returns the stored device with the spreadsheet's id and its pivoted details (empty
+        /// where it has no detail row), or null when no device has that id.
         /// </summary>
         public ImportXLSDevice CheckIfDeviceExistInDb(ImportClient importXLSClient, int iterationCounter, SQLiteCommand cmd, ImportXLSManager importXLSManager, Dictionary<XLSTypes, string> _traitWithSelectedXLSColumn, ImportXLSDevice importXLSDevice)
         {
@@ -251,10 +251,10 @@ namespace MVVM.DataProviders.TelbetorReader.ImportFromXLS.ExcelImport
                                     "max(distinct case when `Key` = 'DESCRIPTION1' then Value end) as [Custom1], " +
                                     "max(distinct case when `Key` = 'DESCRIPTION2' then Value end) as [Custom2], " +
                                     "max(distinct case when `Key` = 'DESCRIPTION3' then Value end) as [Custom3] " +
-                                    "FROM TreeDetails " + 
-                                    "INNER JOIN Tree ON Tree.Id = TreeDetails.TreeId " + 
-                                    "WHERE TreeDetails.TreeId = (Select Id From Tree Where ShortName = @deviceId) " +
-                                    "GROUP BY TreeDetails.TreeId";
+                                    "FROM Tree " + 
+                                    "LEFT JOIN TreeDetails ON Tree.Id = TreeDetails.TreeId " + 
+                                    "WHERE Tree.Id = (Select Id From Tree Where ShortName = @deviceId) " +
+                                    "GROUP BY Tree.Id";
 
             //? Check if device exist in DB
             cmd.Parameters.Clear();
