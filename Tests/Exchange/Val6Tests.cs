@@ -68,6 +68,30 @@ namespace Tests.Exchange
         }
 
         [Fact]
+        public async Task ATestGoesToTheDevicePickedInTheNameColumn()
+        {
+            ExchangeData.CreateClient();
+            string file = CreateVal6File();
+            using (var connection = new SQLiteConnection("Data Source=" + file))
+            using (var command = new SQLiteCommand("DELETE FROM Tests WHERE TESk_1_ID > 1; UPDATE Tests SET TES_Barcode = '';", connection))
+            {
+                connection.Open();
+                command.ExecuteNonQuery();
+            }
+            var model = new ImportDataFromVAL6Model(file);
+            model.SelectedInspector = model.InspectorsList.Single();
+            model.SelectedClient = model.ClientsList.Single();
+            var record = model.SelectedItem = model.VAL6DataExtendeds.Single();
+            record.SelectedDeviceName = record.DeviceHeadersList.Single(x => x.Name == "Drill");
+            record.Check = true;
+            await model.Ok();
+
+            var client = ExchangeData.Describe();
+            Assert.Contains("/ACME/Room/D1 test 2024-03-04T10:00:00 1 Bank 1 Cell 1 M100 Jan", client);
+            Assert.Equal(2, client.Count(x => x.Contains(" test ")));
+        }
+
+        [Fact]
         public async Task ATestWithABarcodeGoesToTheDeviceOfThatId()
         {
             ExchangeData.CreateClient();

@@ -39,8 +39,6 @@ namespace MVVM.Models
 
         private VAL6DataExtended _selectedItem;
         private bool _isGlobalClientSelected;
-        private int _deviceHeaderIDCounter;
-        private int _deviceHeaderNameCounter;
         private List<int> _bankNumbers;
         
         private TreeViewModel _selectedTreeModel;
@@ -196,42 +194,30 @@ namespace MVVM.Models
 
         private void OnDeviceNameSelected(object sender, TreeHeaderEventArgs e)
         {
-            // The counter lets two non-null events through, and a third call only resets it and
-            // returns. Each handler sets the other selection on the record, so this pass limit
-            // keeps the id and name handlers from repeatedly setting each other.
-            if (_deviceHeaderNameCounter == 2)
-            {
-                _deviceHeaderNameCounter = 0;
-                return;
-            }
-
-
+            // Each handler sets the other selection on the record, only when it differs, so the
+            // id and name handlers end their exchange once both show the same device.
             if (e.TreeHeader != null)
             {
-                _deviceHeaderNameCounter++;
                 // Name and id selectors share DeviceHeadersList, so the header with the same ID is
                 // picked on the id side. It is null when no header matches.
-                SelectedItem.SelectedDeviceId = SelectedItem.DeviceHeadersList
+                TreeHeader deviceId = SelectedItem.DeviceHeadersList
                     .Where(x => x.ID == e.TreeHeader.ID)
                     .FirstOrDefault();
+                if (SelectedItem.SelectedDeviceId != deviceId)
+                    SelectedItem.SelectedDeviceId = deviceId;
             }
         }
 
         private void OnDeviceIdSelected(object sender, TreeHeaderEventArgs e)
         {
-            // Same pass limit as in OnDeviceNameSelected, kept with its own counter.
-            if (_deviceHeaderIDCounter == 2)
-            {
-                _deviceHeaderIDCounter = 0;
-                return;
-            }
-
+            // Same exchange as in OnDeviceNameSelected, from the id side.
             if (e.TreeHeader != null)
             {
-                _deviceHeaderIDCounter++;
-                SelectedItem.SelectedDeviceName = SelectedItem.DeviceHeadersList
+                TreeHeader deviceName = SelectedItem.DeviceHeadersList
                     .Where(x => x.ID == e.TreeHeader.ID)
                     .FirstOrDefault();
+                if (SelectedItem.SelectedDeviceName != deviceName)
+                    SelectedItem.SelectedDeviceName = deviceName;
             }
         }
 
