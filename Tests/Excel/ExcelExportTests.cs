@@ -95,11 +95,13 @@ namespace Tests.Excel
         /// Saving a test sets the device's next test date from its test period, here under a
         /// current culture other than the one of the language setting (en-GB) the export reads with.
         /// </summary>
-        [Fact]
-        public void TheNextTestDateColumnCarriesTheStoredDate()
+        [Theory]
+        [InlineData("", 14, "11/14/2027")]
+        [InlineData("en-US", 1, "11/1/2027")]
+        public void TheNextTestDateColumnCarriesTheStoredDate(string currentCulture, int day, string nextTestDate)
         {
             var culture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            CultureInfo.CurrentCulture = new CultureInfo(currentCulture);
             try
             {
                 int test;
@@ -109,18 +111,18 @@ namespace Tests.Excel
                     int client = manager.TreeControllers.AddTree(new Tree { Type = (int)TREE_TYPES.CLIENT, ShortName = "CL1", Name = "Client One" });
                     int device = manager.TreeControllers.AddTree(new Tree { ParentId = client, Type = (int)TREE_TYPES.DEVICE, ShortName = "D1", Name = "Drill" });
                     manager.TreeDetailsControllers.AddTreeDetails(new TreeDetails { TreeId = device, Key = TREE_DETAILS_DEVICE_TYPES.CYCLE.ToString(), Value = "18" });
-                    test = manager.TestControllers.AddTest(new Test { TreeId = device, Evaluation = (int)EVALUATION.PASS, TestDate = new DateTime(2026, 5, 14) });
+                    test = manager.TestControllers.AddTest(new Test { TreeId = device, Evaluation = (int)EVALUATION.PASS, TestDate = new DateTime(2026, 5, day) });
                 }
                 using (var connection = new SQLiteConnection("Data Source=" + Constants.PathToPatAnalyzeClients + "\\" + Constants.ClientIdName))
                 using (var command = connection.OpenAndReturn().CreateCommand())
-                    new CalculateCycle().BeginCalculateCycle(command, test, new DateTime(2026, 5, 14));
+                    new CalculateCycle().BeginCalculateCycle(command, test, new DateTime(2026, 5, day));
 
                 var model = new ExportModel();
                 string[] columns = model.BuildHeaders().TrimEnd(',').Trim('\'').Split(new[] { "','" }, StringSplitOptions.None);
                 using (var connection = new DatabaseConnection())
                 {
                     var manager = connection.DbClient.ClientControllerManager;
-                    Assert.Equal("11/14/2027", model.BuildRow(manager.TestControllers.GetTests().Single(), 0, manager)[Array.IndexOf(columns, Resource.TestNextDate)]);
+                    Assert.Equal(nextTestDate, model.BuildRow(manager.TestControllers.GetTests().Single(), 0, manager)[Array.IndexOf(columns, Resource.TestNextDate)]);
                 }
             }
             finally

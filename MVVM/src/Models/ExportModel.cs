@@ -574,9 +574,9 @@ namespace MVVM.Models
                                 date = DateTime.Now;
                             }
                             // A blank next-test date stays blank. A value that cannot be parsed is
-                            // replaced by today's date. Only the first 10 characters of the
-                            // current culture's date text are kept.
-                            return value != null ? string.IsNullOrEmpty(value.Value) ? string.Empty : date.ToString().Substring(0, 10) : string.Empty;
+                            // replaced by today's date. The date is written in the current
+                            // culture's short date form.
+                            return value != null ? string.IsNullOrEmpty(value.Value) ? string.Empty : date.ToShortDateString() : string.Empty;
                         }
                         return value != null ? value.Value : string.Empty;
                     }
