@@ -139,6 +139,24 @@ namespace Tests.TestsArea
         }
 
         [Fact]
+        public void AnInsulationReadingBetweenPEAndWIsSavedUnderTheInsulationKeys()
+        {
+            Tree device = MakeDevice("12");
+            OpenProcedure(device, Report("Pass", new[] { Measurement("RISOWPE", "Pass", new JProperty(PropertyName.MEASURE_RISO, "0.2"),
+                new JProperty(PropertyName.MEASURE_LIMIT_DOWN, "1.0"), new JProperty(PropertyName.MEASURE_GLOBAL_FLAGS, new JArray("Riso500V"))) })).StartCommand.Execute(null);
+
+            using (var connection = new DatabaseConnection())
+            {
+                var manager = connection.DbClient.ClientControllerManager;
+                var value = manager.ValueControllers.GetValues().Single();
+                Assert.Equal((int)VALUE_TYPES.RISO_PEW, value.Type);
+                var riso = manager.ValueDetailsControllers.GetValueDetails().Where(x => x.ValueId == value.Id).ToDictionary(x => x.Key, x => x.Value);
+                Assert.Equal(new[] { "DateTime", "VAL_RISO_RISO", "VAL_RISO_RISO_Limit", "VAL_RISO_Un", "Verdict" }, riso.Keys.OrderBy(x => x, StringComparer.Ordinal));
+                Assert.Equal(("0.2", "1.0", "500 V"), (riso["VAL_RISO_RISO"], riso["VAL_RISO_RISO_Limit"], riso["VAL_RISO_Un"]));
+            }
+        }
+
+        [Fact]
         public void WithoutAMeterOrItsReportNothingIsSavedAndARetrySavesTheReportOnce()
         {
             Tree device = MakeDevice("12");

@@ -343,12 +343,9 @@ namespace MVVM.DataProviders
 
                         //RISO_PEW
                         case VALUE_TYPES.RISO_PEW:
-                            // RISO_PEW readings are stored under the RPE keys, so readers of
-                            // ValueDetails see them in the same shape as an RPE measurement.
-                            AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.VAL_RPE_RPE.ToString(), ((RisoPEW)test).getVAL_RISO_RISO());
-                            AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.VAL_RPE_RPE_Limit.ToString(), ((RisoPEW)test).getVAL_RISO_RISO_Limit());
-                            AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.VAL_RPE_TestMetod.ToString(), ((RisoPEW)test).getVAL_RISO_Un());
-                            AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.VAL_RPE_In.ToString(), ((RisoPEW)test).getVAL_RISO_Un());
+                            AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.VAL_RISO_RISO.ToString(), ((RisoPEW)test).getVAL_RISO_RISO());
+                            AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.VAL_RISO_RISO_Limit.ToString(), ((RisoPEW)test).getVAL_RISO_RISO_Limit());
+                            AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.VAL_RISO_Un.ToString(), ((RisoPEW)test).getVAL_RISO_Un());
                             AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.Verdict.ToString(), ((int)((RisoPEW)test).getVAL_Verdict()).ToString());
                             AddValue(patAnalyzeCommand, valueId, VALUE_DETAILS_TYPES.DateTime.ToString(), ((RisoPEW)test).getDateTime().ToString(TIME_FORMAT));
                             break;
