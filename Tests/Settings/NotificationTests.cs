@@ -65,6 +65,27 @@ namespace Tests.Settings
             return lines;
         }
 
+        /// <summary>
+        /// Sending walks every client file; whichever of them is open, it is open again afterwards.
+        /// </summary>
+        [Fact]
+        public async Task TheOpenClientIsPutBackAfterTheWalkOverTheClientFiles()
+        {
+            string[] clients = { "client_1" + Constants.ClientFileExtension, "client_2" + Constants.ClientFileExtension };
+            foreach (string client in clients)
+            {
+                Constants.ClientIdName = client;
+                using (var context = new ClientDataContext())
+                    context.ClientControllerManager.TreeControllers.AddTree(new Tree { Type = (int)TREE_TYPES.CLIENT, Name = client });
+            }
+            foreach (string client in clients)
+            {
+                Constants.ClientIdName = client;
+                Assert.True(await new SendNotification().sendMail());
+                Assert.Equal(client, Constants.ClientIdName);
+            }
+        }
+
         [Fact]
         public async Task RemindersGoThroughTheSavedServerToTheInspectorAndTheClient()
         {

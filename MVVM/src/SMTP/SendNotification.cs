@@ -70,11 +70,14 @@ namespace MVVM.SMTP
 
         private async Task<bool> GetClient()
         {
+            // ClientIdName is global and selects which client file DatabaseConnection opens, so
+            // the open client is saved here and put back afterwards.
+            string currentClientIdName = ClientIdName;
             try
             {
                 // Each top-level file in the client folder with the set extension is handled once;
-                // ClientIdName is set before the connection opens, so the connection presumably
-                // targets that client.
+                // ClientIdName is set before the connection opens, so the connection targets that
+                // client.
                 List<string> clientFiles = Directory.GetFiles(PathToPatAnalyzeClients, PatAnalyzeFileExtension, SearchOption.TopDirectoryOnly).ToList<string>();
 
                 for (int i = 0; i < clientFiles.Count; i++)
@@ -92,6 +95,11 @@ namespace MVVM.SMTP
             {
                 Logger.LogError(ex, "", true);
                 return false;
+            }
+            finally
+            {
+                // The open client is put back even if the walk throws.
+                ClientIdName = currentClientIdName;
             }
         }
 
