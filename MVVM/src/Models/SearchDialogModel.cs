@@ -230,12 +230,13 @@ namespace MVVM.Models
                 // needs a non-blank phrase.
                 if (IncludeDate)
                 {
+                    // Whole days, from the start of DateFrom's day to the end of DateTo's day; the
+                    // bounds are worked out here because the query cannot translate .Date.
+                    DateTime dayFrom = DateFrom.Date, dayAfterTo = DateTo.Date.AddDays(1);
                     if (SearchAfterTestDate)
                     {
-                        // Both bounds are inclusive. DateTo keeps the time of day it was set with,
-                        // so tests later that day are missed.
                         var tests = db.DbClient.ClientControllerManager.TestControllers.GetTests()
-                       .Where(t => t.TestDate >= DateFrom && t.TestDate <= DateTo).ToList();
+                       .Where(t => t.TestDate >= dayFrom && t.TestDate < dayAfterTo).ToList();
                         var deviceIds = tests.Select(tt => tt.TreeId);
 
                         foreach (var id in deviceIds)
@@ -258,7 +259,7 @@ namespace MVVM.Models
                         {
                             // Next-test dates are stored as text and parsed with the current
                             // culture; a value that does not parse is skipped.
-                            treeDetails = listOfNextTestDates.Where(x => DateTime.TryParse(x.Value, out DateTime nextTestDate) && nextTestDate >= DateFrom && nextTestDate <= DateTo).ToList();
+                            treeDetails = listOfNextTestDates.Where(x => DateTime.TryParse(x.Value, out DateTime nextTestDate) && nextTestDate >= dayFrom && nextTestDate < dayAfterTo).ToList();
                         }
 
                         if (treeDetails != null && treeDetails.Any())
