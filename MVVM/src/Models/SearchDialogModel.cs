@@ -194,16 +194,16 @@ namespace MVVM.Models
         }
 
         /// <summary>
-        /// Builds the set of device nodes matching any enabled criterion (logical OR). With a blank
-        /// phrase nothing is searched and the list is empty, even for the date criteria.
+        /// Builds the set of device nodes matching any enabled criterion (logical OR). The id, name
+        /// and description matches need a non-blank phrase; the date criteria run without one.
         /// </summary>
         private ObservableCollection<Tree> GetDeviceList(DatabaseConnection db)
         {
             List<Tree> tree = db.DbClient.ClientControllerManager.TreeControllers.GetTrees().Where(x => x.Type == (int)TREE_TYPES.TREE_TYPE_DEVICE).ToList();
             ObservableCollection<Tree> devices = new ObservableCollection<Tree>();
-            if (!string.IsNullOrWhiteSpace(Phrase))
+            if (!string.IsNullOrWhiteSpace(Phrase) || IncludeDate)
             {
-                if (IncludeId)
+                if (IncludeId && !string.IsNullOrWhiteSpace(Phrase))
                 {
                     // Id match ignores case and skips devices with an empty short name.
                     List<Tree> searchedDevicesById = tree.Where(t => !string.IsNullOrWhiteSpace(t.ShortName)  &&  t.ShortName.ToLower().Contains(Phrase.ToLower())).ToList();
@@ -215,7 +215,7 @@ namespace MVVM.Models
                         }
                     }
                 }
-                if (IncludeName)
+                if (IncludeName && !string.IsNullOrWhiteSpace(Phrase))
                 {
                     List<Tree> searchedDevicesByName = tree.Where(t => !string.IsNullOrWhiteSpace(t.Name) && t.Name.ToLower().Contains(Phrase.ToLower())).ToList();
                     if (searchedDevicesByName != null && searchedDevicesByName.Any())
@@ -226,8 +226,6 @@ namespace MVVM.Models
                         }
                     }
                 }
-                // Date criteria only run inside the phrase check, so a date-only search still
-                // needs a non-blank phrase.
                 if (IncludeDate)
                 {
                     // Whole days, from the start of DateFrom's day to the end of DateTo's day; the
@@ -278,7 +276,7 @@ namespace MVVM.Models
                     }
                 }
 
-                if (IncludeDescriptionFields)
+                if (IncludeDescriptionFields && !string.IsNullOrWhiteSpace(Phrase))
                 {
                     // Description fields must equal the phrase exactly, case included, unlike the
                     // id and name matching.
