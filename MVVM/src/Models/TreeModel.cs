@@ -338,21 +338,22 @@ namespace MVVM.Models
                             // children.
                             return tree.Children.Count;
                         case SORT_TREE_ELEMENTS_TYPE.BY_NAME:
-                            // The position is taken among all children's names. For example, with
-                            // children "Alpha" and "Delta", adding "Bravo" gives index 1. With
+                            // The position is taken among the devices' names, after all the
+                            // objects, as the sort puts them. For example, with one object and
+                            // devices "Alpha" and "Delta", adding "Bravo" gives index 2. With
                             // duplicate values FindIndex returns the first equal one, so the new
                             // item goes before its equal.
-                            shortNames = tree.Children.Select(x => { return x.Element.Name; }).ToList();
+                            shortNames = tree.Children.Where(x => { return x.Element.Type == (int)TREE_TYPES.DEVICE; }).Select(x => { return x.Element.Name; }).ToList();
                             shortNames.Add(addedTree.Name);
                             shortNames = shortNames.OrderBy(x => { return x; }).ToList();
                             index = shortNames.FindIndex(x => { return x == addedTree.Name; });
-                            return index;
+                            return tree.Children.Count(x => { return x.Element.Type == (int)TREE_TYPES.OBJECT; }) + index;
                         case SORT_TREE_ELEMENTS_TYPE.BY_ID:
-                            shortNames = tree.Children.Select(x => { return x.Element.ShortName; }).ToList();
+                            shortNames = tree.Children.Where(x => { return x.Element.Type == (int)TREE_TYPES.DEVICE; }).Select(x => { return x.Element.ShortName; }).ToList();
                             shortNames.Add(addedTree.ShortName);
                             shortNames = shortNames.OrderBy(x => { return x; }).ToList();
                             index = shortNames.FindIndex(x => { return x == addedTree.ShortName; });
-                            return index;
+                            return tree.Children.Count(x => { return x.Element.Type == (int)TREE_TYPES.OBJECT; }) + index;
                         default:
                             return index;
                     }
