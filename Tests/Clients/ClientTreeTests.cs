@@ -199,6 +199,54 @@ namespace Tests.Clients
         }
 
         [Fact]
+        public void ASearchByDateTakesTheWholeFirstAndLastDay()
+        {
+            int[] ids = MakeClient("C1", "D1", "D2");
+            using (var connection = new DatabaseConnection())
+            {
+                connection.DbClient.ClientControllerManager.TestControllers.AddTest(new Test { TreeId = ids[2], Evaluation = (int)EVALUATION.PASS, TestDate = new DateTime(2026, 3, 15, 10, 30, 0) });
+                connection.DbClient.ClientControllerManager.TreeDetailsControllers.AddTreeDetails(new TreeDetails { TreeId = ids[3], Key = TREE_DETAILS_DEVICE_TYPES.NextTestDate.ToString(), Value = "2026-03-01" });
+            }
+            // The end comes from a date picker (midnight); the start keeps a time of day, as the default one does.
+            var model = new SearchDialogModel { IncludeDate = true, SearchAfterTestDate = true, SearchAfterNextTestDate = true, DateFrom = new DateTime(2026, 3, 1, 9, 0, 0), DateTo = new DateTime(2026, 3, 15) };
+
+            model.Search();
+
+            Assert.Equal(new[] { "D1", "D2" }, model.SearchedItem.Select(x => x.DeviceShortName).OrderBy(x => x));
+        }
+
+        [Fact]
+        public void ASearchByTestDateAloneNeedsNoPhrase()
+        {
+            int[] ids = MakeClient("C1", "D1", "D2", "D3");
+            using (var connection = new DatabaseConnection())
+                foreach (var (id, day) in new[] { (ids[2], 10), (ids[3], 20), (ids[4], 40) })
+                    connection.DbClient.ClientControllerManager.TestControllers.AddTest(new Test { TreeId = id, Evaluation = (int)EVALUATION.PASS, TestDate = new DateTime(2026, 3, 1).AddDays(day) });
+            // Id and name matching stay ticked, as they are by default; a blank phrase matches nothing by them.
+            var model = new SearchDialogModel { IncludeDate = true, SearchAfterTestDate = true, DateFrom = new DateTime(2026, 3, 1), DateTo = new DateTime(2026, 3, 31) };
+
+            model.Search();
+
+            Assert.Equal(new[] { "D1", "D2" }, model.SearchedItem.Select(x => x.DeviceShortName).OrderBy(x => x));
+        }
+
+        [Fact]
+        public void ANewDeviceInASortedTreeGoesAmongTheDevicesAfterTheObjects()
+        {
+            var room = new TreeExtended { Element = new Domain.Client.Tree { Id = 1, ShortName = "Room", Type = (int)TREE_TYPES.OBJECT } };
+            room.Children = new System.Collections.ObjectModel.ObservableCollection<TreeExtended> { Node(room, 3, "Obj00002", "Desk", TREE_TYPES.OBJECT), Node(room, 4, "Dev00001", "Drill", TREE_TYPES.DEVICE), Node(room, 2, "Obj00001", "Shelf", TREE_TYPES.OBJECT) };
+            var model = (TreeModel)FormatterServices.GetUninitializedObject(typeof(TreeModel));
+            model.ChangeTreeSortView(SORT_TREE_ELEMENTS_TYPE.BY_ID, room, false);
+
+            // The model's add inserts the new node at this index (the add itself draws WPF icons).
+            var index = typeof(TreeModel).GetMethod("GetIndexOfSortedByTreeElements", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(model, new object[] { room, new Domain.Client.Tree { ShortName = "Dev00002", Name = "Saw", Type = (int)TREE_TYPES.DEVICE } });
+
+            Assert.Equal(new[] { "Obj00001", "Obj00002", "Dev00001" }, room.Children.Select(x => x.Element.ShortName));
+            Assert.Equal(3, index);
+        }
+
+        [Fact]
         public void TheTreeIsSortedInEverySortOrderWithLocalizationsBeforeDevices()
         {
             var client = new TreeExtended { Element = new Domain.Client.Tree { Id = 1, ShortName = "C1", Type = (int)TREE_TYPES.CLIENT } };
