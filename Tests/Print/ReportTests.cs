@@ -215,6 +215,33 @@ namespace Tests.Print
         }
 
         [Fact]
+        public void TheSummaryShowsEachProcedureOnceWhenItsTableRunsOnAnotherPage()
+        {
+            // A device saved without a procedure (its empty name comes first), then ten devices
+            // with procedures Proc00 to Proc09, each with a passed automatic test.
+            string[] names = Enumerable.Range(0, 10).Select(i => "Proc0" + i).ToArray();
+            using (var connection = new DatabaseConnection())
+            {
+                var manager = connection.DbClient.ClientControllerManager;
+                foreach (string name in names.Prepend(""))
+                {
+                    int device = AddDevice(manager, _localization.Id, "P-" + name, "Tool", "S-" + name, "I");
+                    manager.TreeDetailsControllers.AddTreeDetails(new TreeDetails { TreeId = device, Key = TREE_DETAILS_DEVICE_TYPES.AUTOPROCEDURE_NAME.ToString(), Value = name });
+                    if (name != "")
+                        AddTest(manager, device, new DateTime(2026, 3, 1), EVALUATION.PASS, _inspectorTwo);
+                }
+            }
+            var report = new SummaryReport();
+
+            PrintWindow(RAPORT_TYPES.None).ShowPreViewRaport(report);
+
+            Assert.True(report.Pages > 1);
+            Assert.All(names, name => Assert.Single(ReportPages.Texts, name));
+            int sum = ReportPages.Texts.IndexOf(Resource.AutoProcedureSum);
+            Assert.Equal(new[] { "10", "10", "0" }, ReportPages.Texts.Skip(sum + 1).Take(3));
+        }
+
+        [Fact]
         public void TheReportNumberOfTheHeadingGrowsByOnePerPrintedReport()
         {
             var heading = new HeadingModel { NumberingRaports = true };

@@ -676,9 +676,9 @@ namespace MVVM.Print
 
                         sumPositive = sumPositive + sumPositiveLocal;
                         sumAll = sumAll + sumPositiveLocal + sumNegativeLocal;
-                        // The counter moves forward before the page check, so the row just drawn
-                        // is not repeated on the next page.
-                        numberOfSkipAutoProcedure++;
+                        // The counter is set to the index after the row just drawn before the
+                        // page check, so the next page resumes there and that row is not repeated.
+                        numberOfSkipAutoProcedure = j + 1;
 
                         // When the page is full, the vertical lines for the rows drawn so far are
                         // closed before returning, so every page shows a complete grid.
