@@ -241,6 +241,30 @@ namespace Tests.Print
             Assert.Equal(new[] { "10", "10", "0" }, ReportPages.Texts.Skip(sum + 1).Take(3));
         }
 
+        [Theory]
+        [InlineData(4)] // page 1 ends with the kettle's comment
+        public void TheDetailedReportGoesOnAfterTheCommentOrTestThatEndedThePage(int count)
+        {
+            const string comment = "Cord worn\nnear the plug\nto be replaced\nbefore use";
+            string[] readings = Enumerable.Range(10, count).Select(i => "1." + i).ToArray();
+            using (var connection = new DatabaseConnection())
+            {
+                var manager = connection.DbClient.ClientControllerManager;
+                foreach (string reading in readings)
+                    AddReading(manager, _kettleTest, VALUE_TYPES.RPE, VALUE_DETAILS_TYPES.VAL_RPE_RPE, reading, "0.30", EVALUATION.FAIL);
+                Test test = manager.TestControllers.GetTestById(_kettleTest);
+                test.Description = comment;
+                manager.TestControllers.UpdateTest(test);
+            }
+            var report = new DetailReport();
+
+            PrintWindow(RAPORT_TYPES.None).ShowPreViewRaport(report);
+
+            Assert.Equal(2, report.Pages);
+            Assert.Single(ReportPages.Texts, comment);
+            Assert.All(readings, reading => Assert.Single(ReportPages.Texts, reading + " \u03a9"));
+        }
+
         [Fact]
         public void TheReportNumberOfTheHeadingGrowsByOnePerPrintedReport()
         {

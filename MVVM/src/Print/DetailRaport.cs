@@ -154,7 +154,7 @@ namespace MVVM.Print
         /// Each flag marks a section of the current value that was already drawn on an earlier page
         /// and must not be drawn again when that value resumes.
         /// </summary>
-        static bool skipVisualTask, skipValueRow, skipEvaluation, skipVisualComment;
+        static bool skipVisualTask, skipValueRow, skipEvaluation, skipVisualComment, skipTestComment;
 
         /// <summary>
         /// Metoda wykonująca wydruk inspekcji ( przebieg itd.)
@@ -473,16 +473,18 @@ namespace MVVM.Print
                     }
                 }
 
-                // The test comment and verdict come after the last value. A page break inside the
-                // comment is not recorded, so that comment is drawn again on the next page.
+                // The test comment and verdict come after the last value. A page break after the
+                // comment is recorded, so the next page goes on with the verdict.
                 var testData = dbController.TestControllers.GetTestById(testId);
-                if (!string.IsNullOrEmpty(testData.Description))
+                if (!skipTestComment && !string.IsNullOrEmpty(testData.Description))
                 {
                     if (PrintComment(ref graphics, ref height, pageWidth, margineLeft, enter, pageHeight, testData.Description, LangDictionary.Properties.Resource.Comment))
                     {
+                        skipTestComment = true;
                         return true;
                     }
                 }
+                skipTestComment = false;
 
                 if (!skipEvaluation)
                 {
@@ -864,7 +866,7 @@ namespace MVVM.Print
             // Only the first page meets this test: every counter is zero and no flag is set. It
             // alone draws the logo, the title and the main table and loads the device and test
             // lists. Later pages reuse those arrays.
-            if (numberOfSkipTest == 0 && numberOfSkipValue == 0 && !skipValueRow && !skipVisualTask && !skipEvaluation && !skipVisualComment)
+            if (numberOfSkipTest == 0 && numberOfSkipValue == 0 && !skipValueRow && !skipVisualTask && !skipEvaluation && !skipVisualComment && !skipTestComment)
             {
                 //Logo.png
                 Image image = PrintLogo();
