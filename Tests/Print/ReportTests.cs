@@ -243,6 +243,7 @@ namespace Tests.Print
 
         [Theory]
         [InlineData(4)] // page 1 ends with the kettle's comment
+        [InlineData(3)] // page 1 ends right after the kettle's test
         public void TheDetailedReportGoesOnAfterTheCommentOrTestThatEndedThePage(int count)
         {
             const string comment = "Cord worn\nnear the plug\nto be replaced\nbefore use";

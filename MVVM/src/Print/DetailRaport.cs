@@ -358,8 +358,10 @@ namespace MVVM.Print
                 interruptPrint = true;
                 return true;
             }
+            // The test is finished, so the next page goes on with the next test.
             if (CheckIfEndOfPage(height, pageHeight))
             {
+                numberOfSkipTest++;
                 return true;
             }
             return false;
