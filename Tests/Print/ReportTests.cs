@@ -266,6 +266,32 @@ namespace Tests.Print
             Assert.All(readings, reading => Assert.Single(ReportPages.Texts, reading + " \u03a9"));
         }
 
+        [Theory]
+        [InlineData(1)]  // nineteen values of one reading each
+        [InlineData(19)] // one value of nineteen readings
+        public void ThePatReportDrawsEachMeasurementRowOnOnePageOnly(int readingsPerValue)
+        {
+            string[] readings = Enumerable.Range(1, 19).Select(i => "7." + i.ToString("00")).ToArray();
+            using (var connection = new DatabaseConnection())
+            {
+                var manager = connection.DbClient.ClientControllerManager;
+                for (int i = 0; i < readings.Length; i += readingsPerValue)
+                {
+                    int value = manager.ValueControllers.AddValue(new Value { TestId = _kettleTest, Type = (int)VALUE_TYPES.RPE });
+                    foreach (string reading in readings.Skip(i).Take(readingsPerValue))
+                    {
+                        manager.ValueDetailsControllers.AddValueDetails(new ValueDetails { ValueId = value, Key = "RPE" + reading, Value = reading });
+                        manager.ValueDetailsControllers.AddValueDetails(new ValueDetails { ValueId = value, Key = "RPE" + reading + "_Limit", Value = "0.30" });
+                    }
+                }
+            }
+            var report = new PatReport();
+
+            PrintWindow(RAPORT_TYPES.PAT).ShowPreViewRaport(report);
+
+            Assert.All(readings, reading => Assert.Single(ReportPages.Texts, reading));
+        }
+
         [Fact]
         public void TheReportNumberOfTheHeadingGrowsByOnePerPrintedReport()
         {

@@ -126,8 +126,10 @@ namespace MVVM.Print
                 }
 
                 // If repeatForAll is 0, no row is drawn for this value, and its entries are still
-                // skipped below.
-                for (int iterationNumer = 0; iterationNumer < repeatForAll; iterationNumer++)
+                // skipped below. Rows drawn on an earlier page are passed over with the two entries
+                // (the result, then the limit) that each of them took.
+                temp = temp.Skip(2 * numberOfSkipMeasRow).ToList();
+                for (int iterationNumer = numberOfSkipMeasRow; iterationNumer < repeatForAll; iterationNumer++)
                 {
                     iterate = margineLeft;
 
@@ -235,10 +237,12 @@ namespace MVVM.Print
                     graphics.DrawLine(pen, new PointF(margineLeft, tempHeight), new PointF(pageWidth, tempHeight));
 
                     // When the page is full, the column lines are closed down to the current row
-                    // and the method returns. numberOfSkipMeas is left unchanged, so the next page
-                    // redraws the header and restarts at this value.
+                    // and the method returns. numberOfSkipMeasRow keeps the row after this one, so
+                    // the next page redraws the header and goes on with the first row not yet drawn
+                    // (after a value's last row, with the next value).
                     if (CheckIfEndOfPage(height, pageHeight))
                     {
+                        numberOfSkipMeasRow = iterationNumer + 1;
                         height = tempHeight;
                         graphics.DrawLine(pen, new PointF(margineLeft, tempHeight), new PointF(pageWidth, tempHeight));
                         height = tempHeight;
@@ -258,6 +262,7 @@ namespace MVVM.Print
 
                 // Moving past the value's detail entries makes numberOfSkipMeas point at the next
                 // value. i is set one before it because the loop's i++ adds one more.
+                numberOfSkipMeasRow = 0;
                 numberOfSkipMeas+=valueDetails.Where(x => x.GetType().GetProperty("Key") != null && x.GetType().GetProperty("Key").GetValue(x).ToString() == valueDetails[i].GetType().GetProperty("Id").GetValue(valueDetails[i]).ToString()).Count();
                 i =numberOfSkipMeas - 1;
             }

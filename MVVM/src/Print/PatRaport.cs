@@ -39,6 +39,7 @@ namespace MVVM.Print
         private bool clearPage = false;
         private int SizePrint = 0;
         private int numberOfSkipMeas = 0;
+        private int numberOfSkipMeasRow = 0;
         private PrintDocument pdoc = null;
         private int margineRight;
         private PrintPreviewDialog dlg;
