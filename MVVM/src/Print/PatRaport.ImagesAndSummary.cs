@@ -48,6 +48,9 @@ namespace MVVM.Print
                 graphics.DrawImage(
                     imageProcessing.ImageResize(new Bitmap(imageProcessing.ConvertImageToBitMapImage(Convert.FromBase64String(images[i].Value)).StreamSource)),
                     location);
+                // numberOfSkipImage counts each image once, right after it is drawn. It records
+                // where the next page resumes drawing when the method returns true.
+                numberOfSkipImage++;
 
                 widthOfImage = widthOfImage + 66;
                 // A new row starts after image indices that are multiples of countOfImagePerRow -
@@ -59,10 +62,6 @@ namespace MVVM.Print
                     graphics.DrawLine(pen, new PointF(margineLeft, height), new PointF(pageWidth, height));
                     widthOfImage = margineLeft;
                     graphics.DrawLine(pen, new PointF(margineLeft, height), new PointF(pageWidth, height));
-                    // numberOfSkipImage is a field, and it is incremented here as well as at the
-                    // end of the loop, so a row break counts one image twice. It records where the
-                    // next page resumes drawing when the method returns true.
-                    numberOfSkipImage++;
 
                     // If a filled row reaches the end of the page, the method closes the side
                     // borders from the starting height and returns true so the caller can start a
@@ -74,7 +73,6 @@ namespace MVVM.Print
                         return true;
                     }
                 }
-                numberOfSkipImage++;
             }
             // The last, possibly partial, row still takes a full 68-point row height before the
             // frame is closed.
