@@ -71,12 +71,13 @@ namespace Tests.Print
         }
 
         /// <summary>A measured value with its reading, the reading's limit and its verdict, stored as SaveTestInDB stores them.</summary>
-        private static void AddReading(Database.Controllers.ClientControllerManager manager, int test, VALUE_TYPES type, VALUE_DETAILS_TYPES key, string reading, string limit, EVALUATION verdict)
+        private static int AddReading(Database.Controllers.ClientControllerManager manager, int test, VALUE_TYPES type, VALUE_DETAILS_TYPES key, string reading, string limit, EVALUATION verdict)
         {
             int value = manager.ValueControllers.AddValue(new Value { TestId = test, Type = (int)type });
             manager.ValueDetailsControllers.AddValueDetails(new ValueDetails { ValueId = value, Key = key.ToString(), Value = reading });
             manager.ValueDetailsControllers.AddValueDetails(new ValueDetails { ValueId = value, Key = key + "_Limit", Value = limit });
             manager.ValueDetailsControllers.AddValueDetails(new ValueDetails { ValueId = value, Key = VALUE_DETAILS_TYPES.Verdict.ToString(), Value = ((int)verdict).ToString() });
+            return value;
         }
 
         /// <summary>The print window over the localization with its devices, for the years given.</summary>
@@ -168,6 +169,28 @@ namespace Tests.Print
             Assert.Equal(new[] { Resource.ValueRPE, Resource.ShortCutValueRPE, "[\u03a9]", "0.12 ", "< 0.30 ", Resource.Positive }, Row("0.12 "));
             Assert.Equal(new[] { Resource.ValueRPE, Resource.ShortCutValueRPE, "[\u03a9]", "0.45 ", "< 0.30 ", Resource.Negative }, Row("0.45 "));
             Assert.Equal(new[] { Resource.ValueISUB, Resource.ShortCutValueISUB, "[mA]", "0.20 ", "< 0.50 ", Resource.Positive }, Row("0.20 "));
+        }
+
+        [Fact]
+        public void PatTwoGivesEachRowOfAKindItsOwnLimitAndItsValuesVerdict()
+        {
+            // Beside the kettle's 0.45 (limit 0.30, fail), a second protective conductor value that
+            // passed, with two readings: 0.21 (limit 0.40) and 0.25 (limit 0.50).
+            using (var connection = new DatabaseConnection())
+            {
+                var manager = connection.DbClient.ClientControllerManager;
+                int value = AddReading(manager, _kettleTest, VALUE_TYPES.RPE, VALUE_DETAILS_TYPES.VAL_RPE_RPE, "0.21", "0.40", EVALUATION.PASS);
+                manager.ValueDetailsControllers.AddValueDetails(new ValueDetails { ValueId = value, Key = "R2", Value = "0.25" });
+                manager.ValueDetailsControllers.AddValueDetails(new ValueDetails { ValueId = value, Key = "R2_Limit", Value = "0.50" });
+            }
+
+            PrintWindow(RAPORT_TYPES.RAPORTPAT2).ShowPreViewRaport(new PatReport2());
+
+            // The measured value, the limit and the verdict of a row.
+            string[] Cells(string measured) => ReportPages.Texts.Skip(ReportPages.Texts.IndexOf(measured)).Take(3).ToArray();
+            Assert.Equal(new[] { "0.45 ", "< 0.30 ", Resource.Negative }, Cells("0.45 "));
+            Assert.Equal(new[] { "0.21 ", "< 0.40 ", Resource.Positive }, Cells("0.21 "));
+            Assert.Equal(new[] { "0.25", "< 0.50", Resource.Positive }, Cells("0.25"));
         }
 
         [Fact]

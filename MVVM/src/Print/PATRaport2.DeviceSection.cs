@@ -98,8 +98,8 @@ namespace MVVM.Print
                     // other: each value under the kind getName, getShortName and getLimit know; per
                     // reading (the readings with a limit, or all when none has one) an entry of
                     // Valuev 2 under the key "name_name" that DrawTestsTable builds for that kind,
-                    // with the reading and its unit; then the limit (MPE_Limit) and the verdict
-                    // (PAT_Result).
+                    // with the reading and its unit, then the reading's own limit (MPE_Limit) and
+                    // the value's verdict (PAT_Result).
                     List<dynamic> measurements = new List<dynamic>();
                     foreach (Value value in values.Where(x => ReportKinds.ContainsKey((VALUE_TYPES)x.Type)).GroupBy(x => ReportKinds[(VALUE_TYPES)x.Type]).SelectMany(x => x))
                     {
@@ -112,11 +112,13 @@ namespace MVVM.Print
                         int type = (int)ReportKinds[(VALUE_TYPES)value.Type];
                         string valueName = ValueDictionary.GetValueName((VALUE_TYPES)type);
                         foreach (ValueDetails reading in readings)
+                        {
                             measurements.Add(new { Type = type, Valuev = 2, Details = new { Key = valueName + "_" + valueName, Value = ValueDetailsDictionary.ValueDetalisDictionary(reading, null) } });
-                        ValueDetails limit = own.FirstOrDefault(x => x.Key == readings[0].Key + "_Limit");
-                        if (limit != null)
-                            measurements.Add(new { Type = type, Valuev = 0, Details = new { Key = VALUE_DETAILS_TYPES.MPE_Limit.ToString(), Value = ValueDetailsDictionary.ValueDetalisDictionary(limit, null) } });
-                        measurements.Add(new { Type = type, Valuev = 0, Details = new { Key = VALUE_DETAILS_TYPES.PAT_Result.ToString(), Value = own.Where(x => x.Key == VALUE_DETAILS_TYPES.Verdict.ToString()).Select(x => x.Value).FirstOrDefault() } });
+                            ValueDetails limit = own.FirstOrDefault(x => x.Key == reading.Key + "_Limit");
+                            if (limit != null)
+                                measurements.Add(new { Type = type, Valuev = 0, Details = new { Key = VALUE_DETAILS_TYPES.MPE_Limit.ToString(), Value = ValueDetailsDictionary.ValueDetalisDictionary(limit, null) } });
+                            measurements.Add(new { Type = type, Valuev = 0, Details = new { Key = VALUE_DETAILS_TYPES.PAT_Result.ToString(), Value = own.Where(x => x.Key == VALUE_DETAILS_TYPES.Verdict.ToString()).Select(x => x.Value).FirstOrDefault() } });
+                        }
                     }
                     DrawTestsTable(ref graphics, ref height, pageWidthMinusMargines, margineLeft, enter, pageHeight, measurements.ToArray(), test);
                     height += enter;

@@ -240,19 +240,23 @@ namespace MVVM.Print
                     else
                     {
                         // The limit is shown only when an MPE_Limit entry exists. Otherwise the
-                        // cell shows "---".
+                        // cell shows "---". Like the measured entry, the limit used is removed, so
+                        // the next row takes its own.
                         lim = itemArray.Where((x) => x.Details.Key == VALUE_DETAILS_TYPES.MPE_Limit.ToString()).FirstOrDefault() != null
                             ? itemArray.Where((x) => x.Details.Key == VALUE_DETAILS_TYPES.MPE_Limit.ToString()).Select(x => x.Details.Value).FirstOrDefault()
                             : "---";
+                        itemArray.Remove(itemArray.Where((x) => x.Details.Key == VALUE_DETAILS_TYPES.MPE_Limit.ToString()).FirstOrDefault());
                     }
 
                     // A PAT_Result of "1" is pass and "-1" is fail. Any other value, including a
-                    // missing entry, is shown as skipped.
+                    // missing entry, is shown as skipped. The result used is removed like the
+                    // limit, so the next row takes its own.
                     evaluation = itemArray.Where((x) => x.Details.Key == VALUE_DETAILS_TYPES.PAT_Result.ToString()).Select(x => x.Details.Value).FirstOrDefault() == "1"
                         ? Resource.Positive
                         : itemArray.Where((x) => x.Details.Key == VALUE_DETAILS_TYPES.PAT_Result.ToString()).Select(x => x.Details.Value).FirstOrDefault() == "-1"
                             ? Resource.Negative
                             : Resource.Skip;
+                    itemArray.Remove(itemArray.Where((x) => x.Details.Key == VALUE_DETAILS_TYPES.PAT_Result.ToString()).FirstOrDefault());
 
                     // For types 3, 4, 9 and 10 the unit column stays blank. These types show
                     // dashes or a combined text instead of a number with a unit.
