@@ -54,6 +54,29 @@ namespace Tests.Exchange
         }
 
         [Fact]
+        public void AValueWhoseReadingsCannotBeReadIsLeftOutAndTheRestOfTheClientIsImported()
+        {
+            ExchangeData.CreateClient();
+            string file = Path.Combine(_exchangeFolder, "acme.client");
+            Assert.True(new ExportDataFromDatabaseToClient().ExportClient(file));
+            using (var connection = new SQLiteConnection("Data Source=" + file))
+            using (var command = new SQLiteCommand("ALTER TABLE RPE ADD COLUMN VAL_DateTime TEXT; UPDATE RPE SET VAL_DateTime = 'not a date'", connection))
+            {
+                connection.Open();
+                command.ExecuteNonQuery();
+            }
+
+            TestFolder.Reset();
+            DatabaseConnection.EstablishConnection();
+            var import = new QuietClientImport(file);
+
+            Assert.True(import.DataImportedCorrectly);
+            var lines = ExchangeData.Describe();
+            Assert.Contains(lines, l => l.StartsWith("/ACME/Room/D1 test "));
+            Assert.DoesNotContain(lines, l => l.Contains(" RPE "));
+        }
+
+        [Fact]
         public void OnlyAFileOfTheMetersShapeIsTakenForAClientFile()
         {
             string otherShape = Path.Combine(_exchangeFolder, "other.client");

@@ -176,6 +176,8 @@ namespace MVVM.DataProviders.TelbetorReader
 		{
 			DisposeConnection(_sqliteConnectionToPatAnalizeClient);
 			_sqliteConnectionToPatAnalizeClient = EstablishConnectionWithClientFile(Constants.PathToPatAnalyzeClients + "\\" + Constants.ClientIdName);
+			// Each value's transaction in ImportValues becomes a savepoint inside the import's own.
+			_sqliteConnectionToPatAnalizeClient.Flags |= SQLiteConnectionFlags.AllowNestedTransactions;
 
 			ImportTreeAndConfigTable();
 			DisplayImportCountings();
