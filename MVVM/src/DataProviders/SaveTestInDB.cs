@@ -33,6 +33,9 @@ namespace MVVM.DataProviders
             var connectionStringDevelopment = "Data Source=" + Constants.PathToPatAnalyzeClients + @"\" + Constants.ClientIdName + ";  ForeignKeys = true";
             SQLiteConnection _sqLiteConnetion = new SQLiteConnection(connectionStringDevelopment, true);
             _sqLiteConnetion.Open();
+            // A measurement's own transaction in AddDetails becomes a savepoint, so its rollback
+            // leaves the Test row and the other measurements in place.
+            _sqLiteConnetion.Flags |= SQLiteConnectionFlags.AllowNestedTransactions;
 
             using (var patAnalyzeCommand = _sqLiteConnetion.CreateCommand())
             {
