@@ -135,6 +135,7 @@ namespace MVVM.Models
                         GC.Collect();
                         GC.WaitForPendingFinalizers();
                         bool deleted = false;
+                        int attempts = 0;
                         do
                         {
                             try
@@ -147,6 +148,11 @@ namespace MVVM.Models
                             }
                             catch (Exception)
                             {
+                                // A file still held open is tried again for five seconds; then the
+                                // error is logged below and the client stays in the list.
+                                if (++attempts == 50)
+                                    throw;
+                                System.Threading.Thread.Sleep(100);
                             }
                         } while (!deleted);
 
