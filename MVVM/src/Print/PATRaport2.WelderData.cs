@@ -147,7 +147,7 @@ namespace MVVM.Print
                 var backingStore2 = shootWeld.UweldMeasurements;
 
                 var convertedList2 = new System.Collections.ObjectModel.ObservableCollection<Signal<List<DataTypes.ChartPoints>>>(
-                    backingStore.Select(item => new Signal<List<DataTypes.ChartPoints>>
+                    backingStore2.Select(item => new Signal<List<DataTypes.ChartPoints>>
                     {
                         Details = { Value = item.Details.Value },
                         Key = item.Key,
