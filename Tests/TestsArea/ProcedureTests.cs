@@ -139,6 +139,24 @@ namespace Tests.TestsArea
         }
 
         [Fact]
+        public void AMeterPickedEarlierNoLongerReachesTheProcedure()
+        {
+            string otherFolder = Path.Combine(TestFolder.Root, "other meter");
+            Directory.CreateDirectory(MeterFolder);
+            Directory.CreateDirectory(otherFolder);
+            var first = new DaslFetcher.Meters.Meter(MeterFolder);
+            var model = new StartAutoProcedureModel();
+            int errors = 0;
+            model.ConnectionErrorReceived += () => errors++;
+
+            model.startProcedure(first, "{}");
+            model.startProcedure(new DaslFetcher.Meters.Meter(otherFolder), "{}");
+            first.RemoteControll("{}");
+
+            Assert.Equal(2, errors);
+        }
+
+        [Fact]
         public void AnInsulationReadingBetweenPEAndWIsSavedUnderTheInsulationKeys()
         {
             Tree device = MakeDevice("12");

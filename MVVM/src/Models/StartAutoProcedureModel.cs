@@ -64,16 +64,20 @@ namespace MVVM.Models
         }
 
         /// <summary>
-        /// The handlers are taken off before they are added, so starting again on the same meter
-        /// (after an error) still delivers each response once.
+        /// The handlers are taken off the meter picked before, then added to this one, so
+        /// starting again (after an error, on the same meter or another) delivers each response
+        /// once and only from the meter now in use.
         /// </summary>
         public void startProcedure(Meter meter, string settings)
         {
+            if (m_selectedMeter != null)
+            {
+                m_selectedMeter.RemoteControllReceived -= RemoteControllReceived;
+                m_selectedMeter.OperationError -= ExecuteError;
+            }
             m_selectedMeter = meter;
             // You need to listen for this event to know if your procedure was finished 
-            m_selectedMeter.RemoteControllReceived -= RemoteControllReceived;
             m_selectedMeter.RemoteControllReceived += RemoteControllReceived;
-            m_selectedMeter.OperationError -= ExecuteError;
             m_selectedMeter.OperationError += ExecuteError;
             //Sending the procedure
             m_selectedMeter.RemoteControll(settings);
