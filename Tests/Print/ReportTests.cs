@@ -289,6 +289,36 @@ namespace Tests.Print
             Assert.All(readings, reading => Assert.Single(ReportPages.Texts, reading + " \u03a9"));
         }
 
+        [Fact]
+        public void TheDetailedReportDrawsEveryVisualTaskItemAndDateInEachJob()
+        {
+            // Visual tasks of three items each come last: one in the drill's test, two in a row in
+            // the kettle's, the first of these with a date.
+            using (var connection = new DatabaseConnection())
+            {
+                var manager = connection.DbClient.ClientControllerManager;
+                int drillTest = manager.TestControllers.GetTests().ToList().Single(x => x.TestDate == new DateTime(2026, 3, 10)).Id;
+                foreach (var (test, item) in new[] { (drillTest, "Drill "), (_kettleTest, "Kettle "), (_kettleTest, "Lid ") })
+                {
+                    int value = manager.ValueControllers.AddValue(new Value { TestId = test, Type = (int)VALUE_TYPES.VISUAL_TASK });
+                    manager.ValueDetailsControllers.AddValueDetails(new ValueDetails { ValueId = value, Key = VALUE_DETAILS_TYPES.Comment.ToString(),
+                        Value = item + "cable\u00011\u0002" + item + "plug\u00011\u0002" + item + "housing\u00011\u0002" });
+                    if (item == "Kettle ")
+                        manager.ValueDetailsControllers.AddValueDetails(new ValueDetails { ValueId = value, Key = VALUE_DETAILS_TYPES.Date.ToString(), Value = "2026-03-11" });
+                }
+            }
+            string[] items = { "Drill plug", "Kettle plug", "11.03.2026", "Lid cable", "Lid plug" };
+
+            for (int job = 0; job < 2; job++)
+            {
+                ReportPages.Texts.Clear();
+                PrintWindow(RAPORT_TYPES.None).ShowPreViewRaport(new DetailReport());
+
+                Assert.Contains("Acme Ltd", ReportPages.Texts);
+                Assert.All(items, item => Assert.Contains(item, ReportPages.Texts));
+            }
+        }
+
         [Theory]
         [InlineData(1)]  // nineteen values of one reading each
         [InlineData(19)] // one value of nineteen readings

@@ -226,6 +226,7 @@ namespace MVVM.Print
             skipVisualTask = false;
             skipEvaluation = false;
             skipValueRow = false;
+            skipVisualComment = false;
             //Approved
 
             PrintApproved(ref graphics, ref height, pageWidth, margineLeft, enter, pageHeight);
@@ -445,8 +446,7 @@ namespace MVVM.Print
                     }
 
 
-                    // Visual task values have no value row. Their flags are not cleared here, so a
-                    // visual task followed by a measured value resets only on that value's row.
+                    // Visual task values have no value row.
                     if (!valueRecords[valueNumber].Type.Equals((int)VALUE_TYPES.VISUAL_TASK))
                     {
                         if (!skipValueRow)
@@ -465,14 +465,14 @@ namespace MVVM.Print
                                 return true;
                             }
                         }
-                        // All three flags are cleared only once a non-visual value row is done, so
-                        // the next value starts with every section enabled.
-                        skipVisualTask = false;
-                        skipValueRow = false;
-                        skipVisualComment = false;
-                        numberOfSkipValue++;
 
                     }
+                    // All three flags are cleared once a value is done, so the next value starts
+                    // with every section enabled.
+                    skipVisualTask = false;
+                    skipValueRow = false;
+                    skipVisualComment = false;
+                    numberOfSkipValue++;
                 }
 
                 // The test comment and verdict come after the last value. A page break after the
@@ -645,9 +645,8 @@ namespace MVVM.Print
             {
 
 
-                // Stops when fewer than five elements remain from this index. The last four
-                // elements are never reached by this loop.
-                if (visualTaskElements.ElementAtOrDefault(commentNumber + 4) == null)
+                // Stops after the last element.
+                if (visualTaskElements.ElementAtOrDefault(commentNumber) == null)
                 {
                     height = heightHelper;
                     break;
