@@ -550,8 +550,8 @@ namespace MVVM.Print
             graphics.DrawLine(pen, new PointF(margineLeft, height), new PointF(pageWidth, height));
 
             // lastMargine holds the settings index + 1 at which a row closes. It starts at 3
-            // (three pairs) and grows by 3 per row. It also grows by 1 for each setting that has
-            // no value, so skipped settings do not shorten a row.
+            // (three pairs) and grows by 3 per row. It also grows by 1 for each setting that is
+            // left out or has no value, so skipped settings do not shorten a row.
             int lastMargine = 3;
             bool wasDraw = false;
 
@@ -568,7 +568,10 @@ namespace MVVM.Print
                     printSettingExtension.Settings[i].Key == SETTING_TYPES.DeviceApplicationPoint.ToString() ||
                     printSettingExtension.Settings[i].Key == SETTING_TYPES.DevicePhase.ToString() ||
                     printSettingExtension.Settings[i].Key == SETTING_TYPES.AutoprocedureNotes.ToString())
+                {
+                    lastMargine++;
                     continue;  /// pomijamy rekordy
+                }
 
                 wasDraw = false;
 
