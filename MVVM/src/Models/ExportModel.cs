@@ -270,6 +270,9 @@ namespace MVVM.Models
                     {
                         Logger.LogError(e, "");
                         Logger.LogError(e, e.StackTrace.ToString());
+                        popUpWindow = new MessagePopupWindow(Resource.Export, Resource.ExportFail);
+                        Close();
+                        popUpWindow.ShowDialog();
                     }
                 }
             }
