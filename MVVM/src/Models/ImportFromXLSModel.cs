@@ -438,12 +438,17 @@ namespace MVVM.Models
 
                                           // A failed row rolls back the open transaction, which
                                           // also discards the earlier uncommitted rows of the same
-                                          // client file. If the rollback itself fails, that error
-                                          // is logged separately.
+                                          // client file; the later rows of that file go into a new
+                                          // one. If the rollback itself fails, that error is
+                                          // logged separately.
                                           try
                                           {
                                               if(transaction != null)
+                                              {
                                                     transaction.Rollback();
+                                                    transaction = sqliteConnection.BeginTransaction();
+                                                    cmd.Transaction = transaction;
+                                              }
                                           }
                                           catch (Exception exRoll)
                                           {
